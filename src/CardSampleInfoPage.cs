@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game;
-using Datas.Shared;
 
 public class CardSampleInfoPage : UIPageControl
 {

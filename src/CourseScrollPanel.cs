@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityCommon;
 
 public class CourseScrollPanel : MonoBehaviour, CourseManager.CourseComponent {
 	public string catagory;

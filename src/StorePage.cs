@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NativeMessageHandler.Response;
 
 using System;
 using System.Linq;

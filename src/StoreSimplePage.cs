@@ -1,5 +1,4 @@
 using Game;
-using Simulation;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Core;
 using Game;
 using System;
 using System.Collections.Generic;

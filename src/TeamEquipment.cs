@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Constant;
-using Core;
 
 public class TeamEquipment : MonoBehaviour
 {

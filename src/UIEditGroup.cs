@@ -1,8 +1,6 @@
 using Game;
-using Game.Net;
 using UnityEngine;
 using fastJSON;
-using MyNet.DebugTools;
 
 public class UIEditGroup : UIPageManager.UIPage 
 {	

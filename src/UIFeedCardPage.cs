@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game.Net;
 using Game;
 using UnityEngine;
 using fastJSON;

@@ -8,7 +8,6 @@ using UnityEngine;
 using MiniJSON;
 using GLib;
 using WebProtocol;
-using MyUtility;
 using Game;
 using Debug = UnityEngine.Debug;
 

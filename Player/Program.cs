@@ -1,0 +1,132 @@
+// The start: plays the Unity player's part. It loads the first scene on the engine stand-in, runs frames at about
+// 30 a second, and between frames takes the phone's screen and finger from standard input:
+//   click <path>          the object's OnClick
+//   type <path> <text>    fills the object's input and submits it
+//   dump                  the active objects, with each label's text and sprite's name
+//   wait <seconds>        runs frames for that long before the next command
+//   quit
+// No game logic lives here.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+static class Program
+{
+    const float FrameTime = 1f / 30f;
+    const string FirstScene = "UpdatePage";
+
+    static int Main(string[] args)
+    {
+        Engine.DataPath = AppContext.BaseDirectory;
+        Application.persistentDataPath = args.Length > 0 ? args[0]
+            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GamePlayer");
+
+        if (Engine.FindType(FirstScene) == null)
+            Console.WriteLine("Player: " + FirstScene + ".cs is not in the build yet; loading scene " + FirstScene + " anyway");
+        else
+            Console.WriteLine("Player: loading scene " + FirstScene);
+        Application.LoadLevel(FirstScene);
+
+        BlockingCollection<string> commands = new BlockingCollection<string>();
+        Thread reader = new Thread(delegate()
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null) commands.Add(line);
+            commands.CompleteAdding();
+        });
+        reader.IsBackground = true;
+        reader.Start();
+
+        float waitUntil = 0f;
+        while (!Application.QuitRequested)
+        {
+            DateTime frameStart = DateTime.UtcNow;
+            Engine.Step(FrameTime);
+            string command;
+            while (Time.realtimeSinceStartup >= waitUntil && commands.TryTake(out command))
+            {
+                if (!Run(command.Trim(), ref waitUntil)) return 0;
+            }
+            if (commands.IsCompleted && Time.realtimeSinceStartup >= waitUntil) break;
+            TimeSpan left = TimeSpan.FromSeconds(FrameTime) - (DateTime.UtcNow - frameStart);
+            if (left > TimeSpan.Zero) Thread.Sleep(left);
+        }
+        return 0;
+    }
+
+    static bool Run(string command, ref float waitUntil)
+    {
+        if (command.Length == 0) return true;
+        Console.WriteLine("> " + command);
+        string[] parts = command.Split(new char[] { ' ' }, 3);
+        switch (parts[0])
+        {
+            case "quit":
+                return false;
+            case "wait":
+                waitUntil = Time.realtimeSinceStartup + float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+                return true;
+            case "dump":
+                foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+                    if (go.transform.parent == null) Dump(go, 0);
+                return true;
+            case "click":
+            case "type":
+                GameObject target = parts.Length > 1 ? GameObject.Find(parts[1]) : null;
+                if (target == null)
+                {
+                    Console.WriteLine("Player: no active object " + (parts.Length > 1 ? parts[1] : ""));
+                    return true;
+                }
+                if (parts[0] == "type") Input(target, parts.Length > 2 ? parts[2] : string.Empty);
+                else target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                return true;
+            default:
+                Console.WriteLine("Player: commands are click <path>, type <path> <text>, dump, wait <seconds>, quit");
+                return true;
+        }
+    }
+
+    static void Input(GameObject target, string text)
+    {
+        foreach (Component c in target.GetComponents<Component>())
+        {
+            PropertyInfo p = c.GetType().GetProperty("text");
+            if (p == null || !p.CanWrite || c is Transform) continue;
+            p.SetValue(c, text);
+            target.SendMessage("OnSubmit", text, SendMessageOptions.DontRequireReceiver);
+            return;
+        }
+        Console.WriteLine("Player: " + target.name + " takes no text");
+    }
+
+    static void Dump(GameObject go, int depth)
+    {
+        if (!go.activeInHierarchy) return;
+        StringBuilder line = new StringBuilder();
+        line.Append(' ', depth * 2).Append(go.name);
+        foreach (Component c in go.GetComponents<Component>())
+        {
+            string shown = Shown(c, "UILabel", "text") ?? Shown(c, "UISprite", "spriteName");
+            if (shown != null) line.Append("  [").Append(c.GetType().Name).Append(": ").Append(shown).Append(']');
+        }
+        Console.WriteLine(line.ToString());
+        foreach (Transform child in go.transform) Dump(child.gameObject, depth + 1);
+    }
+
+    static string Shown(Component c, string typeName, string member)
+    {
+        for (Type t = c.GetType(); t != null; t = t.BaseType)
+        {
+            if (t.Name != typeName) continue;
+            PropertyInfo p = t.GetProperty(member);
+            object v = p != null ? p.GetValue(c) : null;
+            return v == null ? string.Empty : v.ToString();
+        }
+        return null;
+    }
+}

@@ -1,0 +1,94 @@
+// Stand-in of the Unity engine (UnityEngine.Rect): the members the game's scripts use, with Unity's math.
+namespace UnityEngine
+{
+    public struct Rect
+    {
+        float m_XMin;
+        float m_YMin;
+        float m_Width;
+        float m_Height;
+
+        public Rect(float left, float top, float width, float height)
+        {
+            m_XMin = left;
+            m_YMin = top;
+            m_Width = width;
+            m_Height = height;
+        }
+
+        public float x { get { return m_XMin; } set { m_XMin = value; } }
+        public float y { get { return m_YMin; } set { m_YMin = value; } }
+        public float width { get { return m_Width; } set { m_Width = value; } }
+        public float height { get { return m_Height; } set { m_Height = value; } }
+
+        /// <summary>Setting xMin or yMin keeps the opposite edge in place.</summary>
+        public float xMin
+        {
+            get { return m_XMin; }
+            set { float oldXMax = xMax; m_XMin = value; m_Width = oldXMax - m_XMin; }
+        }
+
+        public float yMin
+        {
+            get { return m_YMin; }
+            set { float oldYMax = yMax; m_YMin = value; m_Height = oldYMax - m_YMin; }
+        }
+
+        public float xMax
+        {
+            get { return m_Width + m_XMin; }
+            set { m_Width = value - m_XMin; }
+        }
+
+        public float yMax
+        {
+            get { return m_Height + m_YMin; }
+            set { m_Height = value - m_YMin; }
+        }
+
+        public Vector2 center
+        {
+            get { return new Vector2(x + m_Width / 2f, y + m_Height / 2f); }
+        }
+
+        /// <summary>Left and bottom edges inside, right and top edges outside.</summary>
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        }
+
+        public static bool operator ==(Rect lhs, Rect rhs)
+        {
+            return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
+        }
+
+        public static bool operator !=(Rect lhs, Rect rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public override bool Equals(object other)
+        {
+            if (!(other is Rect))
+                return false;
+            Rect r = (Rect)other;
+            return x.Equals(r.x) && y.Equals(r.y) && width.Equals(r.width) && height.Equals(r.height);
+        }
+
+        public override int GetHashCode()
+        {
+            return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
+        }
+
+        public override string ToString()
+        {
+            return "(x:" + Mathf.Format(x, "F2") + ", y:" + Mathf.Format(y, "F2") + ", width:" + Mathf.Format(width, "F2")
+                + ", height:" + Mathf.Format(height, "F2") + ")";
+        }
+    }
+}
