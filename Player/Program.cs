@@ -25,7 +25,7 @@ static class Program
         Application.persistentDataPath = args.Length > 0 ? args[0]
             : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GamePlayer");
 
-        if (Engine.FindType(FirstScene) == null)
+        if (Type.GetType(FirstScene + ", Game") == null)
             Console.WriteLine("Player: " + FirstScene + ".cs is not in the build yet; loading scene " + FirstScene + " anyway");
         else
             Console.WriteLine("Player: loading scene " + FirstScene);
