@@ -82,26 +82,24 @@ static class Program
                     Console.WriteLine("Player: no active object " + (parts.Length > 1 ? parts[1] : ""));
                     return true;
                 }
-                if (parts[0] == "type") Input(target, parts.Length > 2 ? parts[2] : string.Empty);
-                else target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                if (target.collider != null && !target.collider.enabled)
+                    Console.WriteLine("Player: " + parts[1] + " does not take touches now");
+                else if (parts[0] == "type")
+                {
+                    UICamera.Notify(target, "OnSelect", true);
+                    UICamera.Notify(target, "OnInput", (parts.Length > 2 ? parts[2] : string.Empty) + "\n");
+                }
+                else
+                {
+                    UICamera.Notify(target, "OnPress", true);
+                    UICamera.Notify(target, "OnPress", false);
+                    UICamera.Notify(target, "OnClick", null);
+                }
                 return true;
             default:
                 Console.WriteLine("Player: commands are click <path>, type <path> <text>, dump, wait <seconds>, quit");
                 return true;
         }
-    }
-
-    static void Input(GameObject target, string text)
-    {
-        foreach (Component c in target.GetComponents<Component>())
-        {
-            PropertyInfo p = c.GetType().GetProperty("text");
-            if (p == null || !p.CanWrite || c is Transform) continue;
-            p.SetValue(c, text);
-            target.SendMessage("OnSubmit", text, SendMessageOptions.DontRequireReceiver);
-            return;
-        }
-        Console.WriteLine("Player: " + target.name + " takes no text");
     }
 
     static void Dump(GameObject go, int depth)
