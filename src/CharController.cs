@@ -1,5 +1,4 @@
 using UnityEngine;
-using Vectrosity;
 using Assets.XLua.Scripts;
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game;
 using System;
-using Holoville.HOTween;
 
 public class DailyRewardPage : UIPageManager.UIPage
 {

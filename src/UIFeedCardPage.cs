@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Game;
 using UnityEngine;
-using fastJSON;
 
 public class UIFeedCardPage : UIPageManager.UIPage 
 {	

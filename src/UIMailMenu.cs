@@ -1,6 +1,5 @@
 using Game;
 using UnityEngine;
-using fastJSON;
 
 public class UIMailMenu : UIPageManager.UIPage 
 {	

@@ -1,0 +1,10 @@
+namespace GLib
+{
+    /// <summary>
+    /// How serious a GUtDebug message is.
+    /// </summary>
+    public enum DebugLevel
+    {
+        Error,
+    }
+}
