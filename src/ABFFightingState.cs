@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using Game;
-using Game.Instance;
+using static Game.Instance;
 
 public class ABFFightingState : MonoBehaviour, IHUDControllerActor
 {
@@ -405,7 +405,7 @@ public class ABFFightingState : MonoBehaviour, IHUDControllerActor
 				// than through the pop queues.
 				if (item.m_SceneObjType == 2) {
 					m_pMainController.CreateEnemy(item, item.m_MonsterID == Mtarget,
-							attr_rate, item.m_Num);
+							attr_rate, item.m_Num, -1, null);
 				}
 			}
 		}

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// Loading-screen state: loads tables, preloads the scene and battle assets in two passes, spawns
 /// the team, and hands control to the main controller after the player taps.
 /// </summary>
-public class ABFLoadingState : MonoBehaviour
+public partial class ABFLoadingState : MonoBehaviour
 {
 	public ABFLoadingState ()
 	{

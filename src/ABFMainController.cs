@@ -373,6 +373,14 @@ public class ABFMainController : MonoBehaviour
         get { return this._iState; }
     }
 
+    /// <summary>
+    /// Values of GameState, as ChangeState numbers the phases.
+    /// </summary>
+    public static class State
+    {
+        public const int GameProgress = 2;
+    }
+
     public Camera MainCamera
     {
         get { return this._pMainCamera; }

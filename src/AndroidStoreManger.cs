@@ -1,5 +1,5 @@
 using UnityEngine;
-using AppStore;
+using Product = AppStore.Product;
 using System.Collections.Generic;
 using System.Globalization;
 using Game;
@@ -8,7 +8,7 @@ using Game;
 /// Single entry point between the game and the regional payment plugins. Only one purchase may be
 /// in flight at a time, tracked by transactingProduct.
 /// </summary>
-public class AndroidStoreManger
+public class AndroidStoreManger : IAppStore
 {
 	public delegate void FnSearchItem(string ProductID);
 	public delegate void FnSearchItemByList(List<string> lstProductID);

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Game;
+using Platform = Game.PlatformKind;
 
 /// <summary>
 /// AppStore callBack

@@ -471,8 +471,8 @@ public class ArenaGroupPage : UIPageManager.UIPage
         {
 			GameObject btnObject = btn[i];
             btnObject.name = btnNumber[i];
-			((btnObject.GetComponent<WidgetsCollector>().collects[0] as GameObject).GetComponent<UILabel>().text
-				 = MainUIGeneral.FormatString(localNumber[i]));
+			(btnObject.GetComponent<WidgetsCollector>().collects[0] as GameObject).GetComponent<UILabel>().text
+				 = MainUIGeneral.FormatString(localNumber[i]);
             _SetupBtn(btnObject, btnCallBacks[i], btnNumber[i]);
         }
     }

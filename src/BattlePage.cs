@@ -151,7 +151,7 @@ public class BattlePage : UIPageManager.UIPage
 				if (GameApp.Instance.SelfData.CardAlbum.Count > GameApp.Instance.SelfData.CardCapacity)
 				{
 					FakeHiding();
-					dialog = PacketFullDialog.Show(base.PagePanel.gameObject, manager);
+					dialog = PacketFullDialog.Show(this.PagePanel.gameObject, manager);
 				}
 				tmp = null;
 			});
@@ -164,7 +164,7 @@ public class BattlePage : UIPageManager.UIPage
 			if (GameApp.Instance.SelfData.CardAlbum.Count > GameApp.Instance.SelfData.CardCapacity)
 			{
 				FakeHiding();
-				dialog = PacketFullDialog.Show(base.PagePanel.gameObject, manager);
+				dialog = PacketFullDialog.Show(this.PagePanel.gameObject, manager);
 			}
 		}
 		// Pushed on every Show that gets past the guard, including the asynchronous branch before
@@ -195,10 +195,10 @@ public class BattlePage : UIPageManager.UIPage
 		// Item buttons sit one level below the BattlePageItem, so the item data is read from the
 		// parent.
 		BattlePageItem.Data itemData = src.transform.parent.GetComponent<BattlePageItem>().ItemData;
-		if (itemData.type == BattlePageItem.ItemType.Battle)
+		if (itemData.type == BattlePageItem.ItemType.Normal)
 		{
 			levelGroupSelected = itemData.levelGroup;
-			// Activity items of Battle type mark the battle as a purchased one for the next page.
+			// Activity items of Normal type mark the battle as a purchased one for the next page.
 			Main.Instance.isPurchase = itemData.activity != null;
 			PlayAnimation("leave");
 			Invoke("OnLeaveCompleted", 0.25f);
@@ -228,7 +228,7 @@ public class BattlePage : UIPageManager.UIPage
 			UIMessageBox.Show(PagePanel, string.Empty, MainUIGeneral.FormatString(5024026), MainUIGeneral.FormatString(5000014));
 			return;
 		}
-		PurchaseActivityInfo.Show(base.PagePanel.gameObject, new Vector3(0f, 0f, -40f), itemData.activity, itemData.levelGroup, delegate(bool result)
+		PurchaseActivityInfo.Show(this.PagePanel.gameObject, new Vector3(0f, 0f, -40f), itemData.activity, itemData.levelGroup, delegate(bool result)
 		{
 			if (result)
 			{

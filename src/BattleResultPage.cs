@@ -2093,7 +2093,7 @@ public class BattleResultPage : UIPageControl
         foreach (ClearReward cr in rewards)
         {
             // Entries with no kind or with no positive amount are left out of the message.
-            if (cr.kind == (uint)ClearReward.Kind.Null ||
+            if (cr.kind == (uint)RewardKind.NullKind ||
                 cr.amount <= 0)
             {
                 continue;

@@ -13,7 +13,7 @@ public class BeCoverDisplay : MonoBehaviour
 
 	public Transform APControl;
 
-	private BeCoverManager.TESTTYPE _type = BeCoverManager.TESTTYPE.NONE;
+	private BeCoverManager.TESTTYPE _type = BeCoverManager.TESTTYPE.UNKNOWN;
 	public BeCoverManager.TESTTYPE type
 	{
 		get { return _type; }
@@ -21,7 +21,7 @@ public class BeCoverDisplay : MonoBehaviour
 		set
 		{
 			// The type can be set only once; later writes are ignored.
-			if(_type == BeCoverManager.TESTTYPE.NONE)
+			if(_type == BeCoverManager.TESTTYPE.UNKNOWN)
 				_type = value;
 		}
 	}

@@ -83,6 +83,14 @@ public class CalculateAttr
 	}
 	
 	/// <summary>
+	/// Kinds of extra bonus on an attribute; CardInfoExPage names it as the key of its
+	/// AttrDictionary, and no code names a kind.
+	/// </summary>
+	public enum ExtraBonus
+	{
+	}
+	
+	/// <summary>
 	/// One bonus for one attribute: a percentage of the current value plus a fixed amount.
 	/// </summary>
 	private class Arg
@@ -216,7 +224,7 @@ public class CalculateAttr
 			{
 			//卡牌类型
 			case 1:
-				if( effectCard.Info.Type != CardType.Weapon )
+				if( effectCard.Info.Type != CardType.General )
 				{
 					continue;
 				}

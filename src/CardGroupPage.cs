@@ -699,8 +699,8 @@ public class CardGroupPage : UIPageManager.UIPage
 
 	private Dictionary<string, CardEnable> GetCardEnableList(List<Card> cardOnSelect, Dictionary<string, CardEnable> enableCardList)
 	{
-		// General slots accept only general cards; equipment slots only superstar cards.
-		CardType type = (_groupMemberIndex < MaxGeneralCard) ? CardType.GENERAL : CardType.SUPERSTAR;
+		// General slots accept only general cards; equipment slots only equipment cards.
+		CardType type = (_groupMemberIndex < MaxGeneralCard) ? CardType.General : CardType.Equipment;
 		
 		Dictionary<string, CardEnable> cardEnableList = new Dictionary<string, CardEnable>();
 		//剩余备战人数

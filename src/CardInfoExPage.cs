@@ -3,8 +3,6 @@ using System.Linq;
 using System;
 using UnityEngine;
 using Game;
-using Newbie;
-using UIPageManager = UIManager.UIPageManager;
 using AttrDictionary = System.Collections.Generic.Dictionary<CalculateAttr.ExtraBonus, int>;
 using Hashtable = System.Collections.Hashtable;
 
@@ -62,7 +60,7 @@ public class CardInfoExPage : UIPageManager.UIPage
 			{
 				if(card.ReikiList[i]!=null)
 				{
-            		en.AddSkill(card.ReikiList[i].m_skillLvInfo, card);
+            		en.AddSkill(card.ReikiList[i].m_skillLvInfo, card, 0, SkillLvInfo.CoditionType.AllPass);
 				}
 			}
             CalculateAttr.Attr attr = en.GetAttr(0);
@@ -411,8 +409,8 @@ public class CardInfoExPage : UIPageManager.UIPage
 #region normal
   #region widget
     private GameObject panel, contents;
-    private UIManager.UIPageManager manager;
-    private UIManager.UIPageManager.UIPage topPage;
+    private UIPageManager manager;
+    private UIPageManager.UIPage topPage;
     private WidgetsCollector mainWidget, topWidget, rightWidget;
     private CardInfoExPage.LeftWidget leftWidget;
     #region Top widget
@@ -464,7 +462,7 @@ public class CardInfoExPage : UIPageManager.UIPage
         }
         contents = NGUITools.AddChild(panel);
         contents.name = "CardInfoExPageContents";
-        Main.Instance.HideBottomButtons();
+        Main.Instance.HideBottomButtons(true);
         mainWidget = NGUITools.AddChild(contents, Resources.Load("UILocal/Prefabs/CardInfoPageEx") as GameObject).GetComponent<WidgetsCollector>();
         SetupBtn(screen, string.Empty, "Screen");
         SetupTopWidget(topFrame);
@@ -523,7 +521,7 @@ public class CardInfoExPage : UIPageManager.UIPage
         string[] skillBar = { "UILocal/Prefabs/SkillAcivityItem", "UILocal/Prefabs/SkillPassiveItem" };
         // Normal cards use the active-skill bar first. All other card types use the passive bar
         // for both slots.
-        int skillType = card.Info.Type == Game.CARD_TYPE.NORMAL ? 0 : 1;
+        int skillType = card.Info.Type == Game.CardType.General ? 0 : 1;
         SkillInfoBar skBar1 = NGUITools.AddChild(parent, Resources.Load(skillBar[skillType]) as GameObject).GetComponent<SkillInfoBar>();
         skBar1.transform.localPosition = new Vector3(20, -222, 0);
         skBar1.ShowSkillInfomation(card, 1);
@@ -537,7 +535,7 @@ public class CardInfoExPage : UIPageManager.UIPage
         // give 1 and 4 gives 2. Type 0 gives index 0, and values above 15 run past the six
         // entries.
         int weapLine = Convert.ToInt32(Math.Ceiling(card.Info.WeaponType / (double)(typesPerLine)));
-        atkType.text = card.Info.Type == Game.CARD_TYPE.NORMAL ? string.Format(attForm, MainUIGeneral.FormatString(weapIDs[weapLine])) : string.Empty;
+        atkType.text = card.Info.Type == Game.CardType.General ? string.Format(attForm, MainUIGeneral.FormatString(weapIDs[weapLine])) : string.Empty;
     }
 
     private void SetupCardAttr()
@@ -951,7 +949,7 @@ public class CardInfoExPage : UIPageManager.UIPage
                     // Bars are stacked 140 units apart, one per non-null slot. Course IDs use the
                     // slot index i, but names count only the bars placed.
                     bar.transform.localPosition = new Vector3(7, 130 - height*(reikiBars.Count), 0);
-                    bar.name = string.Format("reiki_{0}", reikiBars.Count+1);
+                    bar.gameObject.name = string.Format("reiki_{0}", reikiBars.Count+1);
                     bar.Initialize(card.ReikiList[i]);
                     info_page.SetupBtn(bar.buttons[0], string.Empty, string.Format("reiki_{0}_loot", i));
                     info_page.SetupBtn(bar.buttons[1], string.Empty, string.Format("reiki_{0}_upgrade", i));

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public class CharAnimation : AnimationHandler, ICharAnimation
+public partial class CharAnimation : AnimationHandler, ICharAnimation
 {
 
     public bool _bMusoAwake = false;
@@ -24,7 +24,16 @@ public class CharAnimation : AnimationHandler, ICharAnimation
         HIT_CAUGHT_PUNCH_SKILL03,
         HIT_CAUGHT_PUNCH_SKILL04,
         HIT_CAUGHT_HEAVY_ATTACK05,
-        HIT_MAX
+        HIT_MAX,
+        // Names of the ranges the controllers test: airborne, stunned, knocked down.
+        AIR_RISE = HIT_AIR_UP,
+        AIR_START_HIT = HIT_AIR_STAY,
+        HIT_AIRCOMBO_1 = HIT_AIR_UP,
+        HITFLY = HIT_AIR_STAY,
+        BELL_START = HIT_EARTHSHOCK,
+        BELL_TOFLY = HIT_NOIZE,
+        DOWN_LOOP = HIT_AIR_DOWN,
+        STANBACK = HIT_AIR_STAND_UP,
     };
 
     private bool			    _bPC = false;

@@ -6,6 +6,7 @@ public interface ICharController
 {
 	float GetMoveSpeed();
 	void OnHurtAnimeWithEvent(CHurtInfo hurt_info);
+	int skillIndex { get; }
 }
 
 [RequireComponent(typeof(CharacterController))]

@@ -245,7 +245,7 @@ public class CourseManager : MonoBehaviour {
 			DisplayTrainingAVG();
 			// If the marked button isn't registered yet, RegisterComponent shows the mark when it
 			// arrives. With MarkType None, m_MarkBtns still needs at least one entry.
-			if(stepData.m_MarkType == TrainingMarkManager.MarkTpye.None || ccMap.ContainsKey(stepData.m_MarkBtns[0])) {
+			if(stepData.m_MarkType == TrainingMarkManager.MarkTpye.NonDisplay || ccMap.ContainsKey(stepData.m_MarkBtns[0])) {
 				EnableCourseButtonMark();
 			}
 			RecordStepProcess(stepData.m_Step);
@@ -375,7 +375,7 @@ public class CourseManager : MonoBehaviour {
 	/// </summary>
 	public void SetupMark(string buttonName, TrainingMarkManager.MarkTpye type)
 	{
-		if(string.IsNullOrEmpty(buttonName) || type == TrainingMarkManager.MarkTpye.None)
+		if(string.IsNullOrEmpty(buttonName) || type == TrainingMarkManager.MarkTpye.NonDisplay)
 		{
 			return;
 		}

@@ -187,7 +187,7 @@ public class EditGroupManager : MonoBehaviour {
         {
             for (int i = 0; i < cardsSelect.Count; i++)
             {
-                if (cardsSelect[i].Info.Type == CardType.Captain)
+                if (cardsSelect[i].Info.Type == CardType.General)
                 {
                     generalCount++;
                 }
@@ -208,7 +208,7 @@ public class EditGroupManager : MonoBehaviour {
 					return false;
 				}
                 // In arena mode only one general is allowed, whatever MaxGeneral says.
-                if (card.Info.Type == CardType.Captain && generalCount >= 1)
+                if (card.Info.Type == CardType.General && generalCount >= 1)
                 {
                     return true;
                 }
@@ -240,7 +240,7 @@ public class EditGroupManager : MonoBehaviour {
         {
             for (int i = 0; i < cardsSelect.Count; i++)
             {
-                if (cardsSelect[i].Info.Type == CardType.Captain)
+                if (cardsSelect[i].Info.Type == CardType.General)
                 {
                     generalCount++;
                 }
@@ -270,7 +270,7 @@ public class EditGroupManager : MonoBehaviour {
 				{
 					return false;
 				}
-                if (card.Info.Type == CardType.Captain && generalCount >= MaxGeneral)
+                if (card.Info.Type == CardType.General && generalCount >= MaxGeneral)
                 {
                     return true;
                 }
@@ -311,7 +311,7 @@ public class EditGroupManager : MonoBehaviour {
 		
         for (int i = 0; i < cardSelect.Count; i++)
         {
-            if (cardSelect[i].Info.Type == CardType.Captain)
+            if (cardSelect[i].Info.Type == CardType.General)
             {
                 generalSelect = true;
             }
@@ -349,7 +349,7 @@ public class EditGroupManager : MonoBehaviour {
         // the next range or past the end of the list.
         for (int w = 0; w < cardSelect.Count; w++)
         {
-            if (cardSelect[w].Info.Type == CardType.Captain)
+            if (cardSelect[w].Info.Type == CardType.General)
             {
                 cardGroup[general] = cardSelect[w].ID;
                 general++;
@@ -404,7 +404,7 @@ public class EditGroupManager : MonoBehaviour {
         bool selectGeneral = false;
         for (int i = 0; i < cards.Count; i++)
         {
-            if (cards[i].Info.Type == CardType.Captain)
+            if (cards[i].Info.Type == CardType.General)
             {
                 selectGeneral = true;
                 break;

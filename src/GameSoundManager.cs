@@ -33,6 +33,15 @@ public class GameSoundManager : MonoBehaviour
     private int m_iMaxSE = 1;
     private Dictionary<string, List<GameObject> > m_mapSE = new Dictionary<string, List<GameObject> >();
 
+    /// <summary>
+    /// Whose character sounds a character plays: the player's side or the enemy's.
+    /// </summary>
+    public enum SFXType
+    {
+        CHARACTER_SELF,
+        CHARACTER_ENEMY,
+    }
+
     void Awake()
     {
         // bgm player

@@ -101,10 +101,10 @@ public class HUDMissionInfo : MonoBehaviour
     }
 
     /// <summary>
-    /// iType 0 is the mission list, 1 the drop list, 2 a non-important message; other values do
-    /// nothing.
+    /// iType 0 is the mission list, 1 the drop list (the default, queued at the back), 2 a
+    /// non-important message; other values do nothing.
     /// </summary>
-    public void ShowMission(string sMissin, float fTime, int iType, bool bFront, bool bNow, bool bClear)
+    public void ShowMission(string sMissin, float fTime, int iType = 1, bool bFront = false, bool bNow = false, bool bClear = false)
     {
         if (iType == 0)
         {

@@ -329,7 +329,7 @@ public class LocalNotificationManager
             {
                 // Only activities that start today and have not begun yet are included. Each uses
                 // its own activity ID as its key.
-                if (activity.IsStartToday && activity.CheckStatus == Game.Activity.StatusCheck.Before)
+                if (activity.IsStartToday && activity.CheckStatus == Game.Activity.StatusKind.Before)
                 {
                     // Uses server time, while PushNotificationByType tests the night window
                     // against DateTime.Now.

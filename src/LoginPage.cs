@@ -866,7 +866,7 @@ public class LoginPage : UIPageManager.UIPage
 		UpdatePage.Instance.ShowLoadingState(true);
 		CDaemon<WeiBoMediator>.Instance.Login((eventResult) =>
 		{
-			if (eventResult.m_Result == Resulte.Succeed)
+			if (eventResult.m_Result == WeiBoMediator.Result.OK)
 			{
 				CWebCommon.ClearCookies();
 				var userId = CDaemon<WeiBoMediator>.Instance.uid;

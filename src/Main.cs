@@ -638,7 +638,7 @@ public class Main : MonoBehaviour {
 					callBack();
 				}
 			};
-			if (msg.eResult == GetPromoReward.eActivityReward.Success)
+			if (msg.eResult == GetPromoReward.eActivityReward.Succeed)
             {
                 // A successful reward arrives by mail, so the mail check time is reset and the
                 // mail badge is refreshed.
@@ -722,7 +722,7 @@ public class Main : MonoBehaviour {
 	// 根据提示内容生成内容文本
 	private string GetFunctionInfoStr(Function.Condition condition, int infoID, int value) {
 		string info = MainUIGeneral.FormatString(infoID);
-		if(condition == Function.Condition.PlayerLevel) {
+		if(condition == Function.Condition.Rank) {
 			info = string.Format(info, value);
 		} else if (condition == Function.Condition.Level) {
 			LevelInfo levelInfo = CommonData.Instance.LevelTable.FindLevelInfo(value);

@@ -1065,7 +1065,7 @@ public class MessageHandler
                 // reply. The inbox must already hold this mail, which GetPersonalInbox provides.
                 // Card attachments are granted only when the server also returns the card list,
                 // and they add both cards and their reikis.
-                if (msg2.m_Result == Mail.AttachmentResultType.GotSuccess && found)
+                if (msg2.m_Result == AttachmentResult.GotSuccess && found)
                 {
                     AttachmentKind type = (AttachmentKind)mail.m_Attachment.m_Type;
                     if (type == AttachmentKind.FriendshipValue)
@@ -1343,7 +1343,7 @@ public class MessageHandler
                 // reply never empties the friend or inviter list.
                 ContactCollection friend = msg2.ContactInfoListPack.FindCollection(ContactType.Friend);
                 if (friend != null) GameApp.Instance.SelfData.Friends = friend;
-                ContactCollection inviter = msg2.ContactInfoListPack.FindCollection(ContactType.Inviter);
+                ContactCollection inviter = msg2.ContactInfoListPack.FindCollection(ContactType.InvitedFriend);
                 if (inviter != null) GameApp.Instance.SelfData.Inviters = inviter;
 
                 callback(msg2);
@@ -2176,7 +2176,7 @@ public class MessageHandler
                         ActivityInfo info = CommonData.Instance.ActivityTable.GetInfo(id);
                         if (info != null)
                         {
-                            Activity activity = new Activity(info);
+                            Game.Activity activity = new Game.Activity(info);
                             GameApp.Instance.ActivityData.Activities.Add(id, activity);
                         }
                     }

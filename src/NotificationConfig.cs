@@ -1,4 +1,6 @@
 using UnityEngine;
+using Game;
+using Game;
 
 /// <summary>
 /// Settings popup with two toggle pairs: push reminders on/off, and reminders during the night

@@ -32,7 +32,7 @@ public class ServerItem : MonoBehaviour {
             if (!string.IsNullOrEmpty(serverInfo.option)) {
                 serverType.text = serverInfo.option;
             } else {
-                if (serverInfo.status == LoginPage.ServerInfo.Status.Unknown) {
+                if (serverInfo.status == LoginPage.ServerInfo.Status.New) {
                     serverType.text = CommonData.Instance.TranslatedLocalString(301);
                     serverType.color = new Color(0.0f, 1.0f, 0.0f, 1.0f);
                 } else if (serverInfo.status == LoginPage.ServerInfo.Status.Low) {

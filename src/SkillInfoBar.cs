@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Common;
 using Game;
 /// <summary>
 /// Bar that shows one skill of a card: its type and name, level, description and experience

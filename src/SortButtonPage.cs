@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Common;
 
 /// <summary>
 /// Pop-up grid of sort buttons; reports the index of the picked button through OnListBtnSelect, and

@@ -169,7 +169,7 @@ public class StartPage : UIPageManager.UIPage
     {
         LoginScreen.Show(panel, Vector3.zero,
                          (LoginScreen.EventType evType, LoginScreen target) => {
-            if (evType == LoginScreen.EventType.OnLogin) {
+            if (evType == LoginScreen.EventType.OK) {
                 PlayerPrefs.SetString("Username_Dev", target.Username);
                 PlayerPrefs.SetString("Password_Dev", target.Password);
                 UpdatePage.Instance.SpecificLogin = (LoginKind)target.Userdata;

@@ -96,7 +96,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
             // With two payment methods the menu uses row 1; a list longer than optionsPos has rows
             // reuses row 0 instead of indexing out of range.
             Vector3 loc = (list.Count <= this.optionsPos.GetLength(0)) ? this.optionsPos[list.Count - 1, (int)this.type] : this.optionsPos[0, (int)this.type];
-            this.optionsPage = SortButtonPage.Show(base.PagePanel.gameObject, loc, title, 1, 1, list, -1, delegate(int index)
+            this.optionsPage = SortButtonPage.Show(this.PagePanel.gameObject, loc, title, 1, 1, list, -1, delegate(int index)
             {
                 this.SetPayment(index);
                 this.optionsPage.LeaveFunction(null);
@@ -222,7 +222,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
         this.currentStoreEvent = Game.GameApp.Instance.ActivityData.GetAvailableStoreEvent();
         // A first-buy-double event whose record already exists asks for confirmation before
         // buying. Cancel does nothing, so no purchase callback is registered.
-        if (this.currentStoreEvent != null && this.currentStoreEvent.kind == StoreEvent.Kind.FirstBuyDouble && this.currentStoreEvent.recordExists)
+        if (this.currentStoreEvent != null && this.currentStoreEvent.kind == StoreEvent.Kind.OnceGoldCoinBonus && this.currentStoreEvent.recordExists)
         {
             UIMessageBox uimessageBox = UIMessageBox.Show(this.PagePanel, 5000031, 5000619, 5000014, delegate
             {
@@ -343,7 +343,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
     {
         // The first-buy-double event is marked as used on the cached event object only after a
         // confirmed purchase, so the next purchase this session shows the warning.
-        if (this.currentStoreEvent != null && !this.currentStoreEvent.recordExists && this.currentStoreEvent.kind == StoreEvent.Kind.FirstBuyDouble)
+        if (this.currentStoreEvent != null && !this.currentStoreEvent.recordExists && this.currentStoreEvent.kind == StoreEvent.Kind.OnceGoldCoinBonus)
         {
             this.currentStoreEvent.recordExists = true;
         }
@@ -356,7 +356,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
         Game.VerifyFeedbackMsg verifyFeedbackMsg = _msg as Game.VerifyFeedbackMsg;
         Debug.Log(string.Format("VerifyFeedback Result:{0}, ProductID:{1}, Number:{2}", verifyFeedbackMsg.m_Result.ToString(), verifyFeedbackMsg.m_ProductID, verifyFeedbackMsg.m_Number));
         UIMessageBoxInfo uimessageBoxInfo = new UIMessageBoxInfo();
-        if (verifyFeedbackMsg.m_Result == Game.VerifyFeedbackMsg.Result.OK)
+        if (verifyFeedbackMsg.m_Result == Game.VerifyFeedbackMsg.Result.Succeed)
         {
             AppStore.Product product = this.ProductList.Find((AppStore.Product p) => p.ID == verifyFeedbackMsg.m_ProductID);
             // This path sets the balance to the server's total instead of adding m_Number, so a
@@ -409,7 +409,7 @@ public class StoreCoinSelectPage : UIPageManager.UIPage, StoreGiftPageDisplay.iS
         {
             delegate
             {
-                if (verifyFeedbackMsg.m_Result == Game.VerifyFeedbackMsg.Result.OK)
+                if (verifyFeedbackMsg.m_Result == Game.VerifyFeedbackMsg.Result.Succeed)
                 {
                     this.OnConfirmBuyOK(false, verifyFeedbackMsg.m_BasicNum);
                 }

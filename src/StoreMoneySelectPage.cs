@@ -93,7 +93,7 @@ public class StoreMoneySelectPage : UIPageManager.UIPage
 
 	private void _OnGetProductList(global::WebMsg msg)
 	{
-		global::GetItemListPurchaseMoneyMsg gmsg = msg as GetItemListPurchaseMoneyMsg;
+		Game.GetItemListPurchaseMoneyMsg gmsg = msg as GetItemListPurchaseMoneyMsg;
 		if (gmsg != null)
 		{
 			// A null list from the server becomes an empty one so the widgets can still be built;
@@ -299,7 +299,7 @@ public class StoreMoneySelectPage : UIPageManager.UIPage
 	}
 	private void SetupAniTop()
 	{
-		UIGeneralTopTitle gtop = UIGeneralTopTitle.ShowCustomTopTitle(contents, titlePrefab, CommonData.Instance.TranslatedString(5000656), CommonData.Instance.TranslatedString(5000011), OnBackClicked);
+		UIGeneralTopTitle gtop = UIGeneralTopTitle.ShowCustomTopTitle(contents, titlePrefab, CommonData.Instance.TranslatedString(5000656), CommonData.Instance.TranslatedString(5000011), OnBackClicked, null, null);
 		gtop.gameObject.name = "Ani_Top";
 	}
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class StoreSelectItem : MonoBehaviour
+public partial class FriendSelectItem : MonoBehaviour
 {
 	[SerializeField]
 	CardButton headIconPrefab = null;
@@ -24,7 +24,7 @@ public class StoreSelectItem : MonoBehaviour
 	public Game.ContactInfo ContactInfo
 	{
 		get {return contactInfo;}
-		set {contactInfo = value;}
+		set {contactInfo = value; Show();}
 	}
 
 	public bool IsFriend

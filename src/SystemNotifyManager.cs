@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Function;
+using static Function;
 
 /// <summary>
 /// Holds notices whose condition is not yet met and hands them out once it is.

@@ -172,7 +172,7 @@ public class SystemNotifyPage : UIPageManager.UIPage
             Vector3.zero,
             new Vector2(855f, 365f),
             message,
-            new UIMemoBox.ButtonData(MainUIGeneral.FormatString(5000014), OnBtnClicked));
+            new UIMemoBox.ButtonData[] { new UIMemoBox.ButtonData(MainUIGeneral.FormatString(5000014), OnBtnClicked) });
 
         // The 1200x1200 collider covers the screen so clicks outside the memo do not reach widgets
         // behind it.

@@ -286,7 +286,7 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
                 Application.OpenURL(GameApp.Instance.FanPageURL);
             };
 
-            if (msg.eResult == Game.GetPromoReward.eActivityReward.OK)
+            if (msg.eResult == Game.GetPromoReward.eActivityReward.Succeed)
             {
                 GameApp.Instance.SelfData.ResetMailGotTime(1);
                 StaterManager.Instance.SetTypeStaterValue(StaterManager.Type.Mail);
@@ -324,7 +324,7 @@ public class SystemPage : UIPageManager.UIPage, AnnouncementPage.Caller
                 GameApp.Instance.ShowAppPage();
             };
 
-            if (msg.eResult == Game.GetPromoReward.eActivityReward.OK)
+            if (msg.eResult == Game.GetPromoReward.eActivityReward.Succeed)
             {
                 GameApp.Instance.SelfData.ResetMailGotTime(1);
                 StaterManager.Instance.SetTypeStaterValue(StaterManager.Type.Mail);

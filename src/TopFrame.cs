@@ -101,7 +101,7 @@ public class TopFrame : UIPageManager.UIPage
                 //未領取體力包
                 if (record_time.Date < now.Date || !(current.CompareTimeRange(record_time)))
                 {
-                    Game.GameApp.Instance.MsgHandler.GetStaminaPackage(delegate (Game.WebMsg msg)
+                    Game.GameApp.Instance.MsgHandler.GetStaminaPackage(delegate (WebMsg msg)
                     {
                         Game.GetStaminaPackageMsg m = (Game.GetStaminaPackageMsg)msg;
                         UIMessageBox box = null;

@@ -28,23 +28,23 @@ public class UIGeneralTopTitle : MonoBehaviour
     public delegate void BtnCallBack(bool left);
     //typePath:"UILocal/Prefabs/Top_Ani"
     public static UIGeneralTopTitle ShowTopTitle(GameObject parent,
-        string title, string leftBtn,BtnCallBack leftMsg, string rightBtn,
-        BtnCallBack rightMsg
+        string szTitle, string szBackBtnText = null, BtnCallBack onClickedBack = null, string rightBtn = null,
+        BtnCallBack rightMsg = null
         )
     {
         GameObject topTitle = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/Top_Ani") as GameObject);
 
         UIGeneralTopTitle manager = topTitle.GetComponent<UIGeneralTopTitle>();
-        manager.title.text = title;
+        manager.title.text = szTitle;
 
         // A null label hides that button and binds no callback to it.
-        if (leftBtn == null)
+        if (szBackBtnText == null)
         {
             manager.ActiveBtn(true, false);
         }
         else
         {
-            manager.leftBtnLabel.text = leftBtn;
+            manager.leftBtnLabel.text = szBackBtnText;
             MainUIGeneral.AddUIButtonMessage(manager.leftButton.gameObject, topTitle, "UTTBtnClicked", UIButtonMessage.Trigger.OnClick);
             MainUIGeneral.AddDoubleClickPreventer(manager.leftButton.gameObject);
 
@@ -52,7 +52,7 @@ public class UIGeneralTopTitle : MonoBehaviour
             KeyBindButton leftKey = manager.leftButton.gameObject.AddComponent<KeyBindButton>();
             leftKey.Initialize(topTitle, KeyCode.Escape);
 
-            manager.left = leftMsg;
+            manager.left = onClickedBack;
            
         }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Game;
-using WebAPI;
+using static WebAPI;
 
 /// <summary>
 /// Root UI: owns the page manager and connects the network handler's loading and error dialogs.

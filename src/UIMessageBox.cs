@@ -178,7 +178,7 @@ public class UIMessageBox : UIPageControl
         return tempObj.msgBox;
     }
 
-    public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, Action ok)
+    public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, Action ok = null)
     {
         UIMessageBox objMsgBox =
             Show(new UIMessageBoxInfo() { title = title, infomation = information, okString = okBtn }, parentPanel, ok);
@@ -186,7 +186,7 @@ public class UIMessageBox : UIPageControl
     }
 
     public static UIMessageBox Show(UIPanel parentPanel, string title, string information, string okBtn, Action ok,
-                                    string cancellBtn, Action cancel)
+                                    string cancellBtn, Action cancel = null)
     {
         UIMessageBox objMsgBox = Show(new UIMessageBoxInfo()
                                           {

@@ -8,7 +8,10 @@ namespace Game
     {
         undefined = -1,
         Friend,
-        InvitedFriend
+        InvitedFriend,
+        Stranger,
+        Inviter,
+        Helper = Stranger
     }
 
     /// <summary>

@@ -76,6 +76,14 @@ namespace Game
         {
             get { return (IsBaidu || IsUC); }
         }
+        public bool IsQualeZa
+        {
+            get { return (_Platform == PlatformKind.QualeZa); }
+        }
+        public bool IsDorreNix
+        {
+            get { return (_Platform == PlatformKind.DorreNix); }
+        }
 
         OperatorKind _Operator = OperatorKind.None;
         public OperatorKind Operator

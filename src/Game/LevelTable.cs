@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PBGameData;
 
 namespace Game {
     /// <summary>
@@ -319,6 +318,13 @@ namespace Game {
         public static int MAX_ID = 100;
         public const int MAX_MISSION_PARAMETER_NUM = 3;
         public const int MAX_DESCRIPTION_NUM = 3;
+
+        /// <summary>
+        /// Values of m_AVG: BLANK is a round without a story.
+        /// </summary>
+        public enum RoundHUDAVG {
+            BLANK = 0,
+        }
 
         public int LevelID {
             get { return (int)(this.m_ID / RoundInfo.MAX_ID); }

@@ -1,4 +1,4 @@
-using Mail;
+using static Game.Mail;
 
 using System.Collections.Generic;
 

@@ -1826,7 +1826,7 @@ namespace Game
         /// </summary>
         public bool ConditionCompare(Function.Condition condition, int value)
         {
-            if (condition == Function.Condition.Lv)
+            if (condition == Function.Condition.Rank)
             {
                 return Level >= value;
             }

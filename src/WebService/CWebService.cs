@@ -44,6 +44,7 @@ namespace WebService
         {
             None,
             Portal,
+            Normal,
         }
 
         public enum eEvent

@@ -26,7 +26,7 @@ namespace UnityEngine
             foreach (KeyValuePair<object, Object> pair in map)
             {
                 Component src = pair.Key as Component;
-                if (src != null && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
+                if (src != null && !(src is Transform)) CopyFields(src, pair.Value, map);
             }
             if (place)
             {
@@ -101,6 +101,19 @@ namespace UnityEngine
             fields = list.ToArray();
             s_Fields[type] = fields;
             return fields;
+        }
+
+        /// <summary>Unity's serializer leaves no serialized string, array, list or [Serializable] class field null.</summary>
+        internal static void FillSerializedDefaults(object component)
+        {
+            foreach (FieldInfo f in SerializedFields(component.GetType()))
+            {
+                Type t = f.FieldType;
+                if (t.IsValueType || typeof(Object).IsAssignableFrom(t) || f.GetValue(component) != null) continue;
+                if (t == typeof(string)) f.SetValue(component, string.Empty);
+                else if (t.IsArray) f.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.GetConstructor(Type.EmptyTypes) != null) f.SetValue(component, Activator.CreateInstance(t));
+            }
         }
 
         static bool Serializable(Type t)

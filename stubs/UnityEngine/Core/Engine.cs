@@ -53,11 +53,14 @@ namespace UnityEngine
             if (s_PendingLevel != null) DoLoadLevel();
         }
 
-        /// <summary>Destroys every object and forgets all state, as a fresh start of the player.</summary>
+        /// <summary>Drops every object and forgets all state, as when the player's process ends: no OnDisable or OnDestroy runs.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in LiveObjects())
-                if (go.transform.parent == null) go.DestroyNow();
+            foreach (GameObject go in s_Objects)
+            {
+                go.m_Destroyed = true;
+                foreach (Component c in go.m_Components) c.m_Destroyed = true;
+            }
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();

@@ -81,6 +81,7 @@ namespace UnityEngine
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.FillSerializedDefaults(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             if (IsLive) Engine.ComponentAdded(c);

@@ -1,0 +1,7 @@
+/// <summary>
+/// An item that BinaryHeap orders by fValue, smallest first.
+/// </summary>
+public interface IfValue
+{
+    int fValue { get; }
+}
