@@ -98,6 +98,7 @@ namespace UnityEngine
         {
             Type found;
             if (s_Types.TryGetValue(name, out found)) return found;
+            LoadReferencedAssemblies();
             foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type[] types;
@@ -113,6 +114,23 @@ namespace UnityEngine
             }
             if (found != null) s_Types[name] = found;
             return found;
+        }
+
+        /// <summary>Loads every assembly the loaded ones reference, as Unity loads all of a player's scripts at start.</summary>
+        static void LoadReferencedAssemblies()
+        {
+            Queue<Assembly> queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            HashSet<string> seen = new HashSet<string>();
+            foreach (Assembly asm in queue) seen.Add(asm.GetName().Name);
+            while (queue.Count > 0)
+            {
+                foreach (AssemblyName reference in queue.Dequeue().GetReferencedAssemblies())
+                {
+                    if (!seen.Add(reference.Name)) continue;
+                    try { queue.Enqueue(Assembly.Load(reference)); }
+                    catch (Exception) { }
+                }
+            }
         }
 
         // ---- life cycle ----
