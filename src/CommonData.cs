@@ -358,8 +358,9 @@ public class CommonData {
             ResetCacheTables();
         }
         UnityEngine.Debug.Log("ABCommonData::LoadDataFromCache");
-        // m_LoadingTask is never cleared, so every call appends these tables again and the same
-        // list is passed to _LocalizeTables and the loader.
+        // The list starts anew on each load, so tables swapped out by ResetCacheTables are not
+        // parsed again.
+        m_LoadingTask = null;
         _AddTableLoadingTask(_stringTable);
         _AddTableLoadingTask(_poseTable);
         _AddTableLoadingTask(_sobjPosTable);
