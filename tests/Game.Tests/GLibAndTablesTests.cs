@@ -83,7 +83,7 @@ namespace Game.Tests
             Assert.Equal("http://127.0.0.1:8080/", WebService.CWebService.BaseURL);
             Assert.True(GameApp.Instance.IsDebug);
             Assert.True(WebService.CWebService.DebugParam);
-            Assert.Equal(PlatformKind.Android, GameApp.Instance.Platform);
+            Assert.Equal(PlatformKind.GooglePlay, GameApp.Instance.Platform);
             Assert.Equal(OperatorKind.None, GameApp.Instance.Operator);
             Assert.False(GameApp.Instance.IsAssetBundleEnabled);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Game;
 using UnityEngine;
@@ -46,6 +47,32 @@ namespace Game.Tests
                 CommonData.Instance.LoadDataFromCache();
             }
             GameApp.Instance.DataVersion = CommonData.Instance.DataVersionTable.Version;
+        }
+
+        /// <summary>
+        /// A data folder holding copies of Resources and Scenes whose Config sets these keys to these
+        /// values (key, value, key, value…).
+        /// </summary>
+        protected void UseConfig(params string[] keysAndValues)
+        {
+            string folder = Path.Combine(StorageFolder, "data");
+            foreach (string part in new string[] { "Resources", "Scenes" })
+                CopyFolder(Path.Combine(AppContext.BaseDirectory, part), Path.Combine(folder, part));
+            string config = Path.Combine(folder, "Resources", "Config", "Config.txt");
+            string text = File.ReadAllText(config);
+            for (int i = 0; i + 1 < keysAndValues.Length; i += 2)
+                text = Regex.Replace(text, "(?m)^" + keysAndValues[i] + " = .*$", keysAndValues[i] + " = " + keysAndValues[i + 1]);
+            File.WriteAllText(config, text);
+            Engine.DataPath = folder;
+        }
+
+        static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string dir in Directory.GetDirectories(from))
+                CopyFolder(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
         /// <summary>

@@ -10,32 +10,6 @@ namespace Game.Tests
     public class StoreTests : ServerTest
     {
         /// <summary>
-        /// A data folder holding a copy of Resources whose Config names this platform and operator.
-        /// </summary>
-        void UseConfig(string platform, string op)
-        {
-            string folder = Path.Combine(StorageFolder, "data");
-            CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), Path.Combine(folder, "Resources"));
-            string config = Path.Combine(folder, "Resources", "Config", "Config.txt");
-            string text = File.ReadAllText(config).Replace("Platform = Android", "Platform = " + platform).Replace("Operator = None", "Operator = " + op);
-            File.WriteAllText(config, text);
-            Engine.DataPath = folder;
-        }
-
-        static void CopyFolder(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            }
-            foreach (string dir in Directory.GetDirectories(from))
-            {
-                CopyFolder(dir, Path.Combine(to, Path.GetFileName(dir)));
-            }
-        }
-
-        /// <summary>
         /// What UIAssetUpdate.OnLoadTableFinish does once the tables are in.
         /// </summary>
         static void InitializeStore()
@@ -51,7 +25,7 @@ namespace Game.Tests
         [InlineData("GooglePlay", "OnNet", new PaymentKind[0])]
         public void ConfigPlatformAndOperatorChooseThePaymentSet(string platform, string op, PaymentKind[] expected)
         {
-            UseConfig(platform, op);
+            UseConfig("Platform", platform, "Operator", op);
             GameApp.Instance.Initialize();
 
             InitializeStore();
@@ -62,7 +36,7 @@ namespace Game.Tests
         [Fact]
         public void UnpaidCoinPurchaseGivesNoCoinsAndReleasesTheOrder()
         {
-            UseConfig("GooglePlay", "None");
+            UseConfig("Platform", "GooglePlay", "Operator", "None");
             StartClient();
             Login("store-" + Guid.NewGuid().ToString("N"));
             MessageHandler handler = GameApp.Instance.MsgHandler;

@@ -38,6 +38,33 @@ namespace Game.Tests
             Assert.Equal(2, panel.Page);
         }
 
+        [Fact]
+        public void PagesFromTheirViewsStackAndPopAndAMessageBoxAnswersItsTappedButton()
+        {
+            UIPanel rootPanel = new GameObject("rootPanel").AddComponent<UIPanel>();
+            UIPageManager pages = new GameObject("UIPageManager").AddComponent<UIPageManager>();
+            pages.Initialize(null, rootPanel);
+
+            UIPageManager.UIPage loading = pages.PushPage("UpdateLoadingPage");
+            UIPageManager.UIPage frame = pages.PushPage("UpdatePageTopFrame");
+            Assert.Equal(3, pages.StakeCount);
+            Assert.Same(frame, pages.GetTopPage());
+            pages.PopPagesTo(loading.Name);
+            Assert.Same(loading, pages.GetTopPage());
+            Assert.Same(frame, pages.PushPage("UpdatePageTopFrame"));
+            pages.PopPage();
+            pages.PopPage();
+            Assert.Equal(1, pages.StakeCount);
+
+            bool answered = false;
+            UIMessageBox box = UIMessageBox.Show(rootPanel, "Title", "Information", "OK", delegate() { answered = true; });
+            Run(1f);
+            UICamera.Notify(GameObject.Find("MessageBoxOK"), "OnClick", null);
+            Run(1f);
+            Assert.True(answered);
+            Assert.True(box == null);
+        }
+
         static List<object> Visible(Dictionary<GameObject, object> shown)
         {
             List<object> list = new List<object>();
