@@ -1343,7 +1343,7 @@ public class MessageHandler
                 // reply never empties the friend or inviter list.
                 ContactCollection friend = msg2.ContactInfoListPack.FindCollection(ContactType.Friend);
                 if (friend != null) GameApp.Instance.SelfData.Friends = friend;
-                ContactCollection inviter = msg2.ContactInfoListPack.FindCollection(ContactType.InvitedFriend);
+                ContactCollection inviter = msg2.ContactInfoListPack.FindCollection(ContactType.Inviter);
                 if (inviter != null) GameApp.Instance.SelfData.Inviters = inviter;
 
                 callback(msg2);

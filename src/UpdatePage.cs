@@ -205,7 +205,7 @@ public class UpdatePage : MonoBehaviour
         {
             string helperID = GameApp.Instance.SelfData.LevelInstance.m_Helper.ID;
             // The helper is marked as Friend only when its ID is found in the friend list.
-            GameApp.Instance.SelfData.LevelInstance.m_Helper.Type = GameApp.Instance.SelfData.Friends.Find(helperID) != null ? ContactType.Friend : ContactType.Stranger;
+            GameApp.Instance.SelfData.LevelInstance.m_Helper.Type = GameApp.Instance.SelfData.Friends.Find(helperID) != null ? ContactType.Friend : ContactType.Helper;
         }
 
         CrossSceneDataModel.Instance.objectTable["BattleInstance"] = GameApp.Instance.SelfData.LevelInstance;
