@@ -475,7 +475,7 @@ namespace UnityEngine
             {
                 if (t.owner.m_Destroyed) { s_Tickers.Remove(t); continue; }
                 GameObject go = t.owner.gameObject;
-                if (go.m_IsAsset || !go.activeInHierarchy) continue;
+                if (go == null || go.m_IsAsset || !go.activeInHierarchy) continue;
                 Behaviour b = t.owner as Behaviour;
                 if (b != null && !b.RawEnabled) continue;
                 try { t.tick(deltaTime); }
