@@ -1,11 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Game;
 using UnityEngine;
 using WebService;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -102,6 +104,67 @@ namespace Game.Tests
             Xunit.Assert.True(RunUntil(delegate() { return reply != null; }), "login/login got no reply");
             Xunit.Assert.True(reply.jsonValue.Get<bool>("result", false), "login refused: " + reply.Error);
             return reply.jsonValue.Get<int>("account_id");
+        }
+
+        /// <summary>
+        /// A new start of the program as the Player makes it: the Config of a data folder that names this
+        /// server (plus these flags), scene UpdatePage, a tap on the title, up to the name input of a new
+        /// guest or the lobby of a known one.
+        /// </summary>
+        protected void StartProgram(params string[] flags)
+        {
+            UseConfig("GameUrl", Server.Url, "PortalUrl", Server.Url, "Flags", "GuestLogin " + string.Join(" ", flags));
+            typeof(GameApp).GetField("_Initialized", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameApp.Instance, false);
+            Application.LoadLevel("UpdatePage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("StartPageStartIn(Clone)") != null; }), "no start page");
+            Click("StartPageStartIn(Clone)");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("NameInput") != null || Application.loadedLevelName == "MainPage"; }), "no name input nor lobby");
+        }
+
+        /// <summary>
+        /// A new guest named name, made through the creation pages as the README's first run taps them, in the lobby.
+        /// </summary>
+        protected void EnterLobby(string name, params string[] flags)
+        {
+            StartProgram(flags);
+            Type("NameInput", name);
+            Click("OKButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("WeiButton") != null; }), "no camp page");
+            Run(1f);
+            Click("WeiButton");
+            Run(2f);
+            Click("Char2Button");
+            Run(1f);
+            Click("OKButton");
+            Run(2f);
+            Click("OKButton");
+            Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage" && GameObject.Find("Name") != null; }), "no lobby");
+        }
+
+        /// <summary>A tap on the active object at path, as the Player's click.</summary>
+        protected static void Click(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            Assert.True(target != null, "no active " + path);
+            UICamera.Notify(target, "OnPress", true);
+            UICamera.Notify(target, "OnPress", false);
+            UICamera.Notify(target, "OnClick", null);
+        }
+
+        /// <summary>Text typed into the input at path and submitted, as the Player's type.</summary>
+        protected static void Type(string path, string text)
+        {
+            GameObject target = GameObject.Find(path);
+            Assert.True(target != null, "no active " + path);
+            UICamera.Notify(target, "OnSelect", true);
+            UICamera.Notify(target, "OnInput", text + "\n");
+        }
+
+        /// <summary>The text of the label on the active object named name, or null.</summary>
+        protected static string FindLabel(string name)
+        {
+            GameObject go = GameObject.Find(name);
+            return go == null ? null : go.GetComponent<UILabel>().text;
         }
 
         public override void Dispose()
