@@ -1,8 +1,8 @@
 // Part of the stand-in of the game's server (stubs/GameServer): it stands in for the game's real
 // server, which is not part of this project.
 //
-// dotnet run --project stubs/GameServer [port [tables folder]]: listens on http://127.0.0.1:<port>/
-// (8080 by default) until killed.
+// dotnet run --project stubs/GameServer [port [tables folder [bundles folder]]]: listens on
+// http://127.0.0.1:<port>/ (8080 by default) until killed.
 using System;
 using System.Threading;
 
@@ -15,10 +15,14 @@ namespace GameServer
             int port = 8080;
             if (args.Length > 0 && !int.TryParse(args[0], out port))
             {
-                Console.Error.WriteLine("usage: GameServer [port [tables folder]]");
+                Console.Error.WriteLine("usage: GameServer [port [tables folder [bundles folder]]]");
                 return 2;
             }
             Server server = args.Length > 1 ? new Server(args[1]) : new Server();
+            if (args.Length > 2)
+            {
+                server.BundlesFolder = args[2];
+            }
             server.Log = Console.Out;
             server.Start(port);
             Console.WriteLine("GameServer listening on " + server.Url);

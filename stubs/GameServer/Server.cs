@@ -183,6 +183,10 @@ namespace GameServer
 
         private void _Answer(HttpListenerContext context)
         {
+            if (_AnswerAsset(context))
+            {
+                return;
+            }
             HttpListenerRequest http = context.Request;
             string action = http.Url.AbsolutePath.Trim('/');
             string form;

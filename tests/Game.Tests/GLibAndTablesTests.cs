@@ -85,7 +85,7 @@ namespace Game.Tests
             Assert.True(WebService.CWebService.DebugParam);
             Assert.Equal(PlatformKind.GooglePlay, GameApp.Instance.Platform);
             Assert.Equal(OperatorKind.None, GameApp.Instance.Operator);
-            Assert.False(GameApp.Instance.IsAssetBundleEnabled);
+            Assert.Equal("http://127.0.0.1:8080/assets/Android/", GameApp.Instance.AssetURL);
         }
 
         [Fact]

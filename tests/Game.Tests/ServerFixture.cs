@@ -72,7 +72,7 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(to);
             foreach (string file in Directory.GetFiles(from))
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
             foreach (string dir in Directory.GetDirectories(from))
                 CopyFolder(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
@@ -113,7 +113,7 @@ namespace Game.Tests
         /// </summary>
         protected void StartProgram(params string[] flags)
         {
-            UseConfig("GameUrl", Server.Url, "PortalUrl", Server.Url, "Flags", "GuestLogin " + string.Join(" ", flags));
+            UseConfig("GameUrl", Server.Url, "PortalUrl", Server.Url, "AssetsURL", Server.Url + "assets/", "Flags", "GuestLogin " + string.Join(" ", flags));
             typeof(GameApp).GetField("_Initialized", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameApp.Instance, false);
             Application.LoadLevel("UpdatePage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("StartPageStartIn(Clone)") != null; }), "no start page");

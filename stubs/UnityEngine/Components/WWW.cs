@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine (UnityEngine.WWW, WWWForm): real HTTP through System.Net.Http, started on a background task; file:// URLs read the file.
+// Stand-in of the Unity engine (UnityEngine.WWW, WWWForm): real HTTP through System.Net.Http, started on a background task; file:// URLs read the file; LoadFromCacheOrDownload goes through Caching.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,18 +32,28 @@ namespace UnityEngine
         Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
         CancellationTokenSource m_Cancel;
         AssetBundle m_AssetBundle;
+        /// <summary>The version to keep the download under in the Caching, -1 for none.</summary>
+        int m_CacheVersion = -1;
 
         public WWW(string url) : this(url, null, null) { }
 
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 
         /// <summary>A POST of postData (form-urlencoded unless the headers name a Content-Type); a GET when postData is null.</summary>
-        public WWW(string url, byte[] postData, Hashtable headers)
+        public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, headers, -1) { }
+
+        WWW(string url, byte[] postData, Hashtable headers, int cacheVersion)
         {
             m_Url = url;
+            m_CacheVersion = cacheVersion;
+            if (cacheVersion >= 0 && Caching.IsVersionCached(url, cacheVersion))
+            {
+                ReadFile(Caching.FilePath(url, cacheVersion));
+                return;
+            }
             if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
-                ReadFile();
+                ReadFile(null);
                 return;
             }
             HttpRequestMessage request;
@@ -112,12 +122,12 @@ namespace UnityEngine
             Finish(error);
         }
 
-        void ReadFile()
+        /// <summary>Reads path, or the file:// URL's file when path is null.</summary>
+        void ReadFile(string path)
         {
-            string path;
             try
             {
-                path = new Uri(m_Url).LocalPath;
+                if (path == null) path = new Uri(m_Url).LocalPath;
             }
             catch (Exception e)
             {
@@ -135,6 +145,17 @@ namespace UnityEngine
 
         void Finish(string error)
         {
+            if (error == null && m_CacheVersion >= 0 && !Caching.IsVersionCached(m_Url, m_CacheVersion))
+            {
+                try
+                {
+                    Caching.Store(m_Url, m_CacheVersion, m_Bytes);
+                }
+                catch (Exception e)
+                {
+                    error = e.Message;
+                }
+            }
             m_Error = error;
             m_IsDone = true;
         }
@@ -167,7 +188,7 @@ namespace UnityEngine
             get { return new Texture2D(8, 8); }
         }
 
-        /// <summary>The downloaded bundle; its assets are blank placeholders.</summary>
+        /// <summary>The downloaded bundle (see AssetBundle); its assets are blank placeholders.</summary>
         public AssetBundle assetBundle
         {
             get
@@ -178,7 +199,7 @@ namespace UnityEngine
                     string path = m_Url;
                     int query = path.IndexOfAny(new char[] { '?', '#' });
                     if (query >= 0) path = path.Substring(0, query);
-                    m_AssetBundle = new AssetBundle(Path.GetFileNameWithoutExtension(path));
+                    m_AssetBundle = new AssetBundle(Path.GetFileNameWithoutExtension(path), m_Bytes);
                 }
                 return m_AssetBundle;
             }
@@ -190,10 +211,10 @@ namespace UnityEngine
             if (m_Cancel != null) m_Cancel.Cancel();
         }
 
-        /// <summary>No cache is kept: a plain download.</summary>
+        /// <summary>The bundle from the Caching when it holds that version, else a download that the Caching then keeps.</summary>
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {
-            return new WWW(url);
+            return new WWW(url, null, null, version);
         }
 
         /// <summary>As Unity escapes: UTF-8 bytes, space as '+', controls, non-ASCII and @&amp;;:&lt;&gt;=?"'/\!#%+$,{}|^[]` as %xx (lower-case hex).</summary>
