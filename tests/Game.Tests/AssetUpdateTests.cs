@@ -30,9 +30,14 @@ namespace Game.Tests
         /// <summary>A start of the program that checks the host again, as a new process does.</summary>
         void StartAgain()
         {
+            ForgetHostTables();
+            StartProgram();
+        }
+
+        void ForgetHostTables()
+        {
             typeof(ABAssetModel).GetField("_Initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             m_Log.GetStringBuilder().Clear();
-            StartProgram();
         }
 
         [Fact]
@@ -58,6 +63,25 @@ namespace Game.Tests
             Assert.IsType<Texture2D>(asset);
             Assert.Equal("illust_02", asset.name);
             Assert.DoesNotContain("unity3d", m_Log.ToString());
+        }
+
+        [Fact]
+        public void AHostWithoutTablesShowsTheRetryMessageWhoseOKAsksAgain()
+        {
+            Directory.Delete(Server.BundlesFolder, true);
+            ForgetHostTables();
+            TapStart();
+
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MessageBoxOK") != null; }), "no retry message");
+            Run(0.5f);
+            Assert.Equal(MainUIGeneral.FormatString(CommonData.Instance.TranslatedLocalString(10)), FindLabel("Information"));
+            Assert.Contains("GET assets/Android/assetMap.txt -> 404", m_Log.ToString());
+
+            Directory.CreateDirectory(Server.BundlesFolder);
+            WriteBundle("k02_p70", 1, "Texture/Figure/k02_p70");
+            Click("MessageBoxOK");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("NameInput") != null; }), "no name input after the retry");
+            Assert.Contains("GET assets/Android/k02_p70.unity3d -> 200", m_Log.ToString());
         }
     }
 }

@@ -113,12 +113,20 @@ namespace Game.Tests
         /// </summary>
         protected void StartProgram(params string[] flags)
         {
+            TapStart(flags);
+            Assert.True(RunUntil(delegate() { return GameObject.Find("NameInput") != null || Application.loadedLevelName == "MainPage"; }), "no name input nor lobby");
+        }
+
+        /// <summary>
+        /// The start of StartProgram up to the tap on the title.
+        /// </summary>
+        protected void TapStart(params string[] flags)
+        {
             UseConfig("GameUrl", Server.Url, "PortalUrl", Server.Url, "AssetsURL", Server.Url + "assets/", "Flags", "GuestLogin " + string.Join(" ", flags));
             typeof(GameApp).GetField("_Initialized", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameApp.Instance, false);
             Application.LoadLevel("UpdatePage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("StartPageStartIn(Clone)") != null; }), "no start page");
             Click("StartPageStartIn(Clone)");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("NameInput") != null || Application.loadedLevelName == "MainPage"; }), "no name input nor lobby");
         }
 
         /// <summary>
