@@ -198,6 +198,14 @@ namespace GameServer
         }
 
         /// <summary>
+        /// A level is fought by a card group with a card in its leader slot.
+        /// </summary>
+        private static bool _HasLeader(Player player, int groupID)
+        {
+            return groupID >= 0 && groupID < c_LevelGroupCount && player.Groups[groupID][0] != null;
+        }
+
+        /// <summary>
         /// Spends the level's stamina cost; helperID names a friend or another player whose leader
         /// card helps.
         /// </summary>
@@ -206,7 +214,7 @@ namespace GameServer
             Player player = account.Player;
             int levelID = request.Int("levelID", 0);
             int groupID = request.Int("cardGroupID", 0);
-            if (levelID <= 0 || !m_Data.Level.Known(levelID) || groupID < 0 || groupID >= c_LevelGroupCount)
+            if (levelID <= 0 || !m_Data.Level.Known(levelID) || !_HasLeader(player, groupID))
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
@@ -327,15 +335,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Clears a level already cleared without playing it: its stamina, then its exp and silver;
-        /// past GameSetting "QuickBattleMaxFreeTimes" a day it also costs "QuickBattleCost" silver.
+        /// Clears a level already cleared, by a card group with a leader, without playing it: its
+        /// stamina, then its exp, silver and drops; past GameSetting "QuickBattleMaxFreeTimes" a day it also costs "QuickBattleCost" silver.
         /// </summary>
         private JsonNode _QuickBattle(Request request, Account account)
         {
             Player player = account.Player;
             int levelID = request.Int("levelID", 0);
             int status;
-            if (!player.LevelRecords.TryGetValue(levelID, out status) || status <= 0)
+            if (!player.LevelRecords.TryGetValue(levelID, out status) || status <= 0 || !_HasLeader(player, request.Int("groupID", 0)))
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
@@ -358,6 +366,19 @@ namespace GameServer
             player.QuickBattleTimes++;
             player.QuickBattleTime = Wire.Now();
             _AddPlayerExp(player, exp);
+            // The cards its enemies and chests drop, as in a battle where all are picked up.
+            LevelInstance drops = new LevelInstance();
+            drops.LevelID = levelID;
+            _MakeDrops(drops);
+            List<CardState> cards = new List<CardState>();
+            List<ReikiState> reikis = new List<ReikiState>();
+            for (int r = 0; r < 2; r++)
+            {
+                foreach (int[] drop in drops.Drops[r])
+                {
+                    cards.Add(_NewCard(player, drop[0], drop[1], reikis));
+                }
+            }
 
             JsonObject reply = Wire.Ok();
             reply["result"] = true;
@@ -365,8 +386,8 @@ namespace GameServer
             reply["bonusratio"] = 100;
             reply["money"] = money;
             reply["exp"] = exp;
-            reply["cardList"] = new JsonArray();
-            reply["reikies"] = new JsonArray();
+            reply["cardList"] = _CardsJson(cards);
+            reply["reikies"] = _ReikisJson(reikis);
             reply["detail"] = _PlayerJson(account);
             return reply;
         }

@@ -439,13 +439,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The keys player/getSettings asks for: no feature flags, no night window, the arena's top
+        /// The keys player/getSettings asks for: the quick battle feature flag, no night window, the arena's top
         /// range and the feeding fees.
         /// </summary>
         private JsonNode _GetSettings(Request request, Account account)
         {
             JsonObject reply = Wire.Ok();
-            reply["Flags"] = new JsonArray();
+            reply["Flags"] = new JsonArray("QuickBattle");
             reply["NightNotification"] = new JsonArray();
             reply["FBFeedContent"] = string.Empty;
             JsonArray topRange = new JsonArray();

@@ -200,7 +200,8 @@ namespace GameServer
                     result = _Pay(player, price, result);
                     if (result == PurchaseProductResult.OK)
                     {
-                        player.Stamina += m_Data.SettingInt("StaminaRecovery", null, _MaxStamina(player.Level));
+                        // The player's max stamina, at least StaminaRecoveryLowerBound, as the client offers it.
+                        player.Stamina += Math.Max(_MaxStamina(player.Level), m_Data.SettingInt("StaminaRecoveryLowerBound", null, 0));
                         player.StaminaTime = Wire.Now();
                     }
                     param1 = player.StaminaTime;
