@@ -158,7 +158,7 @@ public class BattleCheckPage : UIPageManager.UIPage, ILinkedPage
         {
             // Slot 0 of a card group is the team leader, and only the leader's camp is compared.
             Card headCard = GameApp.Instance.SelfData.CardGroupDataList[teamIndex][0];
-            if (headCard.Info.Camp != Main.Instance.CurrentLevelGroup.Info.m_Camp)
+            if (headCard == null || headCard.Info.Camp != Main.Instance.CurrentLevelGroup.Info.m_Camp)
             {
                 CommonData commData = CommonData.Instance;
                 int[] train_message = new int[] { 0, 5000338, 5000339, 5000340, 0 };
@@ -387,7 +387,7 @@ public class BattleCheckPage : UIPageManager.UIPage, ILinkedPage
         if ((Main.Instance.CurrentLevelGroup.Info.m_Camp != 0) && (Main.Instance.CurrentLevelGroup.Info.m_Camp != 4))
         {
             Card headCard = GameApp.Instance.SelfData.CardGroupDataList[teamIndex][0];
-            if (headCard.Info.Camp != Main.Instance.CurrentLevelGroup.Info.m_Camp)
+            if (headCard == null || headCard.Info.Camp != Main.Instance.CurrentLevelGroup.Info.m_Camp)
             {
                 CommonData commData = CommonData.Instance;
                 int[] train_message = new int[] { 0, 5000338, 5000339, 5000340, 0 };
@@ -548,12 +548,12 @@ public class BattleCheckPage : UIPageManager.UIPage, ILinkedPage
         {
             List<List<Card>> teamCardsList = GameApp.Instance.SelfData.CardGroupDataList;
 
-            // When the level requires a camp, every team whose leader is outside that camp is
+            // When the level requires a camp, every team whose leader is missing or outside that camp is
             // marked on its leader slot. The leader is shown disabled and the other two slots stay
             // normal.
             for (int i = 0; i < teamCardsList.Count; i++)
             {
-                if (teamCardsList[i][0].Info.Camp != Main.Instance.CurrentLevelGroup.Info.m_Camp)
+                if (teamCardsList[i][0] == null || teamCardsList[i][0].Info.Camp != Main.Instance.CurrentLevelGroup.Info.m_Camp)
                 {
                     bgs.TeamGroups[i].captainBG.GetComponent<UISprite>().spriteName = "k02_p39_2";
                     bgs.TeamGroups[i].EnableState = new List<CardEnable>() { CardEnable.Disable, CardEnable.Normal, CardEnable.Normal };
