@@ -336,7 +336,8 @@ namespace GameServer
 
         /// <summary>
         /// Clears a level already cleared, by a card group with a leader, without playing it: its
-        /// stamina, then its exp, silver and drops; past GameSetting "QuickBattleMaxFreeTimes" a day it also costs "QuickBattleCost" silver.
+        /// stamina, then its exp, silver and drops; past GameSetting "QuickBattleMaxFreeTimes" a day
+        /// it also costs "QuickBattleCost" silver.
         /// </summary>
         private JsonNode _QuickBattle(Request request, Account account)
         {

@@ -439,8 +439,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The keys player/getSettings asks for: the quick battle feature flag, no night window, the arena's top
-        /// range and the feeding fees.
+        /// The keys player/getSettings asks for: the quick battle feature flag, no night window, the
+        /// arena's top range and the feeding fees.
         /// </summary>
         private JsonNode _GetSettings(Request request, Account account)
         {
