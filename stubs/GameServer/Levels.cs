@@ -192,7 +192,8 @@ namespace GameServer
             string[] cheaper = _OpenActivity(TableValues.ActivityLevelStaminaCost, levelID / 10);
             if (cheaper != null)
             {
-                cost = cost * Table.Cell(cheaper, 8, 100) / 100;
+                // Rounded half away from zero, as the client shows it: 5 at 50% costs 3.
+                cost = (int)Math.Round(cost * Table.Cell(cheaper, 8, 100) / 100.0, MidpointRounding.AwayFromZero);
             }
             return cost;
         }

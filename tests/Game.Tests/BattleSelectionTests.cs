@@ -185,5 +185,44 @@ namespace Game.Tests
             Click(page + "OKButton");
             Assert.True(RunUntil(delegate() { return GameObject.Find(Check + "EnterBattle") != null; }), "not back on the check page");
         }
+
+        [Fact]
+        public void AStageTheStaminaDoesNotCoverOffersTheRecoveryForGold()
+        {
+            EnterLobby("Alice", "SkipTraining");
+            PlayerData player = GameApp.Instance.SelfData;
+            Level stage = player.GetAvaliableLevels(0, 0)[0].LevelList[0];
+            // Lost battles spend the stamina as the server counts it, and give no exp.
+            MessageHandler handler = GameApp.Instance.MsgHandler;
+            for (int i = 0; i < 30 && player.StaminaTotal >= stage.StaminaCost; i++)
+            {
+                bool done = false;
+                handler.Listener.OnEnterLevel = delegate(WebMsg msg) { done = true; };
+                handler.EnterLevel(stage.Info.m_ID, 0, string.Empty);
+                Assert.True(RunUntil(delegate() { return done; }), "level not entered");
+                done = false;
+                handler.Listener.OnLeaveLevel = delegate(WebMsg msg) { done = true; };
+                handler.LeaveLevel(false, new List<List<int>> { new List<int>(), new List<int>(), new List<int>() }, 0, false);
+                Assert.True(RunUntil(delegate() { return done; }), "level not left");
+            }
+            int stamina = player.StaminaTotal;
+            int gold = player.GoldCoin;
+            Assert.True(stamina < stage.StaminaCost);
+
+            Click("BattlePage");
+            Run(1f);
+            Click(Chapters + "0/Button");
+            Run(1f);
+            Click(Stages + "0/Button");
+            Run(0.5f);
+            int recovered = System.Math.Max(player.MaxStamina, CommonData.Instance.StaminaRecoveryLowerBound());
+            Assert.Equal(string.Format(MainUIGeneral.FormatString(5000039), CommonData.Instance.StaminaPrice(), recovered), FindLabel("Information"));
+            Click("MessageBoxOK");
+            Assert.True(RunUntil(delegate() { return player.GoldCoin < gold; }), "no recovery bought");
+
+            Assert.Equal(gold - CommonData.Instance.StaminaPrice(), player.GoldCoin);
+            Assert.Equal(stamina + recovered, player.StaminaTotal);
+            Assert.Null(GameObject.Find(Helpers + "0"));
+        }
     }
 }
