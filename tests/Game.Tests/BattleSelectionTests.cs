@@ -41,9 +41,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A won battle of the level, reported as the fighting scene reports it.
+        /// A battle of the level, won or lost, reported as the fighting scene reports it.
         /// </summary>
-        static void Win(int levelID)
+        static void Play(int levelID, bool won)
         {
             MessageHandler handler = GameApp.Instance.MsgHandler;
             bool done = false;
@@ -52,7 +52,7 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return done; }), "level not entered");
             done = false;
             handler.Listener.OnLeaveLevel = delegate(WebMsg msg) { done = true; };
-            handler.LeaveLevel(true, new List<List<int>> { new List<int>(), new List<int>(), new List<int>() }, 0, false);
+            handler.LeaveLevel(won, new List<List<int>> { new List<int>(), new List<int>(), new List<int>() }, 0, false);
             Assert.True(RunUntil(delegate() { return done; }), "level not left");
         }
 
@@ -86,7 +86,7 @@ namespace Game.Tests
         public void AChaptersStagesComeFromTheLevelTableWithThePlayersRecords()
         {
             EnterLobby("Alice", "SkipTraining");
-            Win(10011);
+            Play(10011, true);
 
             Click("BattlePage");
             Run(1f);
@@ -161,9 +161,9 @@ namespace Game.Tests
         {
             MakeHelper("Helper");
             EnterLobby("Alice", "SkipTraining");
-            Win(10011);
-            Win(10012);
-            Win(10013);
+            Play(10011, true);
+            Play(10012, true);
+            Play(10013, true);
             PlayerData player = GameApp.Instance.SelfData;
             int silver = player.SilverCoin;
             int exp = player.Exp;
@@ -193,17 +193,9 @@ namespace Game.Tests
             PlayerData player = GameApp.Instance.SelfData;
             Level stage = player.GetAvaliableLevels(0, 0)[0].LevelList[0];
             // Lost battles spend the stamina as the server counts it, and give no exp.
-            MessageHandler handler = GameApp.Instance.MsgHandler;
             for (int i = 0; i < 30 && player.StaminaTotal >= stage.StaminaCost; i++)
             {
-                bool done = false;
-                handler.Listener.OnEnterLevel = delegate(WebMsg msg) { done = true; };
-                handler.EnterLevel(stage.Info.m_ID, 0, string.Empty);
-                Assert.True(RunUntil(delegate() { return done; }), "level not entered");
-                done = false;
-                handler.Listener.OnLeaveLevel = delegate(WebMsg msg) { done = true; };
-                handler.LeaveLevel(false, new List<List<int>> { new List<int>(), new List<int>(), new List<int>() }, 0, false);
-                Assert.True(RunUntil(delegate() { return done; }), "level not left");
+                Play(stage.Info.m_ID, false);
             }
             int stamina = player.StaminaTotal;
             int gold = player.GoldCoin;
