@@ -116,7 +116,7 @@ namespace GameServer
             JsonArray servers = new JsonArray();
             servers.Add(server);
             reply["server_list"] = servers;
-            reply["now"] = Wire.Iso(DateTimeOffset.UtcNow);
+            reply["now"] = Wire.Iso(Wire.UtcNow());
             reply["utcOffset"] = 0;
             reply["pelvono_uid"] = found.Id.ToString();
             reply["pelvono_key"] = found.Token;

@@ -36,7 +36,7 @@ namespace GameServer
 
         private static string _TodayEventID()
         {
-            return "pvp" + DateTime.UtcNow.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+            return "pvp" + Wire.UtcNow().ToString("yyyyMMdd", CultureInfo.InvariantCulture);
         }
 
         private int _PvpSetting(string field, int def)

@@ -270,7 +270,7 @@ namespace GameServer
         private JsonNode _GetTimeNow(Request request, Account account)
         {
             JsonObject reply = Wire.Ok();
-            reply["now"] = Wire.Iso(DateTimeOffset.UtcNow);
+            reply["now"] = Wire.Iso(Wire.UtcNow());
             return reply;
         }
 
@@ -370,7 +370,7 @@ namespace GameServer
         {
             Player player = account.Player;
             JsonObject reply = Wire.Ok();
-            JsonObject package = _CurrentStaminaPackage(DateTimeOffset.UtcNow);
+            JsonObject package = _CurrentStaminaPackage(Wire.UtcNow());
             _SettleStamina(player);
             int result = StaminaPackageResult.Success;
             int increase = 0;

@@ -2,8 +2,10 @@
 // server, which is not part of this project.
 //
 // dotnet run --project stubs/GameServer [port [tables folder]]: listens on http://127.0.0.1:<port>/
-// (8080 by default) until killed.
+// (8080 by default) until killed. A line "clock <hours>" on its standard input moves the server's
+// clock forward by that many hours (e.g. "clock 24": the next day).
 using System;
+using System.Globalization;
 using System.Threading;
 
 namespace GameServer
@@ -22,6 +24,17 @@ namespace GameServer
             server.Log = Console.Out;
             server.Start(port);
             Console.WriteLine("GameServer listening on " + server.Url);
+            string line;
+            while ((line = Console.In.ReadLine()) != null)
+            {
+                string[] parts = line.Trim().Split(' ');
+                double hours;
+                if (parts.Length == 2 && parts[0] == "clock" && double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out hours))
+                {
+                    Wire.ClockShift += TimeSpan.FromHours(hours);
+                    Console.WriteLine("GameServer clock now " + Wire.Iso(Wire.UtcNow()));
+                }
+            }
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }

@@ -185,6 +185,10 @@ namespace GameServer
         {
             HttpListenerRequest http = context.Request;
             string action = http.Url.AbsolutePath.Trim('/');
+            if (_AnswerPicture(context, action))
+            {
+                return;
+            }
             string form;
             if (http.HttpMethod == "GET")
             {

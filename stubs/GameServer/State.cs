@@ -46,6 +46,10 @@ namespace GameServer
         public int OnlineGiftStep = -1;
         public int OnlineDays;
         public long LastOnlineDay = -1;
+        /// <summary>
+        /// The day counts of the online events whose rewards were taken.
+        /// </summary>
+        public readonly List<int> OnlineRewards = new List<int>();
         public int QuickBattleTimes;
         public long QuickBattleTime;
         public long ReikiLootTime;

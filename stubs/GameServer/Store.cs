@@ -6,7 +6,7 @@
 // player's coins and GameSetting's prices. Purchases of gold through a store receipt (App Store,
 // Google Play, TStore, CHT, TWM, UC, Baidu, the payment gateway) are answered unpaid: no receipt is
 // verified and no gold is granted. Activities are the rows of the Activity table; there are no
-// store, prepaid or online events and no bulletins: their lists are empty.
+// store or prepaid events: their lists are empty. Bulletins and the online event are in Bulletins.cs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -62,7 +62,7 @@ namespace GameServer
             _Route("promo/getPromoteCode", Need.Player, _GetPromoCode);
             _Route("promo/redeemReward", Need.Player, _RedeemPromoCode);
             _Route("promo/getPromoReward", Need.Player, _GetPromoReward);
-            _Route("bulletin/getBulletins", Need.Player, _EmptyList);
+            _Route("bulletin/getBulletins", Need.Player, _GetBulletins);
             _Route("player/getOnlineGift", Need.Player, _GetOnlineGift);
         }
 
@@ -476,7 +476,7 @@ namespace GameServer
         {
             foreach (string[] row in m_Data.Activity.Rows)
             {
-                if (Table.Cell(row, 1, 0) == type && Table.Cell(row, 7, 0) == levelGroupID && _ActivityOpen(row, DateTimeOffset.UtcNow))
+                if (Table.Cell(row, 1, 0) == type && Table.Cell(row, 7, 0) == levelGroupID && _ActivityOpen(row, Wire.UtcNow()))
                 {
                     return row;
                 }
@@ -493,7 +493,7 @@ namespace GameServer
             JsonArray times = new JsonArray();
             foreach (string[] row in m_Data.Activity.Rows)
             {
-                if (_ActivityRunning(row, DateTimeOffset.UtcNow))
+                if (_ActivityRunning(row, Wire.UtcNow()))
                 {
                     ids.Add(Table.Cell(row, 0, 0));
                     times.Add(_ActivityTime(row, 3, DateTimeOffset.MaxValue).ToUnixTimeSeconds());
@@ -536,7 +536,7 @@ namespace GameServer
             Player player = account.Player;
             int id = request.Int("activity_id", 0);
             string[] row = m_Data.Activity.Row(id);
-            if (row == null || Table.Cell(row, 1, 0) != TableValues.ActivityPurchase || !_ActivityOpen(row, DateTimeOffset.UtcNow))
+            if (row == null || Table.Cell(row, 1, 0) != TableValues.ActivityPurchase || !_ActivityOpen(row, Wire.UtcNow()))
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
@@ -587,25 +587,6 @@ namespace GameServer
         {
             JsonObject reply = Wire.Ok();
             reply["maillist"] = new JsonArray();
-            return reply;
-        }
-
-        /// <summary>
-        /// The days the player was online; there is no online event.
-        /// </summary>
-        private JsonNode _GetOnlineEvent(Request request, Account account)
-        {
-            _CountOnlineDay(account.Player);
-            JsonObject reply = Wire.Ok();
-            reply["day"] = account.Player.OnlineDays;
-            return reply;
-        }
-
-        private JsonNode _GetOnlineReward(Request request, Account account)
-        {
-            JsonObject reply = Wire.Ok();
-            reply["result"] = false;
-            reply["msg"] = "no online event";
             return reply;
         }
 
@@ -693,8 +674,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The daily gifts: the OnlineGift table (day, attachment kind, id, amount), else a week of
-        /// silver. The first request of a day moves to the next gift and mails it.
+        /// The daily gifts: the OnlineGift table (day, attachment kind, id, amount). The first request
+        /// of a server day moves to the next gift and mails it; a second one that day gets none.
         /// </summary>
         private JsonNode _GetOnlineGift(Request request, Account account)
         {
@@ -704,14 +685,7 @@ namespace GameServer
             {
                 gifts.Add(new int[] { Table.Cell(row, 0, 0), Table.Cell(row, 1, 0), Table.Cell(row, 2, 0), Table.Cell(row, 3, 0) });
             }
-            if (gifts.Count == 0)
-            {
-                for (int day = 1; day <= 7; day++)
-                {
-                    gifts.Add(new int[] { day, AttachmentKind.SilverCoin, 0, 1000 * day });
-                }
-            }
-            bool newGot = player.OnlineGiftTime == 0 || Wire.Day(player.OnlineGiftTime) < Wire.Day(Wire.Now());
+            bool newGot = gifts.Count > 0 && (player.OnlineGiftTime == 0 || Wire.Day(player.OnlineGiftTime) < Wire.Day(Wire.Now()));
             if (newGot)
             {
                 player.OnlineGiftStep = (player.OnlineGiftStep + 1) % gifts.Count;

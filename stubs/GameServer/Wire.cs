@@ -174,11 +174,24 @@ namespace GameServer
         }
 
         /// <summary>
+        /// How far the server's clock is ahead of this machine's (moved by whoever runs the server).
+        /// </summary>
+        public static TimeSpan ClockShift = TimeSpan.Zero;
+
+        /// <summary>
+        /// The server's now: this machine's clock moved by ClockShift.
+        /// </summary>
+        public static DateTimeOffset UtcNow()
+        {
+            return DateTimeOffset.UtcNow + ClockShift;
+        }
+
+        /// <summary>
         /// Unix seconds of now.
         /// </summary>
         public static long Now()
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return UtcNow().ToUnixTimeSeconds();
         }
 
         /// <summary>
@@ -191,7 +204,7 @@ namespace GameServer
 
         public static DateTimeOffset Today()
         {
-            return new DateTimeOffset(DateTime.UtcNow.Date, TimeSpan.Zero);
+            return new DateTimeOffset(UtcNow().UtcDateTime.Date, TimeSpan.Zero);
         }
 
         public static long Day(long unixSeconds)
