@@ -4,6 +4,7 @@
 //   type <path> <text>    fills the object's input and submits it
 //   dump                  the active objects, with each label's text and sprite's name
 //   wait <seconds>        runs frames for that long before the next command
+//   pause, resume         sends the application to the background and brings it back
 //   quit
 // No game logic lives here.
 using System;
@@ -74,6 +75,10 @@ static class Program
                 foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
                     if (go.transform.parent == null) Dump(go, 0);
                 return true;
+            case "pause":
+            case "resume":
+                Engine.ApplicationPause(parts[0] == "pause");
+                return true;
             case "click":
             case "type":
                 GameObject target = parts.Length > 1 ? GameObject.Find(parts[1]) : null;
@@ -97,7 +102,7 @@ static class Program
                 }
                 return true;
             default:
-                Console.WriteLine("Player: commands are click <path>, type <path> <text>, dump, wait <seconds>, quit");
+                Console.WriteLine("Player: commands are click <path>, type <path> <text>, dump, wait <seconds>, pause, resume, quit");
                 return true;
         }
     }

@@ -446,7 +446,7 @@ namespace GameServer
         {
             JsonObject reply = Wire.Ok();
             reply["Flags"] = new JsonArray();
-            reply["NightNotification"] = new JsonArray();
+            reply["NightNotification"] = new JsonArray(22, 7);
             reply["FBFeedContent"] = string.Empty;
             JsonArray topRange = new JsonArray();
             topRange.Add(1);

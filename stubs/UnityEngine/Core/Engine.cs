@@ -53,6 +53,16 @@ namespace UnityEngine
             if (s_PendingLevel != null) DoLoadLevel();
         }
 
+        /// <summary>The application goes to the background (true) or comes back (false): OnApplicationPause of every running MonoBehaviour, as Unity sends it.</summary>
+        public static void ApplicationPause(bool paused)
+        {
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+            {
+                MethodInfo m = Runs(mb) ? FindMethod(mb.GetType(), "OnApplicationPause", 1) : null;
+                if (m != null) Call(mb, m, paused);
+            }
+        }
+
         /// <summary>Drops every object and forgets all state, as when the player's process ends: no OnDisable or OnDestroy runs.</summary>
         public static void Reset()
         {
