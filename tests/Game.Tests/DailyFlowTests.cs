@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The lobby's daily flow as the Player joins it: the daily gift on entering the lobby, the day's
+    /// rollover once the server's clock has moved, and the time sync when the application comes back
+    /// from the background.
+    /// </summary>
+    public class DailyFlowTests : ServerTest
+    {
+        readonly StringWriter m_Requests = new StringWriter();
+
+        /// <summary>
+        /// A new guest in the lobby, the server logging the actions it answers from now on.
+        /// </summary>
+        void EnterLobbyLogged()
+        {
+            EnterLobby("Alice", "SkipTraining");
+            Server.Log = TextWriter.Synchronized(m_Requests);
+        }
+
+        /// <summary>
+        /// The actions the server answered since the lobby was entered, in order.
+        /// </summary>
+        List<string> Requests()
+        {
+            List<string> actions = new List<string>();
+            foreach (string line in m_Requests.ToString().Split('\n'))
+            {
+                string[] parts = line.Split(' ');
+                if (parts.Length > 1) actions.Add(parts[1]);
+            }
+            return actions;
+        }
+
+        /// <summary>
+        /// The application to the background and back; true once the server's time came back.
+        /// </summary>
+        bool PauseAndResume()
+        {
+            Engine.ApplicationPause(true);
+            Run(0.5f);
+            Engine.ApplicationPause(false);
+            return RunUntil(delegate() { return Requests().Contains("player/getTimeNow") && Math.Abs((ServerTime.Now - Wire.UtcNow()).TotalMinutes) < 1; });
+        }
+
+        [Fact]
+        public void TheDailyGiftIsGrantedOnANewServerDayAndNotTwice()
+        {
+            EnterLobby("Alice", "SkipTraining");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("DailyRewardBox(Clone)") != null; }), "no daily reward page");
+            Assert.True(GameApp.Instance.SelfData.OnlineGiftNewGot);
+            Assert.Equal(0, GameApp.Instance.SelfData.OnlineGiftIndex);
+            Assert.Equal("DAY 1", GameObject.Find("DailyRewardBox(Clone)").transform.Find("day").GetComponent<UILabel>().text);
+            Assert.False(DailyRewardPage.Expired);
+
+            GetOnlineGiftMsg again = null;
+            GameApp.Instance.MsgHandler.GetOnlineGift(delegate(WebMsg msg) { again = (GetOnlineGiftMsg)msg; });
+            Assert.True(RunUntil(delegate() { return again != null; }), "no reply to a second claim");
+            Assert.False(again.m_NewGot);
+            Assert.Equal(0, again.m_Index);
+
+            Wire.ClockShift += TimeSpan.FromDays(1);
+            GetOnlineGiftMsg next = null;
+            GameApp.Instance.MsgHandler.GetOnlineGift(delegate(WebMsg msg) { next = (GetOnlineGiftMsg)msg; });
+            Assert.True(RunUntil(delegate() { return next != null; }), "no reply on the next day");
+            Assert.True(next.m_NewGot);
+            Assert.Equal(1, next.m_Index);
+        }
+
+        [Fact]
+        public void ResumingSyncsTheServersTimeAndSeesTheNewDay()
+        {
+            EnterLobbyLogged();
+            Assert.False(DayPassPage.DayPast);
+
+            Wire.ClockShift += TimeSpan.FromDays(1);
+            Assert.True(PauseAndResume(), "the time was not synced on resume");
+            Assert.True(DayPassPage.DayPast);
+        }
+
+        [Fact]
+        public void ALobbyPageAfterTheDaysChangeRefreshesInOrderAndReturnsToTheIntroPages()
+        {
+            EnterLobbyLogged();
+            Wire.ClockShift += TimeSpan.FromDays(1);
+            Assert.True(PauseAndResume(), "the time was not synced on resume");
+            m_Requests.GetStringBuilder().Clear();
+
+            Click("BattlePage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("DayPassPagePanel") != null && GameObject.Find("MessageBoxOK") != null; }), "no day pass notice");
+            Run(0.5f);
+            Click("MessageBoxOK");
+            Assert.True(RunUntil(delegate() { return Requests().Count == 10 && GameObject.Find("MessageBoxOK") != null; }), "the refresh did not finish");
+            Assert.Equal(new string[] { "promo/getActivityReward", "activity/event_acupofcoffee", "bulletin/getBulletins", "store/getEvents",
+                "store/gatPrepaidEvent", "player/getSettings", "pvp/getTodayPVPEvent", "pvp/getEventRecord",
+                "activity/getActivityPurchases", "promo/getOnlineEvent" }, Requests().ToArray());
+            Assert.False(DayPassPage.DayPast);
+
+            Run(0.5f);
+            Click("MessageBoxOK");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("DailyRewardBox(Clone)") != null; }), "no daily reward on the new day");
+            Assert.Equal(1, GameApp.Instance.SelfData.OnlineGiftIndex);
+        }
+
+        public override void Dispose()
+        {
+            Wire.ClockShift = TimeSpan.Zero;
+            base.Dispose();
+        }
+    }
+}
