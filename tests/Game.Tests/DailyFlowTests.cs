@@ -22,6 +22,7 @@ namespace Game.Tests
         void EnterLobbyLogged()
         {
             EnterLobby("Alice", "SkipTraining");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("DailyRewardBox(Clone)") != null; }), "no daily reward page");
             Server.Log = TextWriter.Synchronized(m_Requests);
         }
 
@@ -53,8 +54,7 @@ namespace Game.Tests
         [Fact]
         public void TheDailyGiftIsGrantedOnANewServerDayAndNotTwice()
         {
-            EnterLobby("Alice", "SkipTraining");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("DailyRewardBox(Clone)") != null; }), "no daily reward page");
+            EnterLobbyLogged();
             Assert.True(GameApp.Instance.SelfData.OnlineGiftNewGot);
             Assert.Equal(0, GameApp.Instance.SelfData.OnlineGiftIndex);
             Assert.Equal("DAY 1", GameObject.Find("DailyRewardBox(Clone)").transform.Find("day").GetComponent<UILabel>().text);
@@ -97,7 +97,7 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return GameObject.Find("DayPassPagePanel") != null && GameObject.Find("MessageBoxOK") != null; }), "no day pass notice");
             Run(0.5f);
             Click("MessageBoxOK");
-            Assert.True(RunUntil(delegate() { return Requests().Count == 10 && GameObject.Find("MessageBoxOK") != null; }), "the refresh did not finish");
+            Assert.True(RunUntil(delegate() { return Requests().Contains("promo/getOnlineEvent") && GameObject.Find("MessageBoxOK") != null; }), "the refresh did not finish");
             Assert.Equal(new string[] { "promo/getActivityReward", "activity/event_acupofcoffee", "bulletin/getBulletins", "store/getEvents",
                 "store/gatPrepaidEvent", "player/getSettings", "pvp/getTodayPVPEvent", "pvp/getEventRecord",
                 "activity/getActivityPurchases", "promo/getOnlineEvent" }, Requests().ToArray());
