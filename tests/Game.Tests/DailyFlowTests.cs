@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -107,6 +109,23 @@ namespace Game.Tests
             Click("MessageBoxOK");
             Assert.True(RunUntil(delegate() { return GameObject.Find("DailyRewardBox(Clone)") != null; }), "no daily reward on the new day");
             Assert.Equal(1, GameApp.Instance.SelfData.OnlineGiftIndex);
+        }
+
+        [Fact]
+        public void AnUnlockNoticeOfGameSettingShowsOnBattlePageOnceItIsDue()
+        {
+            EnterLobbyLogged();
+            GameApp.Instance.SelfData.Flags.Add("QuickBattle");
+            typeof(UpdatePage).GetMethod("RegisterSystemNote", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(RuntimeHelpers.GetUninitializedObject(typeof(UpdatePage)), null);
+            Assert.Empty(SystemNotifyManager.Instance.GetCurrentNotification());
+
+            GameApp.Instance.SelfData.LevelRecords[10013] = 1;
+            Click("BattlePage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MemoButton0") != null; }), "no notice");
+            Assert.Equal(MainUIGeneral.FormatString(5030004), GameObject.Find("UIMemoBox(Clone)").GetComponent<UIMemoBox>().MemoLabels[1].text);
+            Click("MemoButton0");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("UIMemoBox(Clone)") == null && Main.Instance.PageManager.GetTopPage().Name == "BattlePage"; }), "the notice stayed");
         }
 
         public override void Dispose()
