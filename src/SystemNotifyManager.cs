@@ -55,11 +55,13 @@ public class SystemNotifyManager
     }
 
     /// <summary>
-    /// Must run before RegisterNotification or GetCurrentNotification, which use the list.
+    /// Must run before RegisterNotification or GetCurrentNotification, which use the list. Each
+    /// log-in makes new player data, so the comparison is bound again to the current one.
     /// </summary>
     public void Initialize()
     {
         m_Notifications = new List<Notification>();
+        m_ConditionCompare = null;
     }
 
     public void RegisterNotification(params Notification[] notifications)

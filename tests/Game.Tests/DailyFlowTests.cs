@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -115,9 +113,6 @@ namespace Game.Tests
         public void AnUnlockNoticeOfGameSettingShowsOnBattlePageOnceItIsDue()
         {
             EnterLobbyLogged();
-            GameApp.Instance.SelfData.Flags.Add("QuickBattle");
-            typeof(UpdatePage).GetMethod("RegisterSystemNote", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(RuntimeHelpers.GetUninitializedObject(typeof(UpdatePage)), null);
             Assert.Empty(SystemNotifyManager.Instance.GetCurrentNotification());
 
             GameApp.Instance.SelfData.LevelRecords[10013] = 1;
