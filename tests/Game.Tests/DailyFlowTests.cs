@@ -123,6 +123,29 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return GameObject.Find("UIMemoBox(Clone)") == null && Main.Instance.PageManager.GetTopPage().Name == "BattlePage"; }), "the notice stayed");
         }
 
+        [Fact]
+        public void TheOnlineEventsRewardIsClaimedOnceThePlayerWasOnlineOnItsDays()
+        {
+            EnterLobbyLogged();
+            OnlineEvent due = GameApp.Instance.ActivityData.OnlineEvent;
+            Assert.Equal(2, due.RequiredDayCount);
+            Assert.True(due.SecondsLeft > 0);
+
+            Wire.ClockShift += TimeSpan.FromDays(1);
+            WebMsg reply = null;
+            GameApp.Instance.MsgHandler.GetOnlineEvent(delegate(WebMsg msg) { reply = msg; });
+            Assert.True(RunUntil(delegate() { return reply != null; }), "no online event");
+            Assert.Equal(0f, GameApp.Instance.ActivityData.OnlineEvent.SecondsLeft);
+
+            OnlineEventUI.Show(Main.Instance.PageManager.GetTopPage().PagePanel.gameObject, Vector3.zero);
+            Run(0.5f);
+            Click("OnlineEventUI");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MessageBoxOK") != null; }), "the reward was not given");
+            Run(0.5f);
+            Assert.Equal(MainUIGeneral.FormatString(5001260), FindLabel("Information"));
+            Assert.Equal(5, GameApp.Instance.ActivityData.OnlineEvent.RequiredDayCount);
+        }
+
         public override void Dispose()
         {
             Wire.ClockShift = TimeSpan.Zero;
