@@ -2,8 +2,8 @@
 // server, which is not part of this project.
 //
 // dotnet run --project stubs/GameServer [port [tables folder]]: listens on http://127.0.0.1:<port>/
-// (8080 by default) until killed. A line "clock <hours>" on its standard input moves the server's
-// clock forward by that many hours (e.g. "clock 24": the next day).
+// (8080 by default) until killed. A line "clock <hours>" on its standard input, when that is a pipe,
+// moves the server's clock forward by that many hours (e.g. "clock 24": the next day).
 using System;
 using System.Globalization;
 using System.Threading;
@@ -24,8 +24,9 @@ namespace GameServer
             server.Log = Console.Out;
             server.Start(port);
             Console.WriteLine("GameServer listening on " + server.Url);
+            // Only a piped input is read: a server started in the background of a terminal must not read it.
             string line;
-            while ((line = Console.In.ReadLine()) != null)
+            while (Console.IsInputRedirected && (line = Console.In.ReadLine()) != null)
             {
                 string[] parts = line.Trim().Split(' ');
                 double hours;
