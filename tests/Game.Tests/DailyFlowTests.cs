@@ -75,6 +75,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBulletinsShowOneATapWithTheirPictureAndTheLastOnesPageLinkOpensThatPage()
+        {
+            EnterLobbyLogged();
+            Click("button");
+            Run(1f);
+            Click("button");
+            Assert.True(RunUntil(delegate() { return FindLabel("Text") != null; }), "no bulletins");
+            Assert.Equal("Welcome back, general! Your daily gift is in the mail box.", FindLabel("Text"));
+            Click("OKButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("SimpleTexture(Clone)") != null; }), "no picture");
+            Assert.Contains("bulletin/pic/1", Requests());
+            Click("OKButton");
+            Run(1f);
+            Assert.Equal("Activity stages are open today.", FindLabel("Text"));
+            Assert.Equal("Go", GameObject.Find("OKButton").GetComponentInChildren<UILabel>().text);
+            Click("OKButton");
+            Assert.True(RunUntil(delegate() { return Main.Instance.PageManager.GetTopPage().Name == "ActivityPage"; }), "the link opened no page");
+        }
+
+        [Fact]
         public void ResumingSyncsTheServersTimeAndSeesTheNewDay()
         {
             EnterLobbyLogged();
