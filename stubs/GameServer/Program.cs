@@ -2,8 +2,10 @@
 // server, which is not part of this project.
 //
 // dotnet run --project stubs/GameServer [port [tables folder [bundles folder]]]: listens on
-// http://127.0.0.1:<port>/ (8080 by default) until killed.
+// http://127.0.0.1:<port>/ (8080 by default) until killed. A line "clock <hours>" on its standard input,
+// when that is a pipe, moves the server's clock forward by that many hours (e.g. "clock 24": the next day).
 using System;
+using System.Globalization;
 using System.Threading;
 
 namespace GameServer
@@ -26,6 +28,18 @@ namespace GameServer
             server.Log = Console.Out;
             server.Start(port);
             Console.WriteLine("GameServer listening on " + server.Url);
+            // Only a piped input is read: a server started in the background of a terminal must not read it.
+            string line;
+            while (Console.IsInputRedirected && (line = Console.In.ReadLine()) != null)
+            {
+                string[] parts = line.Trim().Split(' ');
+                double hours;
+                if (parts.Length == 2 && parts[0] == "clock" && double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out hours))
+                {
+                    Wire.ClockShift += TimeSpan.FromHours(hours);
+                    Console.WriteLine("GameServer clock now " + Wire.Iso(Wire.UtcNow()));
+                }
+            }
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }
