@@ -187,6 +187,22 @@ namespace GameServer
             return false;
         }
 
+        /// <summary>
+        /// A mail from one player to another, without attachment.
+        /// </summary>
+        private static void _AddPlayerMail(Account sender, Player receiver, string title, string content)
+        {
+            MailState mail = new MailState();
+            mail.Index = receiver.NextMailIndex++;
+            mail.SenderID = sender.Id;
+            mail.Sender = sender.Player.Name;
+            mail.Receiver = receiver.Name;
+            mail.Title = title;
+            mail.Content = content;
+            mail.TimeSend = Wire.Now();
+            receiver.Mails.Add(mail);
+        }
+
         private JsonNode _DeleteMail(Request request, Account account)
         {
             MailState mail = _FindMail(account.Player, request.Int("index", 0));
@@ -222,14 +238,7 @@ namespace GameServer
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
-            MailState mail = new MailState();
-            mail.Index = receiver.Player.NextMailIndex++;
-            mail.SenderID = account.Id;
-            mail.Sender = account.Player.Name;
-            mail.Receiver = receiver.Player.Name;
-            mail.Content = request.Str("content", string.Empty);
-            mail.TimeSend = Wire.Now();
-            receiver.Player.Mails.Add(mail);
+            _AddPlayerMail(account, receiver.Player, string.Empty, request.Str("content", string.Empty));
             return Wire.Ok();
         }
 
@@ -377,6 +386,7 @@ namespace GameServer
             else if (!other.Player.Inviters.Contains(account.Id))
             {
                 other.Player.Inviters.Add(account.Id);
+                _AddPlayerMail(account, other.Player, "Friend request", account.Player.Name + " wants to be your friend.");
             }
             JsonObject reply = Wire.Ok();
             reply["result"] = result;
