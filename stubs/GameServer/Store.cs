@@ -635,7 +635,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A code another player got from promo/getPromoteCode mails a reward once.
+        /// A code the server issued (promo/getPromoteCode) mails the redeeming player a reward once.
         /// </summary>
         private JsonNode _RedeemPromoCode(Request request, Account account)
         {
@@ -643,7 +643,7 @@ namespace GameServer
             bool issued = false;
             foreach (Account other in m_Accounts.Values)
             {
-                if (other != account && other.Player != null && other.Player.PromoCodes.Contains(code))
+                if (other.Player != null && other.Player.PromoCodes.Contains(code))
                 {
                     issued = true;
                 }

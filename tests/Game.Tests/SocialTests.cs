@@ -1,0 +1,134 @@
+using Game;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Mail, friends, the system menu and the arena as the Player taps them, against the stand-in
+    /// server in-process; a second player is a second guest on the same server.
+    /// </summary>
+    public class SocialTests : ServerTest
+    {
+        const string SystemItems = "UIRoot/rootPanel/TopFramePanel(Clone)/SystemPagePanel/SystemPageContents/SimpleScrollPanel(Clone)/Page0/SystemPageItem";
+
+        /// <summary>A tap, then a second for the page's leave and enter.</summary>
+        static void Tap(string path)
+        {
+            Click(path);
+            Run(1f);
+        }
+
+        /// <summary>
+        /// Another guest on the same server: the phone's guest account is forgotten, a new one
+        /// made; returns the first guest's account name, for SwitchTo.
+        /// </summary>
+        string NewGuest(string name)
+        {
+            string first = PlayerPrefs.GetString("Username_Guest");
+            PlayerPrefs.DeleteKey("Username_Guest");
+            EnterLobby(name, "SkipTraining");
+            return first;
+        }
+
+        void SwitchTo(string guest)
+        {
+            PlayerPrefs.SetString("Username_Guest", guest);
+            StartProgram("SkipTraining");
+            Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage" && GameObject.Find("Name") != null; }), "no lobby");
+            Run(1f);
+        }
+
+        static string Label(string item, string child)
+        {
+            return GameObject.Find(item).transform.Find(child).GetComponent<UILabel>().text;
+        }
+
+        void RateApp()
+        {
+            Tap(SystemItems + "4/Button");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MessageBoxOK") != null; }), "no answer to the rating");
+            Run(0.5f);
+        }
+
+        [Fact]
+        public void TheRateAppRewardIsMailedOnceAndRefusedTheSecondTime()
+        {
+            EnterLobby("Alice", "SkipTraining");
+            Tap("SystemPage");
+            RateApp();
+            Assert.Equal(CommonData.Instance.TranslatedString(5001209), FindLabel("Information"));
+            Tap("MessageBoxOK");
+            RateApp();
+            Assert.Equal(CommonData.Instance.TranslatedString(5001210), FindLabel("Information"));
+            Tap("MessageBoxOK");
+
+            Tap("MailListPage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail");
+            Assert.Equal(1, GameApp.Instance.SelfData.Inbox.Count);
+        }
+
+        [Fact]
+        public void AMailsGoldIsTakenOnceIntoThePlayersGold()
+        {
+            EnterLobby("Alice", "SkipTraining");
+            int gold = GameApp.Instance.SelfData.GoldCoin;
+            Tap("SystemPage");
+            RateApp();
+            Tap("MessageBoxOK");
+            Tap("MailListPage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail");
+            Tap("MailPageItem0");
+            Assert.Equal("Promotion", Main.Instance.CurrentMail.Title);
+            Click("GetButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("GetButton") == null; }), "the attachment was not taken");
+
+            int amount = Main.Instance.CurrentMail.m_Attachment.m_Amount;
+            Assert.True(amount > 0);
+            Assert.Equal(gold + amount, GameApp.Instance.SelfData.GoldCoin);
+            Assert.Equal((gold + amount).ToString(), FindLabel("Gold"));
+            Assert.True(Main.Instance.CurrentMail.AttachmentGot);
+        }
+
+        [Fact]
+        public void APlayerFoundByIdIsInvitedAndAcceptsAndBothAreFriends()
+        {
+            EnterLobby("Alice", "SkipTraining");
+            string aliceID = GameApp.Instance.SelfData.Account.ToString();
+            string alice = NewGuest("Bob");
+            string bobID = GameApp.Instance.SelfData.Account.ToString();
+
+            Tap("FriendPage");
+            Tap("SearchButton");
+            Type("IDInput", "999999");
+            Click("SearchButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MessageBoxOK") != null; }), "no answer to the search");
+            Run(0.5f);
+            Assert.Equal(CommonData.Instance.TranslatedString(5000942), FindLabel("Information"));
+            Tap("MessageBoxOK");
+
+            GameObject.Find("IDInput").GetComponent<UIInput>().text = aliceID;
+            Click("SearchButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("OKButton") != null; }), "no invitation dialog");
+            Run(0.5f);
+            Tap("OKButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MessageBoxOK") != null; }), "no answer to the invitation");
+            Run(0.5f);
+            Assert.Equal(CommonData.Instance.TranslatedString(5000927), FindLabel("Information"));
+
+            SwitchTo(alice);
+            Assert.Equal(bobID, GameApp.Instance.SelfData.Inviters.ToList()[0].ID);
+            Tap("FriendPage");
+            Tap("RequestButton");
+            Assert.Equal("Bob", Label("FriendSelectPageItem0", "Title"));
+            Click("Accept");
+            Assert.True(RunUntil(delegate() { return GameApp.Instance.SelfData.Friends.ToList().Count == 1; }), "not accepted");
+            Assert.Empty(GameApp.Instance.SelfData.Inviters.ToList());
+            Assert.Equal(bobID, GameApp.Instance.SelfData.Friends.ToList()[0].ID);
+
+            Tap("MailListPage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail of the request");
+            Assert.Equal("Bob", Label("MailPageItem0", "Name"));
+        }
+    }
+}
