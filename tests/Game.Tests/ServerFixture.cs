@@ -72,7 +72,7 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(to);
             foreach (string file in Directory.GetFiles(from))
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
             foreach (string dir in Directory.GetDirectories(from))
                 CopyFolder(dir, Path.Combine(to, Path.GetFileName(dir)));
         }

@@ -14,6 +14,16 @@ namespace UnityEngine
 
         public float length { get { return m_Length; } }
 
+        /// <summary>A clip described by a Resources/&lt;path&gt;.anim file, JSON {"length": seconds}: the art's length, no curves.</summary>
+        internal static AnimationClip Load(string name, string json)
+        {
+            AnimationClip clip = new AnimationClip();
+            clip.name = name;
+            using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(json))
+                clip.m_Length = doc.RootElement.GetProperty("length").GetSingle();
+            return clip;
+        }
+
         /// <summary>Keeps the events ordered by time; events of equal time keep the order they were added in.</summary>
         public void AddEvent(AnimationEvent evt)
         {

@@ -40,6 +40,8 @@ namespace UnityEngine
                 if (type == null || type.IsAssignableFrom(typeof(GameObject))) return prefab;
                 if (typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
             }
+            if ((type == null || type == typeof(AnimationClip)) && File.Exists(file + ".anim"))
+                return AnimationClip.Load(Path.GetFileName(path), File.ReadAllText(file + ".anim"));
             if (type == null || wantsText || type == typeof(Object))
             {
                 foreach (string ext in s_TextExtensions)
@@ -58,6 +60,7 @@ namespace UnityEngine
             {
                 if (path.IndexOf("Texture", StringComparison.OrdinalIgnoreCase) >= 0) type = typeof(Texture2D);
                 else if (path.StartsWith("Sound", StringComparison.OrdinalIgnoreCase)) type = typeof(AudioClip);
+                else if (path.IndexOf("/animation/", StringComparison.OrdinalIgnoreCase) >= 0) type = typeof(AnimationClip);
                 else type = typeof(GameObject);
             }
             if (type == typeof(GameObject)) return new GameObject(name, true);
