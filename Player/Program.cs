@@ -2,12 +2,16 @@
 // 30 a second, and between frames takes the phone's screen and finger from standard input:
 //   click <path>          the object's OnClick
 //   type <path> <text>    fills the object's input and submits it
+//   press <path>          a finger down on the object, held (a HUD button, the joystick)
+//   drag <path> <dx> <dy> the held finger moved dx, dy pixels from the object (the joystick's direction)
+//   release <path>        the held finger lifted, which taps the object
 //   dump                  the active objects, with each label's text and sprite's name
 //   wait <seconds>        runs frames for that long before the next command
 //   quit
 // No game logic lives here.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -18,6 +22,7 @@ static class Program
 {
     const float FrameTime = 1f / 30f;
     const string FirstScene = "UpdatePage";
+    static readonly List<string> s_Fingers = new List<string>();
 
     static int Main(string[] args)
     {
@@ -96,8 +101,38 @@ static class Program
                     UICamera.Notify(target, "OnClick", null);
                 }
                 return true;
+            case "press":
+            case "drag":
+            case "release":
+                string[] args = command.Split(' ');
+                GameObject held = args.Length > 1 ? GameObject.Find(args[1]) : null;
+                if (held == null)
+                {
+                    Console.WriteLine("Player: no active object " + (args.Length > 1 ? args[1] : ""));
+                    return true;
+                }
+                if (!s_Fingers.Contains(args[1])) s_Fingers.Add(args[1]);
+                int finger = s_Fingers.IndexOf(args[1]);
+                if (parts[0] == "press") UICamera.Notify(held, "OnPress", true);
+                Vector3 at = UICamera.currentCamera != null ? UICamera.currentCamera.WorldToScreenPoint(held.transform.position) : Vector3.zero;
+                if (parts[0] == "press")
+                    Engine.Touch(finger, at, TouchPhase.Began);
+                else if (parts[0] == "drag" && args.Length > 3)
+                {
+                    Vector2 delta = new Vector2(float.Parse(args[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(args[3], System.Globalization.CultureInfo.InvariantCulture));
+                    Engine.Touch(finger, new Vector2(at.x, at.y) + delta, TouchPhase.Moved);
+                    UICamera.Notify(held, "OnDrag", delta);
+                }
+                else if (parts[0] == "release")
+                {
+                    Engine.Touch(finger, at, TouchPhase.Ended);
+                    s_Fingers[finger] = string.Empty;
+                    UICamera.Notify(held, "OnPress", false);
+                    UICamera.Notify(held, "OnClick", null);
+                }
+                return true;
             default:
-                Console.WriteLine("Player: commands are click <path>, type <path> <text>, dump, wait <seconds>, quit");
+                Console.WriteLine("Player: commands are click <path>, type <path> <text>, press <path>, drag <path> <dx> <dy>, release <path>, dump, wait <seconds>, quit");
                 return true;
         }
     }

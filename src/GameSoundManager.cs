@@ -34,12 +34,14 @@ public class GameSoundManager : MonoBehaviour
     private Dictionary<string, List<GameObject> > m_mapSE = new Dictionary<string, List<GameObject> >();
 
     /// <summary>
-    /// Whose character sounds a character plays: the player's side or the enemy's.
+    /// Whose character sounds a character plays: the player's side or the enemy's. Each value is
+    /// the number of sound channels CharAnimation.Init gives such a character: a player's character
+    /// plays on channels 0 and 1, an enemy on channel 0 (AnimationHandler.PlayMySound).
     /// </summary>
     public enum SFXType
     {
-        CHARACTER_SELF,
-        CHARACTER_ENEMY,
+        CHARACTER_SELF = 2,
+        CHARACTER_ENEMY = 1,
     }
 
     void Awake()

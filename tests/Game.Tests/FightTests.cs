@@ -41,6 +41,53 @@ namespace Game.Tests
             return helper;
         }
 
+        /// <summary>A finger down on the object at path, held, as the Player's press.</summary>
+        static void Press(string path, int finger)
+        {
+            GameObject go = GameObject.Find(path);
+            UICamera.Notify(go, "OnPress", true);
+            Engine.Touch(finger, UICamera.currentCamera.WorldToScreenPoint(go.transform.position), TouchPhase.Began);
+        }
+
+        /// <summary>The held finger moved by delta pixels from the object at path, as the Player's drag.</summary>
+        static void Drag(string path, int finger, Vector2 delta)
+        {
+            GameObject go = GameObject.Find(path);
+            Vector3 at = UICamera.currentCamera.WorldToScreenPoint(go.transform.position);
+            Engine.Touch(finger, new Vector2(at.x, at.y) + delta, TouchPhase.Moved);
+            UICamera.Notify(go, "OnDrag", delta);
+        }
+
+        int m_Frame;
+
+        /// <summary>
+        /// One frame of a user's fight: the joystick held towards the nearest enemy and the attack
+        /// button held down; true once the fight has left for the lobby.
+        /// </summary>
+        bool FightStep(ABFMainController main)
+        {
+            if (Application.loadedLevelName == "MainPage") return true;
+            if (main == null || main.MainPC == null) return false;
+            if (m_Frame++ == 0)
+            {
+                Press("Joystick", 0);
+                Press("Btn1_NormalAttack", 1);
+            }
+            if (m_Frame % 15 == 0)
+            {
+                GameObject nearest = null;
+                foreach (GameObject e in GameObject.FindGameObjectsWithTag("enemy"))
+                    if (nearest == null || Vector3.Distance(e.transform.position, main.MainPC.transform.position) < Vector3.Distance(nearest.transform.position, main.MainPC.transform.position))
+                        nearest = e;
+                if (nearest != null)
+                {
+                    Vector3 to = nearest.transform.position - main.MainPC.transform.position;
+                    Drag("Joystick", 0, to.magnitude < 0.6f ? Vector2.zero : new Vector2(to.x, to.z).normalized * 50f);
+                }
+            }
+            return false;
+        }
+
         [Fact]
         public void StageIsFoughtToAWinAndLeaveLevelReportsIt()
         {
@@ -57,6 +104,9 @@ namespace Game.Tests
                 if (GameObject.Find("AVG_Button") != null) Click("AVG_Button");
                 return main.GameState == 2;
             }), "the story did not end");
+
+            bool won = RunUntil(delegate() { return FightStep(main); });
+            Assert.True(won, "no win");
         }
     }
 }

@@ -1,14 +1,46 @@
-// Stand-in of the Unity engine (UnityEngine.Input, Screen, SleepTimeout, SystemInfo): no input device, a 960x640 screen, a fixed headless device.
+// Stand-in of the Unity engine (UnityEngine.Input, Screen, SleepTimeout, SystemInfo): no input device but the host's
+// fingers (Engine.Touch), a 960x640 screen, a fixed headless device.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-    /// <summary>Nothing is ever pressed or touched.</summary>
+    /// <summary>No key, button or axis is ever pressed; the touches are the fingers the host puts down through Engine.Touch.</summary>
     public static class Input
     {
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
+        static readonly List<Touch> s_Touches = new List<Touch>();
 
-        public static Touch GetTouch(int index) { return new Touch(); }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static int touchCount { get { return s_Touches.Count; } }
+        public static Touch[] touches { get { return s_Touches.ToArray(); } }
+
+        public static Touch GetTouch(int index) { return s_Touches[index]; }
+
+        /// <summary>A finger begins, moves or ends this frame; a new finger begins wherever the phase says.</summary>
+        internal static void SetTouch(int fingerId, Vector2 position, TouchPhase phase)
+        {
+            Touch touch = new Touch();
+            touch.fingerId = fingerId;
+            touch.position = position;
+            int i = s_Touches.FindIndex(delegate(Touch t) { return t.fingerId == fingerId; });
+            if (i < 0 && phase == TouchPhase.Ended) return;
+            touch.phase = i < 0 ? TouchPhase.Began : phase;
+            if (i < 0) s_Touches.Add(touch);
+            else s_Touches[i] = touch;
+        }
+
+        /// <summary>After a frame: a finger that began or moved rests, one that ended is gone.</summary>
+        internal static void NextFrame()
+        {
+            s_Touches.RemoveAll(delegate(Touch t) { return t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled; });
+            for (int i = 0; i < s_Touches.Count; i++)
+            {
+                Touch touch = s_Touches[i];
+                touch.phase = TouchPhase.Stationary;
+                s_Touches[i] = touch;
+            }
+        }
+
+        internal static void Clear() { s_Touches.Clear(); }
         public static float GetAxis(string axisName) { return 0f; }
         public static bool GetButtonDown(string buttonName) { return false; }
         public static bool GetButtonUp(string buttonName) { return false; }

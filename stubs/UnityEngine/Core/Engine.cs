@@ -50,7 +50,14 @@ namespace UnityEngine
             RunCoroutines(true);
             RunDelayedDestroys();
             ProcessDestroyQueue();
+            Input.NextFrame();
             if (s_PendingLevel != null) DoLoadLevel();
+        }
+
+        /// <summary>The host's finger fingerId at a screen position: down (Began), moved (Moved) or lifted (Ended), as Input reports it from the next frame.</summary>
+        public static void Touch(int fingerId, Vector2 position, TouchPhase phase)
+        {
+            Input.SetTouch(fingerId, position, phase);
         }
 
         /// <summary>Drops every object and forgets all state, as when the player's process ends: no OnDisable or OnDestroy runs.</summary>
@@ -62,6 +69,7 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components) c.m_Destroyed = true;
             }
             s_Objects.Clear();
+            Input.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
             s_Invokes.Clear();
