@@ -130,5 +130,32 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail of the request");
             Assert.Equal("Bob", Label("MailPageItem0", "Name"));
         }
+        [Fact]
+        public void AnArenaFightAgainstAnotherPlayerSpendsVitalityAndItsWinAddsHonor()
+        {
+            EnterLobby("Bob", "SkipTraining");
+            NewGuest("Alice");
+            int vitality = GameApp.Instance.SelfData.Vitality;
+            int honor = GameApp.Instance.SelfData.HonorValue;
+            Tap("ArenaPage");
+            Tap("ArenaPageButton_3");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("EnterButton") != null; }), "no opponent");
+            Assert.Equal("Bob", GameApp.Instance.SelfData.EnemyGladiator.Name);
+            Click("EnterButton");
+            Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "FightingPage"; }), "no fight");
+            Assert.Equal(vitality - CommonData.Instance.GameSettings.GetVitalityCost(), GameApp.Instance.SelfData.Vitality);
+
+            ABFMainController main = GameObject.FindWithTag("main_control").GetComponent<ABFMainController>();
+            Assert.True(RunUntil(delegate() { return main.GetComponent<ABFLoadingState>().BIsLoadingFinish; }), "loading did not finish");
+            Click("LoadingPage");
+            Assert.True(RunUntil(delegate() { return main.GameState == 2; }), "the fight did not start");
+            main.QuitFighting(true);
+
+            Assert.True(RunUntil(delegate() { return GameObject.Find("ArenaBattleResultPageContents(Clone)") != null; }), "no arena result");
+            Run(0.5f);
+            Assert.True(GameApp.Instance.SelfData.HonorValue > honor);
+            Assert.Equal(string.Format(MainUIGeneral.FormatString(5001542), GameApp.Instance.SelfData.HonorValue - honor), FindLabel("Honor"));
+            Assert.Null(GameApp.Instance.SelfData.LevelInstance);
+        }
     }
 }
