@@ -93,6 +93,8 @@ namespace Game.Tests
         {
             ContactInfo helper = MakeHelper();
             EnterLobby("Alice", "SkipTraining");
+            int exp = GameApp.Instance.SelfData.Exp;
+            int coins = GameApp.Instance.SelfData.SilverCoin;
             EnterStage(10011, helper);
             ABFMainController main = GameObject.FindWithTag("main_control").GetComponent<ABFMainController>();
             Assert.True(RunUntil(delegate() { return main.GetComponent<ABFLoadingState>().BIsLoadingFinish; }), "loading did not finish");
@@ -105,8 +107,36 @@ namespace Game.Tests
                 return main.GameState == 2;
             }), "the story did not end");
 
-            bool won = RunUntil(delegate() { return FightStep(main); });
-            Assert.True(won, "no win");
+            Assert.True(RunUntil(delegate() { return FightStep(main); }), "no win");
+
+            // Back in the lobby the result goes to the server and the result pages show what it applied.
+            Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultPage(Clone)") != null; }), "no result page");
+            Run(1f);
+            Assert.True(RunUntil(delegate()
+            {
+                if (GameObject.Find("ScreenButton") != null) Click("ScreenButton");
+                return GameObject.Find("ConfirmButton") != null;
+            }), "no confirm");
+            LevelInfo level = CommonData.Instance.LevelTable.Data[10011];
+            Assert.Equal(exp + level.m_Exp, GameApp.Instance.SelfData.Exp);
+            Assert.True(GameApp.Instance.SelfData.SilverCoin >= coins + level.m_Money, "the level's money not given");
+            Assert.Equal(level.m_Exp.ToString(), FindLabel("ExpValue"));
+            Assert.Equal(GameApp.Instance.SelfData.SilverCoin.ToString(), FindLabel("Coin"));
+            Click("ConfirmButton");
+
+            // The helper, not a friend yet, is offered as one: contact/invite.
+            Assert.True(RunUntil(delegate() { return GameObject.Find("HelperOKButton") != null; }), "no helper page");
+            Run(1f);
+            Assert.Equal("Bob", FindLabel("PlayerName"));
+            Click("HelperOKButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MessageBoxOK") != null; }), "no answer to the invitation");
+            Run(1f);
+            Click("MessageBoxOK");
+            // The first stage asks once to rate the game; its first button goes on to the lobby.
+            Run(1f);
+            Assert.NotNull(GameObject.Find("MessageBoxOK"));
+            Click("MessageBoxOK");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultManager(Clone)") == null; }), "the result pages stay");
         }
     }
 }
