@@ -27,6 +27,24 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// FightingPage's loading, tapped away once done, and the round's story, each line tapped
+        /// away once written out; returns the battle's controller with the fight begun.
+        /// </summary>
+        static ABFMainController StartFight()
+        {
+            ABFMainController main = GameObject.FindWithTag("main_control").GetComponent<ABFMainController>();
+            Assert.True(RunUntil(delegate() { return main.GetComponent<ABFLoadingState>().BIsLoadingFinish; }), "loading did not finish");
+            Click("LoadingPage");
+            Assert.True(RunUntil(delegate() { return main.GameState != 0; }), "loading did not hand on");
+            Assert.True(RunUntil(delegate()
+            {
+                if (GameObject.Find("AVG_Button") != null) Click("AVG_Button");
+                return main.GameState == GameState.InGame;
+            }), "the story did not end");
+            return main;
+        }
+
+        /// <summary>
         /// Bob, a player of his own with his leader card, as the helper list offers him; then the
         /// phone's storage is wiped so that the next start makes a new guest.
         /// </summary>
@@ -96,16 +114,7 @@ namespace Game.Tests
             int exp = GameApp.Instance.SelfData.Exp;
             int coins = GameApp.Instance.SelfData.SilverCoin;
             EnterStage(10011, helper);
-            ABFMainController main = GameObject.FindWithTag("main_control").GetComponent<ABFMainController>();
-            Assert.True(RunUntil(delegate() { return main.GetComponent<ABFLoadingState>().BIsLoadingFinish; }), "loading did not finish");
-            Click("LoadingPage");
-            Assert.True(RunUntil(delegate() { return main.GameState != 0; }), "loading did not hand on");
-            // The round's story: each line is tapped away once it is written out.
-            Assert.True(RunUntil(delegate()
-            {
-                if (GameObject.Find("AVG_Button") != null) Click("AVG_Button");
-                return main.GameState == 2;
-            }), "the story did not end");
+            ABFMainController main = StartFight();
 
             Assert.True(RunUntil(delegate() { return FightStep(main); }), "no win");
 
@@ -137,6 +146,32 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("MessageBoxOK"));
             Click("MessageBoxOK");
             Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultManager(Clone)") == null; }), "the result pages stay");
+        }
+
+        [Fact]
+        public void GivingUpThroughTheOptionsIsALossThatGivesNothing()
+        {
+            ContactInfo helper = MakeHelper();
+            EnterLobby("Alice", "SkipTraining");
+            int exp = GameApp.Instance.SelfData.Exp;
+            int coins = GameApp.Instance.SelfData.SilverCoin;
+            EnterStage(10011, helper);
+            StartFight();
+
+            Click("HUD_LevelOption");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("GiveUpButton") != null; }), "no options");
+            Run(0.5f);
+            Click("GiveUpButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("QuitOKButton") != null; }), "no check");
+            Run(0.5f);
+            Click("QuitOKButton");
+
+            // The lobby reports the loss; the server ends the level and gives nothing.
+            Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage"; }), "no lobby");
+            Assert.True(RunUntil(delegate() { return GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
+            Assert.Null(GameObject.Find("BattleResultPage(Clone)"));
+            Assert.Equal(exp, GameApp.Instance.SelfData.Exp);
+            Assert.Equal(coins, GameApp.Instance.SelfData.SilverCoin);
         }
     }
 }
