@@ -7,7 +7,7 @@
 //   release <path>        the held finger lifted, which taps the object
 //   dump                  the active objects, with each label's text and sprite's name
 //   wait <seconds>        runs frames for that long before the next command
-//   quit
+//   quit                  the app is closed (OnApplicationQuit)
 // No game logic lives here.
 using System;
 using System.Collections.Concurrent;
@@ -54,12 +54,17 @@ static class Program
             string command;
             while (Time.realtimeSinceStartup >= waitUntil && commands.TryTake(out command))
             {
-                if (!Run(command.Trim(), ref waitUntil)) return 0;
+                if (!Run(command.Trim(), ref waitUntil))
+                {
+                    Engine.Quit();
+                    return 0;
+                }
             }
             if (commands.IsCompleted && Time.realtimeSinceStartup >= waitUntil) break;
             TimeSpan left = TimeSpan.FromSeconds(FrameTime) - (DateTime.UtcNow - frameStart);
             if (left > TimeSpan.Zero) Thread.Sleep(left);
         }
+        Engine.Quit();
         return 0;
     }
 

@@ -46,18 +46,20 @@ namespace Game.Tests
 
         /// <summary>
         /// Bob, a player of his own with his leader card, as the helper list offers him; then the
-        /// phone's storage is wiped so that the next start makes a new guest.
+        /// phone's storage is wiped and a new guest, Alice, enters the lobby.
         /// </summary>
-        ContactInfo MakeHelper()
+        void EnterLobbyWithHelper()
         {
             EnterLobby("Bob", "SkipTraining");
-            ContactInfo helper = new ContactInfo();
-            helper.ID = GameApp.Instance.SelfData.AccountID;
-            helper.Name = "Bob";
-            helper.CardInfo = GameApp.Instance.SelfData.CardGroupDataList[GameApp.Instance.SelfData.CurrentGroupID][0];
+            m_Helper = new ContactInfo();
+            m_Helper.ID = GameApp.Instance.SelfData.AccountID;
+            m_Helper.Name = "Bob";
+            m_Helper.CardInfo = GameApp.Instance.SelfData.CardGroupDataList[GameApp.Instance.SelfData.CurrentGroupID][0];
             PlayerPrefs.DeleteAll();
-            return helper;
+            EnterLobby("Alice", "SkipTraining");
         }
+
+        ContactInfo m_Helper;
 
         /// <summary>A finger down on the object at path, held, as the Player's press.</summary>
         static void Press(string path, int finger)
@@ -109,11 +111,10 @@ namespace Game.Tests
         [Fact]
         public void StageIsFoughtToAWinAndLeaveLevelReportsIt()
         {
-            ContactInfo helper = MakeHelper();
-            EnterLobby("Alice", "SkipTraining");
+            EnterLobbyWithHelper();
             int exp = GameApp.Instance.SelfData.Exp;
             int coins = GameApp.Instance.SelfData.SilverCoin;
-            EnterStage(10011, helper);
+            EnterStage(10011, m_Helper);
             ABFMainController main = StartFight();
 
             Assert.True(RunUntil(delegate() { return FightStep(main); }), "no win");
@@ -151,11 +152,10 @@ namespace Game.Tests
         [Fact]
         public void GivingUpThroughTheOptionsIsALossThatGivesNothing()
         {
-            ContactInfo helper = MakeHelper();
-            EnterLobby("Alice", "SkipTraining");
+            EnterLobbyWithHelper();
             int exp = GameApp.Instance.SelfData.Exp;
             int coins = GameApp.Instance.SelfData.SilverCoin;
-            EnterStage(10011, helper);
+            EnterStage(10011, m_Helper);
             StartFight();
 
             Click("HUD_LevelOption");
@@ -172,6 +172,38 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("BattleResultPage(Clone)"));
             Assert.Equal(exp, GameApp.Instance.SelfData.Exp);
             Assert.Equal(coins, GameApp.Instance.SelfData.SilverCoin);
+        }
+
+        [Fact]
+        public void AStartWhoseServerHoldsTheLevelResumesTheSavedFight()
+        {
+            EnterLobbyWithHelper();
+            int exp = GameApp.Instance.SelfData.Exp;
+            EnterStage(10011, m_Helper);
+            ABFMainController main = StartFight();
+            Run(2f);
+            // The phone closes the app mid-fight: the battle is saved on the phone.
+            Engine.Quit();
+            Assert.True(UserSaves.HasKey("FG_SaveGame_V2"));
+
+            // The next start finds the level unfinished on the server and goes straight back to it.
+            StartProgram("SkipTraining");
+            Assert.Equal("FightingPage", Application.loadedLevelName);
+            Assert.True(RunUntil(delegate() { return GameObject.FindWithTag("main_control") != null; }), "no battle");
+            main = GameObject.FindWithTag("main_control").GetComponent<ABFMainController>();
+            Assert.True(main.IsLoadGame);
+            Assert.Equal(10011, main.BattleData.LevelID);
+            Assert.True(RunUntil(delegate() { return main.GetComponent<ABFLoadingState>().BIsLoadingFinish; }), "loading did not finish");
+            Click("LoadingPage");
+            Assert.True(RunUntil(delegate()
+            {
+                if (GameObject.Find("AVG_Button") != null) Click("AVG_Button");
+                return main.IsLoadGameCompleted && main.GameState == GameState.InGame;
+            }), "the saved fight did not resume");
+
+            Assert.True(RunUntil(delegate() { return FightStep(main); }), "no win");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultPage(Clone)") != null; }), "no result page");
+            Assert.Equal(exp + CommonData.Instance.LevelTable.Data[10011].m_Exp, GameApp.Instance.SelfData.Exp);
         }
     }
 }

@@ -109,7 +109,7 @@ namespace Game.Tests
         /// <summary>
         /// A new start of the program as the Player makes it: the Config of a data folder that names this
         /// server (plus these flags), scene UpdatePage, a tap on the title, up to the name input of a new
-        /// guest or the lobby of a known one.
+        /// guest, the lobby of a known one, or the battle its server still holds unfinished.
         /// </summary>
         protected void StartProgram(params string[] flags)
         {
@@ -118,7 +118,7 @@ namespace Game.Tests
             Application.LoadLevel("UpdatePage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("StartPageStartIn(Clone)") != null; }), "no start page");
             Click("StartPageStartIn(Clone)");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("NameInput") != null || Application.loadedLevelName == "MainPage"; }), "no name input nor lobby");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("NameInput") != null || Application.loadedLevelName == "MainPage" || Application.loadedLevelName == "FightingPage"; }), "no name input, lobby nor battle");
         }
 
         /// <summary>

@@ -54,6 +54,12 @@ namespace UnityEngine
             if (s_PendingLevel != null) DoLoadLevel();
         }
 
+        /// <summary>The player's process ends, as when the phone closes the app: every running behaviour gets OnApplicationQuit.</summary>
+        public static void Quit()
+        {
+            CallAll("OnApplicationQuit");
+        }
+
         /// <summary>The host's finger fingerId at a screen position: down (Began), moved (Moved) or lifted (Ended), as Input reports it from the next frame.</summary>
         public static void Touch(int fingerId, Vector2 position, TouchPhase phase)
         {
