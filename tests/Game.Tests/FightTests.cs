@@ -205,5 +205,31 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultPage(Clone)") != null; }), "no result page");
             Assert.Equal(exp + CommonData.Instance.LevelTable.Data[10011].m_Exp, GameApp.Instance.SelfData.Exp);
         }
+
+        [Fact]
+        public void AFallenTeamIsRevivedForGoldOnceAndThenLosesTheLevel()
+        {
+            EnterLobbyWithHelper();
+            int gold = GameApp.Instance.SelfData.GoldCoin;
+            EnterStage(10011, m_Helper);
+            ABFMainController main = StartFight();
+
+            // The leader falls: the continue dialog offers a revive for ReviveFee gold.
+            main.MainPC.SendMessage("OnKillOneself");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("ReviveButton") != null; }), "no continue dialog");
+            Run(0.5f);
+            Click("ReviveButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("HUD_ContinueGame") == null && main.MainPC.GetComponent<CharacterAttribute>().HP > 0; }), "no revive");
+            Assert.Equal(gold - CommonData.Instance.GetRevivePrice(), GameApp.Instance.SelfData.GoldCoin);
+
+            // Falling again and refusing the revive loses the level.
+            Run(1f);
+            main.MainPC.SendMessage("OnKillOneself");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("NoReviveButton") != null; }), "no second continue dialog");
+            Run(0.5f);
+            Click("NoReviveButton");
+            Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage" && GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
+            Assert.Null(GameObject.Find("BattleResultPage(Clone)"));
+        }
     }
 }
