@@ -97,7 +97,7 @@ public class MailListPage : UIPageManager.UIPage {
 		// A pending leave blocks further item clicks, so one transition runs at a time.
 		if (IsInvoking("OnLeaveCompleted"))
 			return;
-        MailPageItem mailItem = src.transform.parent.GetComponentInChildren<MailPageItem>();
+        MailPageItem mailItem = src.GetComponent<MailPageItem>();
         // The chosen mail is stored globally; MailContentPage reads it back through
         // Main.Instance.CurrentMail.
         CurrentMail = mailItem.Mail;
