@@ -61,6 +61,14 @@ namespace Game.Tests
 
         ContactInfo m_Helper;
 
+        /// <summary>A tap on the object named name once it is shown and has started, as a user waits for it.</summary>
+        static void TapWhenShown(string name, string failure)
+        {
+            Assert.True(RunUntil(delegate() { return GameObject.Find(name) != null; }), failure);
+            Run(0.5f);
+            Click(name);
+        }
+
         /// <summary>A finger down on the object at path, held, as the Player's press.</summary>
         static void Press(string path, int finger)
         {
@@ -139,9 +147,7 @@ namespace Game.Tests
             Run(1f);
             Assert.Equal("Bob", FindLabel("PlayerName"));
             Click("HelperOKButton");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("MessageBoxOK") != null; }), "no answer to the invitation");
-            Run(1f);
-            Click("MessageBoxOK");
+            TapWhenShown("MessageBoxOK", "no answer to the invitation");
             // The first stage asks once to rate the game; its first button goes on to the lobby.
             Run(1f);
             Assert.NotNull(GameObject.Find("MessageBoxOK"));
@@ -159,12 +165,8 @@ namespace Game.Tests
             StartFight();
 
             Click("HUD_LevelOption");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("GiveUpButton") != null; }), "no options");
-            Run(0.5f);
-            Click("GiveUpButton");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("QuitOKButton") != null; }), "no check");
-            Run(0.5f);
-            Click("QuitOKButton");
+            TapWhenShown("GiveUpButton", "no options");
+            TapWhenShown("QuitOKButton", "no check");
 
             // The lobby reports the loss; the server ends the level and gives nothing.
             Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage"; }), "no lobby");
@@ -216,18 +218,14 @@ namespace Game.Tests
 
             // The leader falls: the continue dialog offers a revive for ReviveFee gold.
             main.MainPC.SendMessage("OnKillOneself");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("ReviveButton") != null; }), "no continue dialog");
-            Run(0.5f);
-            Click("ReviveButton");
+            TapWhenShown("ReviveButton", "no continue dialog");
             Assert.True(RunUntil(delegate() { return GameObject.Find("HUD_ContinueGame") == null && main.MainPC.GetComponent<CharacterAttribute>().HP > 0; }), "no revive");
             Assert.Equal(gold - CommonData.Instance.GetRevivePrice(), GameApp.Instance.SelfData.GoldCoin);
 
             // Falling again and refusing the revive loses the level.
             Run(1f);
             main.MainPC.SendMessage("OnKillOneself");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("NoReviveButton") != null; }), "no second continue dialog");
-            Run(0.5f);
-            Click("NoReviveButton");
+            TapWhenShown("NoReviveButton", "no second continue dialog");
             Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage" && GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
             Assert.Null(GameObject.Find("BattleResultPage(Clone)"));
         }
