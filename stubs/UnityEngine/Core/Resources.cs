@@ -1,5 +1,5 @@
-// Stand-in of the Unity engine (UnityEngine.Resources): prefab descriptions and text files under <data folder>/Resources,
-// and a blank placeholder, named after the path's last part, for art that is not there.
+// Stand-in of the Unity engine (UnityEngine.Resources): prefab descriptions, text files and animation clip lengths (.anim)
+// under <data folder>/Resources, and a blank placeholder, named after the path's last part, for art that is not there.
 using System;
 using System.Collections.Generic;
 using System.IO;
