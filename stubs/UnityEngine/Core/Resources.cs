@@ -1,5 +1,6 @@
-// Stand-in of the Unity engine (UnityEngine.Resources): prefab descriptions, text files and animation clip lengths (.anim)
-// under <data folder>/Resources, and a blank placeholder, named after the path's last part, for art that is not there.
+// Stand-in of the Unity engine (UnityEngine.Resources): prefab descriptions, text files, animation clip lengths (.anim) and
+// materials (.mat, a blank one) under <data folder>/Resources, and a blank placeholder, named after the path's last part,
+// for art that is not there.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +43,8 @@ namespace UnityEngine
             }
             if ((type == null || type == typeof(AnimationClip)) && File.Exists(file + ".anim"))
                 return AnimationClip.Load(Path.GetFileName(path), File.ReadAllText(file + ".anim"));
+            if ((type == null || type == typeof(Material)) && File.Exists(file + ".mat"))
+                return Placeholder(path, typeof(Material));
             if (type == null || wantsText || type == typeof(Object))
             {
                 foreach (string ext in s_TextExtensions)
