@@ -89,6 +89,20 @@ namespace Game.Tests
         int m_Frame;
 
         /// <summary>
+        /// The fight played by FightStep for up to three minutes of the game's time, however fast the
+        /// machine runs it; true once it has left for the lobby.
+        /// </summary>
+        bool FightToTheLobby(ABFMainController main)
+        {
+            for (int frame = 0; frame < 30 * 180; frame++)
+            {
+                if (FightStep(main)) return true;
+                Engine.Step(1f / 30f);
+            }
+            return false;
+        }
+
+        /// <summary>
         /// One frame of a user's fight: the joystick held towards the nearest enemy and the attack
         /// button held down; true once the fight has left for the lobby.
         /// </summary>
@@ -125,7 +139,7 @@ namespace Game.Tests
             EnterStage(10011, m_Helper);
             ABFMainController main = StartFight();
 
-            Assert.True(RunUntil(delegate() { return FightStep(main); }), "no win");
+            Assert.True(FightToTheLobby(main), "no win");
 
             // Back in the lobby the result goes to the server and the result pages show what it applied.
             Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultPage(Clone)") != null; }), "no result page");
@@ -203,7 +217,7 @@ namespace Game.Tests
                 return main.IsLoadGameCompleted && main.GameState == GameState.InGame;
             }), "the saved fight did not resume");
 
-            Assert.True(RunUntil(delegate() { return FightStep(main); }), "no win");
+            Assert.True(FightToTheLobby(main), "no win");
             Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultPage(Clone)") != null; }), "no result page");
             Assert.Equal(exp + CommonData.Instance.LevelTable.Data[10011].m_Exp, GameApp.Instance.SelfData.Exp);
         }
