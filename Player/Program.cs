@@ -135,6 +135,8 @@ static class Program
                     UICamera.Notify(held, "OnPress", false);
                     UICamera.Notify(held, "OnClick", null);
                 }
+                // The finger's change is seen by a frame before the next command.
+                waitUntil = Time.realtimeSinceStartup + FrameTime;
                 return true;
             default:
                 Console.WriteLine("Player: commands are click <path>, type <path> <text>, press <path>, drag <path> <dx> <dy>, release <path>, dump, wait <seconds>, quit");
