@@ -882,22 +882,24 @@ namespace GameServer
         }
 
         /// <summary>
-        /// GameSetting "FeedingExpBonusChance": {"Good": [ratio, chance %], "Excellent": [...]}.
+        /// GameSetting "FeedingExpBonusChance": {"Good": [chance %, ratio %], "Excellent": [...]}; the
+        /// client's GameSettings.GetFeedCardRatio reads the ratios from the second places, so the
+        /// reply's ratio is 1 or one of those.
         /// </summary>
         private float _FeedRatio(bool gold)
         {
             JsonObject setting = m_Data.Setting("FeedingExpBonusChance") as JsonObject;
             JsonArray good = setting != null ? setting["Good"] as JsonArray : null;
             JsonArray excellent = setting != null ? setting["Excellent"] as JsonArray : null;
-            float goodRatio = good != null && good.Count > 1 ? (float)Wire.ToDouble(good[0], 1.5) : 1.5f;
-            float excellentRatio = excellent != null && excellent.Count > 1 ? (float)Wire.ToDouble(excellent[0], 2.0) : 2.0f;
+            float goodRatio = good != null && good.Count > 1 ? Wire.ToInt(good[1], 150) / 100f : 1.5f;
+            float excellentRatio = excellent != null && excellent.Count > 1 ? Wire.ToInt(excellent[1], 200) / 100f : 2.0f;
             int roll = m_Random.Next(100);
-            if (excellent != null && excellent.Count > 1 && roll < Wire.ToInt(excellent[1], 0))
+            if (excellent != null && excellent.Count > 1 && roll < Wire.ToInt(excellent[0], 0))
             {
                 return excellentRatio;
             }
             roll = m_Random.Next(100);
-            if (gold || (good != null && good.Count > 1 && roll < Wire.ToInt(good[1], 0)))
+            if (gold || (good != null && good.Count > 1 && roll < Wire.ToInt(good[0], 0)))
             {
                 return goodRatio;
             }
