@@ -728,6 +728,14 @@ namespace GameServer
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
+            // A locked (valuable) card is not sold.
+            foreach (CardState card in cards)
+            {
+                if (card.Valuable)
+                {
+                    return Wire.Fail(ErrorCode.Logical);
+                }
+            }
             int price = 0;
             int spirit = 0;
             foreach (CardState card in cards)
@@ -759,7 +767,9 @@ namespace GameServer
                 return Wire.Fail(ErrorCode.Logical);
             }
             List<CardState> materials = _OwnedCards(player, request.StrList("matIDs"), card.Id);
-            if (materials == null)
+            // The card ranks up at the maximum level of its card data (CardRankupPage's
+            // IsBasicMaxLevel).
+            if (materials == null || card.Level < m_Data.CardInt(card.InfoID, "MaxLevel", 10))
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
