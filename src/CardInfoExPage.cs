@@ -304,8 +304,8 @@ public class CardInfoExPage : UIPageManager.UIPage
                 Reiki[] reikis = { reiki, newReiki };
                 ReikiChooseBox chooseBox = ReikiChooseBox.Show(PagePanel.gameObject, reikis, delegate(int index)
                     {
-                        // Index 0 is the original spirit in the reikis array, so true means the
-                        // old one is kept.
+                        // index is the choice box's button: 0 is its OK button, which takes the
+                        // rolled spirit (the message's chooseNew).
                         GameApp.Instance.MsgHandler.ReikiChoose(reiki.CardID, reiki.m_index, index == 0, delegate(WebMsg chooseMsg)
                             {
                                 leftWidget.SetupResponse(chooseMsg);

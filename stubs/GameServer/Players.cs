@@ -439,13 +439,16 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The keys player/getSettings asks for: no feature flags, no night window, the arena's top
-        /// range and the feeding fees.
+        /// The keys player/getSettings asks for: the feature flags of the actions this server
+        /// serves (card/surpassCard: the card menu's surpass item), no night window, the arena's
+        /// top range and the feeding fees.
         /// </summary>
         private JsonNode _GetSettings(Request request, Account account)
         {
             JsonObject reply = Wire.Ok();
-            reply["Flags"] = new JsonArray();
+            JsonArray flags = new JsonArray();
+            flags.Add("CardSurpass");
+            reply["Flags"] = flags;
             reply["NightNotification"] = new JsonArray();
             reply["FBFeedContent"] = string.Empty;
             JsonArray topRange = new JsonArray();
@@ -1107,9 +1110,9 @@ namespace GameServer
             }
             string key = reiki.CardID + "#" + reiki.Index;
             ReikiState rolled;
-            // The client sends "new" = true when the first reiki of its choice box, the one the
-            // slot already had, is chosen (CardInfoExPage.LootReiki): false takes the rolled one.
-            if (!request.Bool("new", true) && player.LootedReikis.TryGetValue(key, out rolled))
+            // "new" is the client's chooseNew (MessageHandler.ReikiChoose): true takes the rolled
+            // reiki (the choice box's OK button), false keeps the slot's own.
+            if (request.Bool("new", false) && player.LootedReikis.TryGetValue(key, out rolled))
             {
                 reiki.SkillID = rolled.SkillID;
             }
