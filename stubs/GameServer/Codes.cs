@@ -202,6 +202,15 @@ namespace GameServer
         public const int ActivityPurchase = 6;
 
         /// <summary>
+        /// Activity "Type" of the card activities, each a factor in hundredths on the feed's exp,
+        /// the feed's fee, the rank-up's fee and the sale's price.
+        /// </summary>
+        public const int ActivityCardExp = 7;
+        public const int ActivityCardFeedFee = 8;
+        public const int ActivityCardRankupFee = 9;
+        public const int ActivityCardSalePrice = 10;
+
+        /// <summary>
         /// Skill "Type" of a reiki skill (SkillLvInfo.SkillType.Reiki, CalculateAttr.cs).
         /// </summary>
         public const int SkillTypeReiki = 4;

@@ -613,6 +613,16 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The factor of the card activity of this type open now (Activity table: the factor in
+        /// hundredths), as the client's ActivityData bonuses read it; 1 when none is open.
+        /// </summary>
+        private double _CardBonus(int activityType)
+        {
+            string[] row = _OpenActivity(activityType, 0);
+            return row != null ? Table.Cell(row, 8, 100) / 100.0 : 1.0;
+        }
+
+        /// <summary>
         /// Exp toward the card's next level (CardLevelData by its ExpType), up to its maximum level.
         /// </summary>
         private void _AddCardExp(CardState card, int exp)
@@ -747,6 +757,7 @@ namespace GameServer
                 spirit += m_Data.CardInt(card.InfoID, "SoldSpiritPower", 43);
                 _RemoveCard(player, card.Id);
             }
+            price = (int)(price * _CardBonus(TableValues.ActivityCardSalePrice));
             player.SilverCoin += price;
             player.SpiritPower += spirit;
             JsonObject reply = Wire.Ok();
@@ -789,7 +800,7 @@ namespace GameServer
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
-            int silverFee = recipe != null ? m_Data.Composite.Int(recipe, "Charge", 2, 0) : 0;
+            int silverFee = recipe != null ? Convert.ToInt32(_CardBonus(TableValues.ActivityCardRankupFee) * m_Data.Composite.Int(recipe, "Charge", 2, 0)) : 0;
             int goldFee = 0;
             List<int> given = new List<int>();
             foreach (CardState material in materials)
@@ -868,10 +879,11 @@ namespace GameServer
                 double value = (double)feed * material.Level * (m_Data.CardInt(material.InfoID, "Camp", 4) == camp ? 1.5 : 1.0);
                 exp += Convert.ToInt32(value);
             }
+            exp = Convert.ToInt32(exp * _CardBonus(TableValues.ActivityCardExp));
             int rank = m_Data.CardInt(card.InfoID, "Rank", 7);
             int quality = m_Data.CardInt(card.InfoID, "Quality", 9);
             int baseFee = (int)Math.Pow(rank + 0.5f, 1.0f + 0.05f * quality) * 25;
-            int silverFee = gold ? 0 : baseFee * card.Level * materials.Count;
+            int silverFee = gold ? 0 : Convert.ToInt32(baseFee * card.Level * materials.Count * _CardBonus(TableValues.ActivityCardFeedFee));
             int goldFee = gold ? _GoldFeedFee() : 0;
             if (player.SilverCoin < silverFee || player.GoldCoin < goldFee)
             {
