@@ -440,15 +440,13 @@ namespace GameServer
 
         /// <summary>
         /// The keys player/getSettings asks for: the feature flags of the actions this server
-        /// serves (card/surpassCard: the card menu's surpass item), no night window, the arena's
-        /// top range and the feeding fees.
+        /// serves (the quick battle, and card/surpassCard: the card menu's surpass item), no night
+        /// window, the arena's top range and the feeding fees.
         /// </summary>
         private JsonNode _GetSettings(Request request, Account account)
         {
             JsonObject reply = Wire.Ok();
-            JsonArray flags = new JsonArray();
-            flags.Add("CardSurpass");
-            reply["Flags"] = flags;
+            reply["Flags"] = new JsonArray("QuickBattle", "CardSurpass");
             reply["NightNotification"] = new JsonArray();
             reply["FBFeedContent"] = string.Empty;
             JsonArray topRange = new JsonArray();
