@@ -439,13 +439,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The keys player/getSettings asks for: the quick battle feature flag, no night window, the
-        /// arena's top range and the feeding fees.
+        /// The keys player/getSettings asks for: the feature flags of the actions this server
+        /// serves (the quick battle, and card/surpassCard: the card menu's surpass item), no night
+        /// window, the arena's top range and the feeding fees.
         /// </summary>
         private JsonNode _GetSettings(Request request, Account account)
         {
             JsonObject reply = Wire.Ok();
-            reply["Flags"] = new JsonArray("QuickBattle");
+            reply["Flags"] = new JsonArray("QuickBattle", "CardSurpass");
             reply["NightNotification"] = new JsonArray(22, 7);
             reply["FBFeedContent"] = string.Empty;
             JsonArray topRange = new JsonArray();
@@ -610,6 +611,16 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The factor of the card activity of this type open now (Activity table: the factor in
+        /// hundredths), as the client's ActivityData bonuses read it; 1 when none is open.
+        /// </summary>
+        private double _CardBonus(int activityType)
+        {
+            string[] row = _OpenActivity(activityType, 0);
+            return row != null ? Table.Cell(row, 8, 100) / 100.0 : 1.0;
+        }
+
+        /// <summary>
         /// Exp toward the card's next level (CardLevelData by its ExpType), up to its maximum level.
         /// </summary>
         private void _AddCardExp(CardState card, int exp)
@@ -728,6 +739,14 @@ namespace GameServer
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
+            // A locked (valuable) card is not sold.
+            foreach (CardState card in cards)
+            {
+                if (card.Valuable)
+                {
+                    return Wire.Fail(ErrorCode.Logical);
+                }
+            }
             int price = 0;
             int spirit = 0;
             foreach (CardState card in cards)
@@ -736,6 +755,7 @@ namespace GameServer
                 spirit += m_Data.CardInt(card.InfoID, "SoldSpiritPower", 43);
                 _RemoveCard(player, card.Id);
             }
+            price = (int)(price * _CardBonus(TableValues.ActivityCardSalePrice));
             player.SilverCoin += price;
             player.SpiritPower += spirit;
             JsonObject reply = Wire.Ok();
@@ -759,7 +779,9 @@ namespace GameServer
                 return Wire.Fail(ErrorCode.Logical);
             }
             List<CardState> materials = _OwnedCards(player, request.StrList("matIDs"), card.Id);
-            if (materials == null)
+            // The card ranks up at the maximum level of its card data (CardRankupPage's
+            // IsBasicMaxLevel).
+            if (materials == null || card.Level < m_Data.CardInt(card.InfoID, "MaxLevel", 10))
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
@@ -776,7 +798,7 @@ namespace GameServer
             {
                 return Wire.Fail(ErrorCode.Logical);
             }
-            int silverFee = recipe != null ? m_Data.Composite.Int(recipe, "Charge", 2, 0) : 0;
+            int silverFee = recipe != null ? Convert.ToInt32(_CardBonus(TableValues.ActivityCardRankupFee) * m_Data.Composite.Int(recipe, "Charge", 2, 0)) : 0;
             int goldFee = 0;
             List<int> given = new List<int>();
             foreach (CardState material in materials)
@@ -855,10 +877,11 @@ namespace GameServer
                 double value = (double)feed * material.Level * (m_Data.CardInt(material.InfoID, "Camp", 4) == camp ? 1.5 : 1.0);
                 exp += Convert.ToInt32(value);
             }
+            exp = Convert.ToInt32(exp * _CardBonus(TableValues.ActivityCardExp));
             int rank = m_Data.CardInt(card.InfoID, "Rank", 7);
             int quality = m_Data.CardInt(card.InfoID, "Quality", 9);
             int baseFee = (int)Math.Pow(rank + 0.5f, 1.0f + 0.05f * quality) * 25;
-            int silverFee = gold ? 0 : baseFee * card.Level * materials.Count;
+            int silverFee = gold ? 0 : Convert.ToInt32(baseFee * card.Level * materials.Count * _CardBonus(TableValues.ActivityCardFeedFee));
             int goldFee = gold ? _GoldFeedFee() : 0;
             if (player.SilverCoin < silverFee || player.GoldCoin < goldFee)
             {
@@ -882,22 +905,24 @@ namespace GameServer
         }
 
         /// <summary>
-        /// GameSetting "FeedingExpBonusChance": {"Good": [ratio, chance %], "Excellent": [...]}.
+        /// GameSetting "FeedingExpBonusChance": {"Good": [chance %, ratio %], "Excellent": [...]}; the
+        /// client's GameSettings.GetFeedCardRatio reads the ratios from the second places, so the
+        /// reply's ratio is 1 or one of those.
         /// </summary>
         private float _FeedRatio(bool gold)
         {
             JsonObject setting = m_Data.Setting("FeedingExpBonusChance") as JsonObject;
             JsonArray good = setting != null ? setting["Good"] as JsonArray : null;
             JsonArray excellent = setting != null ? setting["Excellent"] as JsonArray : null;
-            float goodRatio = good != null && good.Count > 1 ? (float)Wire.ToDouble(good[0], 1.5) : 1.5f;
-            float excellentRatio = excellent != null && excellent.Count > 1 ? (float)Wire.ToDouble(excellent[0], 2.0) : 2.0f;
+            float goodRatio = good != null && good.Count > 1 ? Wire.ToInt(good[1], 150) / 100f : 1.5f;
+            float excellentRatio = excellent != null && excellent.Count > 1 ? Wire.ToInt(excellent[1], 200) / 100f : 2.0f;
             int roll = m_Random.Next(100);
-            if (excellent != null && excellent.Count > 1 && roll < Wire.ToInt(excellent[1], 0))
+            if (excellent != null && excellent.Count > 1 && roll < Wire.ToInt(excellent[0], 0))
             {
                 return excellentRatio;
             }
             roll = m_Random.Next(100);
-            if (gold || (good != null && good.Count > 1 && roll < Wire.ToInt(good[1], 0)))
+            if (gold || (good != null && good.Count > 1 && roll < Wire.ToInt(good[0], 0)))
             {
                 return goodRatio;
             }
@@ -1095,9 +1120,9 @@ namespace GameServer
             }
             string key = reiki.CardID + "#" + reiki.Index;
             ReikiState rolled;
-            // The client sends "new" = true when the first reiki of its choice box, the one the
-            // slot already had, is chosen (CardInfoExPage.LootReiki): false takes the rolled one.
-            if (!request.Bool("new", true) && player.LootedReikis.TryGetValue(key, out rolled))
+            // "new" is the client's chooseNew (MessageHandler.ReikiChoose): true takes the rolled
+            // reiki (the choice box's OK button), false keeps the slot's own.
+            if (request.Bool("new", false) && player.LootedReikis.TryGetValue(key, out rolled))
             {
                 reiki.SkillID = rolled.SkillID;
             }

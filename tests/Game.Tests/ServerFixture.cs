@@ -149,11 +149,11 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage" && GameObject.Find("Name") != null; }), "no lobby");
         }
 
-        /// <summary>A tap on the active object at path, as the Player's click.</summary>
+        /// <summary>A tap on the active object at path, as the Player's click once the object shows (a reply may bring it).</summary>
         protected static void Click(string path)
         {
+            Assert.True(RunUntil(delegate() { return GameObject.Find(path) != null; }), "no active " + path);
             GameObject target = GameObject.Find(path);
-            Assert.True(target != null, "no active " + path);
             UICamera.Notify(target, "OnPress", true);
             UICamera.Notify(target, "OnPress", false);
             UICamera.Notify(target, "OnClick", null);
@@ -162,8 +162,8 @@ namespace Game.Tests
         /// <summary>Text typed into the input at path and submitted, as the Player's type.</summary>
         protected static void Type(string path, string text)
         {
+            Assert.True(RunUntil(delegate() { return GameObject.Find(path) != null; }), "no active " + path);
             GameObject target = GameObject.Find(path);
-            Assert.True(target != null, "no active " + path);
             UICamera.Notify(target, "OnSelect", true);
             UICamera.Notify(target, "OnInput", text + "\n");
         }

@@ -44,12 +44,12 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>The mail list's item whose subject is subject, or null.</summary>
-        static string MailItem(string subject)
+        /// <summary>The mail list's item whose label child reads text (mails of one second come in any order), or null.</summary>
+        static string MailItem(string child, string text)
         {
             for (int i = 0; GameObject.Find("MailPageItem" + i) != null; i++)
             {
-                if (Label("MailPageItem" + i, "Subject") == subject) return "MailPageItem" + i;
+                if (Label("MailPageItem" + i, child) == text) return "MailPageItem" + i;
             }
             return null;
         }
@@ -98,7 +98,7 @@ namespace Game.Tests
             Tap("MessageBoxOK");
             Tap("MailListPage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail");
-            Tap(MailItem("Promotion"));
+            Tap(MailItem("Subject", "Promotion"));
             Assert.Equal("Promotion", Main.Instance.CurrentMail.Title);
             Click("GetButton");
             Assert.True(RunUntil(delegate() { return GameObject.Find("GetButton") == null; }), "the attachment was not taken");
@@ -148,7 +148,7 @@ namespace Game.Tests
 
             Tap("MailListPage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail of the request");
-            Assert.Equal("Bob", Label("MailPageItem0", "Name"));
+            Assert.NotNull(MailItem("Name", "Bob"));
         }
         [Fact]
         public void AnArenaFightAgainstAnotherPlayerSpendsVitalityAndItsWinAddsHonor()
