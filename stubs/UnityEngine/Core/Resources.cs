@@ -33,7 +33,7 @@ namespace UnityEngine
 
         static Object LoadFile(string path, Type type)
         {
-            string file = Path.Combine(Root, path);
+            string file = AnyCase(Path.Combine(Root, path));
             bool wantsText = type != null && typeof(TextAsset).IsAssignableFrom(type);
             if (!wantsText && File.Exists(file + ".prefab"))
             {
@@ -53,6 +53,17 @@ namespace UnityEngine
                 if (wantsText) return null;
             }
             return Placeholder(path, type);
+        }
+
+        /// <summary>The file's path as the folder spells it: Unity finds a resource whatever the case of its path.</summary>
+        static string AnyCase(string file)
+        {
+            string dir = Path.GetDirectoryName(file);
+            if (!Directory.Exists(dir)) return file;
+            foreach (string f in Directory.GetFiles(dir, Path.GetFileName(file) + ".*", new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive }))
+                if (string.Equals(Path.GetFileNameWithoutExtension(f), Path.GetFileName(file), StringComparison.OrdinalIgnoreCase))
+                    return Path.Combine(dir, Path.GetFileNameWithoutExtension(f));
+            return file;
         }
 
         /// <summary>A blank stand-in for art that this build does not hold.</summary>
