@@ -147,8 +147,8 @@ namespace Game.Tests
             Assert.Equal(bobID, GameApp.Instance.SelfData.Friends.ToList()[0].ID);
 
             Tap("MailListPage");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail of the request");
-            Assert.Equal("Bob", Label("MailPageItem0", "Name"));
+            Assert.True(RunUntil(delegate() { return MailItem("Friend request") != null; }), "no mail of the request");
+            Assert.Equal("Bob", Label(MailItem("Friend request"), "Name"));
         }
         [Fact]
         public void AnArenaFightAgainstAnotherPlayerSpendsVitalityAndItsWinAddsHonor()

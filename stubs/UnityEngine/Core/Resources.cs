@@ -33,7 +33,7 @@ namespace UnityEngine
 
         static Object LoadFile(string path, Type type)
         {
-            string file = Path.Combine(Root, path);
+            string file = Resolve(path);
             bool wantsText = type != null && typeof(TextAsset).IsAssignableFrom(type);
             if (!wantsText && File.Exists(file + ".prefab"))
             {
@@ -53,6 +53,19 @@ namespace UnityEngine
                 if (wantsText) return null;
             }
             return Placeholder(path, type);
+        }
+
+        /// <summary>The file's path without extension as the folder spells it: Unity's Resources paths are case insensitive.</summary>
+        static string Resolve(string path)
+        {
+            string file = Path.Combine(Root, path);
+            string dir = Path.GetDirectoryName(file);
+            EnumerationOptions options = new EnumerationOptions();
+            options.MatchCasing = MatchCasing.CaseInsensitive;
+            if (Directory.Exists(dir))
+                foreach (string found in Directory.GetFiles(dir, Path.GetFileName(file) + ".*", options))
+                    return found.Substring(0, file.Length);
+            return file;
         }
 
         /// <summary>A blank stand-in for art that this build does not hold.</summary>
