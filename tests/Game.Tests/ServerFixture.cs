@@ -147,6 +147,11 @@ namespace Game.Tests
             Run(2f);
             Click("OKButton");
             Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage" && GameObject.Find("Name") != null; }), "no lobby");
+            // With no tutorial, a new player's lobby opens on the day's gift, once its reply is in.
+            if (System.Array.IndexOf(flags, "SkipTraining") >= 0)
+            {
+                Assert.True(RunUntil(delegate() { return GameObject.Find("DailyRewardBox(Clone)") != null; }), "no daily reward page");
+            }
         }
 
         /// <summary>A tap on the active object at path, as the Player's click once the object shows (a reply may bring it).</summary>
