@@ -197,10 +197,16 @@ namespace GameServer
                     break;
                 case ProductType.RecoverStamina:
                     price = m_Data.SettingInt("StaminaRecoveryPrice", null, 10);
+                    // As StoreSimplePage offers it: the level's maximum (at least the lower bound), up to StaminaMax.
+                    int stamina = Math.Max(_MaxStamina(player.Level), m_Data.SettingInt("StaminaRecoveryLowerBound", null, 0));
+                    if (result == PurchaseProductResult.OK && player.Stamina + stamina > m_Data.SettingInt("StaminaMax", null, int.MaxValue))
+                    {
+                        result = PurchaseProductResult.MaxCapacity;
+                    }
                     result = _Pay(player, price, result);
                     if (result == PurchaseProductResult.OK)
                     {
-                        player.Stamina += m_Data.SettingInt("StaminaRecovery", null, _MaxStamina(player.Level));
+                        player.Stamina += stamina;
                         player.StaminaTime = Wire.Now();
                     }
                     param1 = player.StaminaTime;
@@ -212,6 +218,10 @@ namespace GameServer
                     break;
                 case ProductType.RecoverAllVitality:
                     price = m_Data.SettingInt("VitalityRecoveryPrice", null, 10);
+                    if (result == PurchaseProductResult.OK && player.Vitality >= _MaxVitality(player.Level))
+                    {
+                        result = PurchaseProductResult.MaxCapacity;
+                    }
                     result = _Pay(player, price, result);
                     if (result == PurchaseProductResult.OK)
                     {

@@ -57,6 +57,7 @@ namespace UnityEngine
             if (type == null || type == typeof(Object))
             {
                 if (path.IndexOf("Texture", StringComparison.OrdinalIgnoreCase) >= 0) type = typeof(Texture2D);
+                else if (path.IndexOf("_Animation/", StringComparison.OrdinalIgnoreCase) >= 0) type = typeof(AnimationClip);
                 else if (path.StartsWith("Sound", StringComparison.OrdinalIgnoreCase)) type = typeof(AudioClip);
                 else type = typeof(GameObject);
             }
