@@ -135,9 +135,12 @@ public class StorePage : UIPageManager.UIPage
 		};
 
 		itemData = new List<ItemData>(items);
-		// This entry is the only one with an Action handler, so clicking it opens the offer wall
-		// instead of pushing a page.
+		// This entry and the coffee's have an Action handler, so clicking one calls it instead of
+		// pushing a page.
 		itemData.Add( new ItemData(++displayIndex, 5000606, ShowOfferWall_Tapjoy, null) );
+		// The coffee event that DayPassPage found open is taken here.
+		if( Game.GameApp.Instance.Event_ACupOfCoffee )
+			itemData.Add( new ItemData(++displayIndex, 5000607, Event_ACupOfCoffee, null) );
 	}
 
 	public override string	Name	{	get	{ return "StorePage"; }	}

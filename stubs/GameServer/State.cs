@@ -51,6 +51,10 @@ namespace GameServer
         public long ReikiLootTime;
         public long StaminaPackageTime;
         public bool NewbieGacha;
+        /// <summary>
+        /// The day (Wire.Day) the player last took the cup of coffee, -1 for never.
+        /// </summary>
+        public long CoffeeDay = -1;
 
         /// <summary>
         /// Cards by id (a GUID text), in the order they were got.

@@ -579,17 +579,30 @@ namespace GameServer
             return reply;
         }
 
+        /// <summary>
+        /// The cup of coffee is open while the player has not taken the day's cup.
+        /// </summary>
         private JsonNode _CoffeeEvent(Request request, Account account)
         {
             JsonObject reply = Wire.Ok();
-            reply["eventEnable"] = false;
+            reply["eventEnable"] = account.Player.CoffeeDay != Wire.Day(Wire.Now());
             return reply;
         }
 
+        /// <summary>
+        /// Takes the day's cup once: the reply names the page of its coupon (the player and the
+        /// day); a second cup the same day is refused.
+        /// </summary>
         private JsonNode _ReceiveCoffee(Request request, Account account)
         {
+            long today = Wire.Day(Wire.Now());
+            if (account.Player.CoffeeDay == today)
+            {
+                return Wire.Fail(ErrorCode.Logical);
+            }
+            account.Player.CoffeeDay = today;
             JsonObject reply = Wire.Ok();
-            reply["resultURl"] = string.Empty;
+            reply["resultURl"] = Url + "coffee/" + account.Id.ToString(CultureInfo.InvariantCulture) + "-" + today.ToString(CultureInfo.InvariantCulture);
             return reply;
         }
 
