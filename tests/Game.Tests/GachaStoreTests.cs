@@ -70,6 +70,10 @@ namespace Game.Tests
 
             Click("MapPoint1");
             Assert.True(RunUntil(delegate() { return GameObject.Find("care_show") != null; }), "the drawn card is not shown");
+            Run(3f);
+            Click("Screen");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("CardInfoExPagePanel") != null; }), "no card info");
+            Assert.Same(Self.CardAlbum[bought.m_CardList[0].ID], Main.Instance.InfoPageCard);
         }
 
         [Fact]
