@@ -46,8 +46,8 @@ namespace GameServer
             _Route("store/getEvents", Need.Player, _EmptyList);
             _Route("store/gatewayFlush", Need.Player, _GatewayFlush);
             _Route("store/gatewayOrderPage", Need.Player, _GatewayOrderPage);
-            _Route("store/gatPrepaidEvent", Need.Player, _EmptyList);
-            _Route("store/getPrepaidRecord", Need.Player, _EmptyList);
+            _Route("store/gatPrepaidEvent", Need.Player, _GetPrepaidEvents);
+            _Route("store/getPrepaidRecord", Need.Player, _GetPrepaidRecords);
             _Route("store/getPrepaidGift", Need.Player, _NoSuchEvent);
             _Route("card/getGacha", Need.Player, _BuyGacha);
             _Route("card/newbieGachaRecord", Need.Player, _NewbieGachaRecord);
@@ -323,6 +323,70 @@ namespace GameServer
                 break;
             }
             return reply;
+        }
+
+        // Prepaid gifts (PrepaidEvent table: ID, StartTime, EndTime, Threshold1-6; PrepaidReward
+        // table: EventID, Threshold 1-6, AttachmentType, AttachmentID, AttachmentAmount, Title)
+
+        /// <summary>
+        /// The prepaid events of the table with the gifts of each threshold.
+        /// </summary>
+        private JsonNode _GetPrepaidEvents(Request request, Account account)
+        {
+            JsonArray list = new JsonArray();
+            foreach (string[] row in m_Data.PrepaidEvent.Rows)
+            {
+                JsonObject ev = new JsonObject();
+                ev["eventID"] = row[0];
+                ev["start_time"] = Wire.Iso(_ActivityTime(row, 1, DateTimeOffset.MinValue));
+                ev["end_time"] = Wire.Iso(_ActivityTime(row, 2, DateTimeOffset.MaxValue));
+                for (int i = 1; i <= 6; i++)
+                {
+                    ev["threshold" + i] = Table.Cell(row, 2 + i, 0);
+                }
+                JsonArray rewards = new JsonArray();
+                foreach (string[] gift in m_Data.PrepaidReward.Rows)
+                {
+                    if (gift[0] != row[0])
+                    {
+                        continue;
+                    }
+                    JsonObject reward = new JsonObject();
+                    reward["BelongThresholdIndex"] = Table.Cell(gift, 1, 0);
+                    reward["SenderID"] = -1;
+                    reward["ReceiverID"] = account.Id;
+                    reward["Title"] = gift.Length > 5 ? gift[5] : string.Empty;
+                    reward["Context"] = string.Empty;
+                    reward["AttachmentType"] = Table.Cell(gift, 2, AttachmentKind.None);
+                    reward["AttachmentID"] = Table.Cell(gift, 3, 0);
+                    reward["AttachmentAmount"] = Table.Cell(gift, 4, 0);
+                    rewards.Add(reward);
+                }
+                ev["rewards"] = rewards;
+                list.Add(ev);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// The player's gold prepaid in each event and the gifts taken: none, as no purchase of gold
+        /// is ever paid here.
+        /// </summary>
+        private JsonNode _GetPrepaidRecords(Request request, Account account)
+        {
+            JsonArray list = new JsonArray();
+            foreach (string[] row in m_Data.PrepaidEvent.Rows)
+            {
+                JsonObject record = new JsonObject();
+                record["eventID"] = row[0];
+                record["goldPrepaid"] = 0;
+                for (int i = 1; i <= 6; i++)
+                {
+                    record["giftRecord" + i] = 0;
+                }
+                list.Add(record);
+            }
+            return list;
         }
 
         // Gacha

@@ -160,6 +160,8 @@ namespace GameServer
         public readonly Table ReikiCharge;
         public readonly Table OnlineGift;
         public readonly Table Activity;
+        public readonly Table PrepaidEvent;
+        public readonly Table PrepaidReward;
         /// <summary>
         /// The Activity table as text: activity/getEvents sends it to the client.
         /// </summary>
@@ -183,6 +185,8 @@ namespace GameServer
             ReikiCharge = Table.Load(folder, "ReikiCharge");
             OnlineGift = Table.Load(folder, "OnlineGift");
             Activity = Table.Load(folder, "Activity");
+            PrepaidEvent = Table.Load(folder, "PrepaidEvent");
+            PrepaidReward = Table.Load(folder, "PrepaidReward");
             if (File.Exists(Path.Combine(folder, "Activity.txt")))
             {
                 ActivityText = File.ReadAllText(Path.Combine(folder, "Activity.txt"));

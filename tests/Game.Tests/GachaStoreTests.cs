@@ -178,6 +178,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStoresGiftButtonShowsThePrepaidEventsThresholdsAndGifts()
+        {
+            EnterLobby("Gifts", "SkipTraining");
+            PrepaidEvent ev = GameApp.Instance.ActivityData.GetAvailablePrepaidEvent();
+            Assert.NotNull(ev);
+
+            Click("StorePage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("PrepaidGiftButton") != null && GameObject.Find("PrepaidGiftButton").GetComponent<BoxCollider>() != null; }), "no gift button");
+            Click("PrepaidGiftButton");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("Threshold6") != null; }), "no gift page");
+
+            Assert.Equal(ev.thresholds[5].ToString(), FindLabel("Threshold6"));
+            Assert.Equal(string.Format(MainUIGeneral.FormatString(5001254), ev.thresholds[0]), FindLabel("GiftInfo"));
+            int gifts = 0;
+            foreach (System.Collections.Generic.List<PrepaidReward> rewards in ev.rewards) gifts += rewards.Count;
+            Assert.Equal(gifts, GameObject.FindObjectsOfType<CardButton>().Length);
+        }
+
+        [Fact]
         public void TheCupOfCoffeeIsTakenOnceADay()
         {
             EnterLobby("Coffee", "SkipTraining");
