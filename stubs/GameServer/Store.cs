@@ -5,8 +5,9 @@
 // products bought with gold (capacity, stamina, vitality, revive, silver) and gacha work from the
 // player's coins and GameSetting's prices. Purchases of gold through a store receipt (App Store,
 // Google Play, TStore, CHT, TWM, UC, Baidu, the payment gateway) are answered unpaid: no receipt is
-// verified and no gold is granted. Activities are the rows of the Activity table; there are no
-// store, prepaid or online events and no bulletins: their lists are empty.
+// verified and no gold is granted. Activities are the rows of the Activity table, prepaid events
+// those of the PrepaidEvent table; there are no store or online events and no bulletins: their
+// lists are empty. The cup of coffee is one a day.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -336,14 +337,9 @@ namespace GameServer
             JsonArray list = new JsonArray();
             foreach (string[] row in m_Data.PrepaidEvent.Rows)
             {
-                JsonObject ev = new JsonObject();
-                ev["eventID"] = row[0];
+                JsonObject ev = _PrepaidEventJson(row, "threshold", 3);
                 ev["start_time"] = Wire.Iso(_ActivityTime(row, 1, DateTimeOffset.MinValue));
                 ev["end_time"] = Wire.Iso(_ActivityTime(row, 2, DateTimeOffset.MaxValue));
-                for (int i = 1; i <= 6; i++)
-                {
-                    ev["threshold" + i] = Table.Cell(row, 2 + i, 0);
-                }
                 JsonArray rewards = new JsonArray();
                 foreach (string[] gift in m_Data.PrepaidReward.Rows)
                 {
@@ -377,16 +373,26 @@ namespace GameServer
             JsonArray list = new JsonArray();
             foreach (string[] row in m_Data.PrepaidEvent.Rows)
             {
-                JsonObject record = new JsonObject();
-                record["eventID"] = row[0];
+                JsonObject record = _PrepaidEventJson(row, "giftRecord", -1);
                 record["goldPrepaid"] = 0;
-                for (int i = 1; i <= 6; i++)
-                {
-                    record["giftRecord" + i] = 0;
-                }
                 list.Add(record);
             }
             return list;
+        }
+
+        /// <summary>
+        /// The event's id and six numbers named name1 to name6: the row's cells from column on, or
+        /// zeros when column is -1.
+        /// </summary>
+        private static JsonObject _PrepaidEventJson(string[] row, string name, int column)
+        {
+            JsonObject json = new JsonObject();
+            json["eventID"] = row[0];
+            for (int i = 1; i <= 6; i++)
+            {
+                json[name + i] = column < 0 ? 0 : Table.Cell(row, column + i - 1, 0);
+            }
+            return json;
         }
 
         // Gacha
