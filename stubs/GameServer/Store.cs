@@ -427,7 +427,7 @@ namespace GameServer
             Player player = account.Player;
             int type = request.Int("gachatype", -1);
             int num = request.Int("num", 1);
-            List<int> pool = m_Data.CardIDs();
+            List<int> pool = _GachaPool(type);
             if (type < 0 || type >= GachaType.Names.Length || num <= 0 || pool.Count == 0 || (type == GachaType.Newbie && player.NewbieGacha))
             {
                 return Wire.Fail(ErrorCode.Logical);
@@ -481,6 +481,29 @@ namespace GameServer
             reply["cardlist"] = _CardsJson(cards);
             reply["reikies"] = _ReikisJson(reikis);
             return reply;
+        }
+
+        /// <summary>
+        /// The cards a gacha draws from: generals for the general and newbie draws, equipment for the
+        /// equipment draw, any card for the others.
+        /// </summary>
+        private List<int> _GachaPool(int type)
+        {
+            List<int> pool = m_Data.CardIDs();
+            if (type != GachaType.General && type != GachaType.Newbie && type != GachaType.Equipment)
+            {
+                return pool;
+            }
+            bool general = type != GachaType.Equipment;
+            List<int> kind = new List<int>();
+            foreach (int id in pool)
+            {
+                if ((m_Data.CardInt(id, "Type", 3) == TableValues.CardTypeGeneral) == general)
+                {
+                    kind.Add(id);
+                }
+            }
+            return kind;
         }
 
         private JsonNode _NewbieGachaRecord(Request request, Account account)

@@ -63,6 +63,7 @@ namespace Game.Tests
 
             Assert.Equal((int)GachaType.Newbie, bought.m_GachaType);
             Assert.Single(bought.m_CardList);
+            Assert.Equal(CardType.General, bought.m_CardList[0].Info.Type);
             Assert.Equal(cards + 1, Self.CardAlbum.Count);
             Assert.True(Self.CardAlbum.ContainsKey(bought.m_CardList[0].ID));
             Assert.Equal(gold - CommonData.Instance.GetGachaData(GachaType.Newbie).fees[0].price, Self.GoldCoin);
