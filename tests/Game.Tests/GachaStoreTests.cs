@@ -201,11 +201,17 @@ namespace Game.Tests
         public void TheCupOfCoffeeIsTakenOnceADay()
         {
             EnterLobby("Coffee", "SkipTraining");
-            Event_ACupOfCoffee asked = null;
-            // The day's events, as DayPassPage asks for them.
-            GameApp.Instance.MsgHandler.Event_ACupOfCoffee(delegate(WebMsg msg) { asked = (Event_ACupOfCoffee)msg; });
-            Assert.True(RunUntil(delegate() { return asked != null; }));
-            Assert.True(asked.EventEnable);
+            // A day passes: the game's clock is on the next day, as a resume syncs it, and the next
+            // lobby page refreshes the day's events.
+            ServerTime.Initialize(ServerTime.Now.AddDays(1));
+            Click("GachaPage");
+            Assert.True(RunUntil(MessageShown), "no new day");
+            Run(0.5f);
+            Click("MessageBoxOK");
+            Assert.True(RunUntil(delegate() { return FindLabel("Information") == CommonData.Instance.TranslatedString(5006112); }), "no refresh");
+            Assert.True(GameApp.Instance.Event_ACupOfCoffee);
+            Click("MessageBoxOK");
+            Run(1f);
 
             Assert.Equal(CommonData.Instance.TranslatedString(5000607), FindLabelAfterStore(StoreItems + "1/Label"));
             Click(StoreItems + "1/Button");
@@ -217,7 +223,7 @@ namespace Game.Tests
             Run(0.5f);
             Assert.Equal(CommonData.Instance.TranslatedString(5000075), FindLabel("Information"));
 
-            asked = null;
+            Event_ACupOfCoffee asked = null;
             GameApp.Instance.MsgHandler.Event_ACupOfCoffee(delegate(WebMsg msg) { asked = (Event_ACupOfCoffee)msg; });
             Assert.True(RunUntil(delegate() { return asked != null; }));
             Assert.False(asked.EventEnable);
