@@ -118,8 +118,8 @@ public class StorePage : UIPageManager.UIPage
 
 	void SetItemData()
 	{
-		// Starts at -1 so the pre-increment gives the first item index 0. The nine entries get
-		// indices 0 to 8, which is the order the sort function keeps.
+		// Starts at -1 so the pre-increment gives the first item index 0. The entries get indices
+		// from 0 in the order listed, which is the order the sort function keeps.
 		int		displayIndex	= -1;
 
 		ItemData[]	items = new ItemData[]
