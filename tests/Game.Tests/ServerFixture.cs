@@ -154,6 +154,26 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// The day's first lobby pages passed as a user taps them: the gift page's button takes the gift and
+        /// goes on, then each bulletin's OK until the news closes.
+        /// </summary>
+        protected static void PassIntroPages()
+        {
+            if (GameObject.Find("DailyRewardBox(Clone)") != null)
+            {
+                Click("button");
+                Run(1f);
+                Click("button");
+            }
+            Assert.True(RunUntil(delegate() { return GameObject.Find("OnlineAnnouncementContents") != null; }), "no news");
+            while (GameObject.Find("OnlineAnnouncementContents") != null)
+            {
+                Click("OKButton");
+                Run(1f);
+            }
+        }
+
         /// <summary>A tap on the active object at path, as the Player's click once the object shows (a reply may bring it).</summary>
         protected static void Click(string path)
         {
