@@ -1,6 +1,6 @@
 // The start: plays the Unity player's part. It loads the first scene on the engine stand-in, runs frames at about
 // 30 a second, and between frames takes the phone's screen and finger from standard input:
-//   click <path>          the object's OnClick
+//   click <path>          the object's OnClick (the path may hold spaces, as "New Game Object")
 //   type <path> <text>    fills the object's input and submits it
 //   dump                  the active objects, with each label's text and sprite's name
 //   wait <seconds>        runs frames for that long before the next command
@@ -62,7 +62,7 @@ static class Program
     {
         if (command.Length == 0) return true;
         Console.WriteLine("> " + command);
-        string[] parts = command.Split(new char[] { ' ' }, 3);
+        string[] parts = command.Split(new char[] { ' ' }, command.StartsWith("click ") ? 2 : 3);
         switch (parts[0])
         {
             case "quit":
