@@ -141,12 +141,11 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage" && GameObject.Find("Name") != null; }), "no lobby");
         }
 
-        /// <summary>A tap on the active object at path, as the Player's click: none on a collider that is off.</summary>
+        /// <summary>A tap on the active object at path, as the Player's click.</summary>
         protected static void Click(string path)
         {
             GameObject target = GameObject.Find(path);
             Assert.True(target != null, "no active " + path);
-            if (target.collider != null && !target.collider.enabled) return;
             UICamera.Notify(target, "OnPress", true);
             UICamera.Notify(target, "OnPress", false);
             UICamera.Notify(target, "OnClick", null);
