@@ -5,8 +5,9 @@
 // products bought with gold (capacity, stamina, vitality, revive, silver) and gacha work from the
 // player's coins and GameSetting's prices. Purchases of gold through a store receipt (App Store,
 // Google Play, TStore, CHT, TWM, UC, Baidu, the payment gateway) are answered unpaid: no receipt is
-// verified and no gold is granted. Activities are the rows of the Activity table; there are no
-// store, prepaid or online events and no bulletins: their lists are empty.
+// verified and no gold is granted. Activities are the rows of the Activity table, prepaid events
+// those of the PrepaidEvent table; there are no store or online events and no bulletins: their
+// lists are empty. The cup of coffee is one a day.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,8 +47,8 @@ namespace GameServer
             _Route("store/getEvents", Need.Player, _EmptyList);
             _Route("store/gatewayFlush", Need.Player, _GatewayFlush);
             _Route("store/gatewayOrderPage", Need.Player, _GatewayOrderPage);
-            _Route("store/gatPrepaidEvent", Need.Player, _EmptyList);
-            _Route("store/getPrepaidRecord", Need.Player, _EmptyList);
+            _Route("store/gatPrepaidEvent", Need.Player, _GetPrepaidEvents);
+            _Route("store/getPrepaidRecord", Need.Player, _GetPrepaidRecords);
             _Route("store/getPrepaidGift", Need.Player, _NoSuchEvent);
             _Route("card/getGacha", Need.Player, _BuyGacha);
             _Route("card/newbieGachaRecord", Need.Player, _NewbieGachaRecord);
@@ -325,6 +326,75 @@ namespace GameServer
             return reply;
         }
 
+        // Prepaid gifts (PrepaidEvent table: ID, StartTime, EndTime, Threshold1-6; PrepaidReward
+        // table: EventID, Threshold 1-6, AttachmentType, AttachmentID, AttachmentAmount, Title)
+
+        /// <summary>
+        /// The prepaid events of the table with the gifts of each threshold.
+        /// </summary>
+        private JsonNode _GetPrepaidEvents(Request request, Account account)
+        {
+            JsonArray list = new JsonArray();
+            foreach (string[] row in m_Data.PrepaidEvent.Rows)
+            {
+                JsonObject ev = _PrepaidEventJson(row, "threshold", 3);
+                ev["start_time"] = Wire.Iso(_ActivityTime(row, 1, DateTimeOffset.MinValue));
+                ev["end_time"] = Wire.Iso(_ActivityTime(row, 2, DateTimeOffset.MaxValue));
+                JsonArray rewards = new JsonArray();
+                foreach (string[] gift in m_Data.PrepaidReward.Rows)
+                {
+                    if (gift[0] != row[0])
+                    {
+                        continue;
+                    }
+                    JsonObject reward = new JsonObject();
+                    reward["BelongThresholdIndex"] = Table.Cell(gift, 1, 0);
+                    reward["SenderID"] = -1;
+                    reward["ReceiverID"] = account.Id;
+                    reward["Title"] = gift.Length > 5 ? gift[5] : string.Empty;
+                    reward["Context"] = string.Empty;
+                    reward["AttachmentType"] = Table.Cell(gift, 2, AttachmentKind.None);
+                    reward["AttachmentID"] = Table.Cell(gift, 3, 0);
+                    reward["AttachmentAmount"] = Table.Cell(gift, 4, 0);
+                    rewards.Add(reward);
+                }
+                ev["rewards"] = rewards;
+                list.Add(ev);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// The player's gold prepaid in each event and the gifts taken: none, as no purchase of gold
+        /// is ever paid here.
+        /// </summary>
+        private JsonNode _GetPrepaidRecords(Request request, Account account)
+        {
+            JsonArray list = new JsonArray();
+            foreach (string[] row in m_Data.PrepaidEvent.Rows)
+            {
+                JsonObject record = _PrepaidEventJson(row, "giftRecord", -1);
+                record["goldPrepaid"] = 0;
+                list.Add(record);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// The event's id and six numbers named name1 to name6: the row's cells from column on, or
+        /// zeros when column is -1.
+        /// </summary>
+        private static JsonObject _PrepaidEventJson(string[] row, string name, int column)
+        {
+            JsonObject json = new JsonObject();
+            json["eventID"] = row[0];
+            for (int i = 1; i <= 6; i++)
+            {
+                json[name + i] = column < 0 ? 0 : Table.Cell(row, column + i - 1, 0);
+            }
+            return json;
+        }
+
         // Gacha
 
         /// <summary>
@@ -357,7 +427,7 @@ namespace GameServer
             Player player = account.Player;
             int type = request.Int("gachatype", -1);
             int num = request.Int("num", 1);
-            List<int> pool = m_Data.CardIDs();
+            List<int> pool = _GachaPool(type);
             if (type < 0 || type >= GachaType.Names.Length || num <= 0 || pool.Count == 0 || (type == GachaType.Newbie && player.NewbieGacha))
             {
                 return Wire.Fail(ErrorCode.Logical);
@@ -411,6 +481,29 @@ namespace GameServer
             reply["cardlist"] = _CardsJson(cards);
             reply["reikies"] = _ReikisJson(reikis);
             return reply;
+        }
+
+        /// <summary>
+        /// The cards a gacha draws from: generals for the general and newbie draws, equipment for the
+        /// equipment draw, any card for the others.
+        /// </summary>
+        private List<int> _GachaPool(int type)
+        {
+            List<int> pool = m_Data.CardIDs();
+            if (type != GachaType.General && type != GachaType.Newbie && type != GachaType.Equipment)
+            {
+                return pool;
+            }
+            bool general = type != GachaType.Equipment;
+            List<int> kind = new List<int>();
+            foreach (int id in pool)
+            {
+                if ((m_Data.CardInt(id, "Type", 3) == TableValues.CardTypeGeneral) == general)
+                {
+                    kind.Add(id);
+                }
+            }
+            return kind;
         }
 
         private JsonNode _NewbieGachaRecord(Request request, Account account)
@@ -579,17 +672,30 @@ namespace GameServer
             return reply;
         }
 
+        /// <summary>
+        /// The cup of coffee is open while the player has not taken the day's cup.
+        /// </summary>
         private JsonNode _CoffeeEvent(Request request, Account account)
         {
             JsonObject reply = Wire.Ok();
-            reply["eventEnable"] = false;
+            reply["eventEnable"] = account.Player.CoffeeDay != Wire.Day(Wire.Now());
             return reply;
         }
 
+        /// <summary>
+        /// Takes the day's cup once: the reply names the page of its coupon (the player and the
+        /// day); a second cup the same day is refused.
+        /// </summary>
         private JsonNode _ReceiveCoffee(Request request, Account account)
         {
+            long today = Wire.Day(Wire.Now());
+            if (account.Player.CoffeeDay == today)
+            {
+                return Wire.Fail(ErrorCode.Logical);
+            }
+            account.Player.CoffeeDay = today;
             JsonObject reply = Wire.Ok();
-            reply["resultURl"] = string.Empty;
+            reply["resultURl"] = Url + "coffee/" + account.Id.ToString(CultureInfo.InvariantCulture) + "-" + today.ToString(CultureInfo.InvariantCulture);
             return reply;
         }
 
