@@ -123,7 +123,9 @@ namespace Game.Tests
         protected void TapStart(params string[] flags)
         {
             UseConfig("GameUrl", Server.Url, "PortalUrl", Server.Url, "AssetsURL", Server.Url + "assets/", "Flags", "GuestLogin " + string.Join(" ", flags));
+            // A new process: not initialized, and none of an earlier start's Config flags.
             typeof(GameApp).GetField("_Initialized", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameApp.Instance, false);
+            GameApp.Instance.Flags.Clear();
             Application.LoadLevel("UpdatePage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("StartPageStartIn(Clone)") != null; }), "no start page");
             Click("StartPageStartIn(Clone)");
