@@ -33,7 +33,7 @@ namespace UnityEngine
 
         static Object LoadFile(string path, Type type)
         {
-            string file = Path.Combine(Root, path);
+            string file = MatchCase(Path.Combine(Root, path), ".prefab");
             bool wantsText = type != null && typeof(TextAsset).IsAssignableFrom(type);
             if (!wantsText && File.Exists(file + ".prefab"))
             {
@@ -53,6 +53,16 @@ namespace UnityEngine
                 if (wantsText) return null;
             }
             return Placeholder(path, type);
+        }
+
+        /// <summary>Unity finds a resource whatever the case of its name: the folder's file named so but for case.</summary>
+        static string MatchCase(string file, string ext)
+        {
+            string dir = Path.GetDirectoryName(file);
+            if (File.Exists(file + ext) || !Directory.Exists(dir)) return file;
+            foreach (string found in Directory.GetFiles(dir, "*" + ext))
+                if (string.Equals(found, file + ext, StringComparison.OrdinalIgnoreCase)) return found.Substring(0, found.Length - ext.Length);
+            return file;
         }
 
         /// <summary>A blank stand-in for art that this build does not hold.</summary>
