@@ -35,6 +35,24 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A new guest in the lobby, past the day's gift and news that the lobby shows first.</summary>
+        void EnterLobbyPastIntro()
+        {
+            EnterLobby("Alice", "SkipTraining");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("DailyRewardBox(Clone)") != null; }), "no daily reward page");
+            Click("button");
+            Run(1f);
+            Click("button");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("OnlineAnnouncementContents") != null; }), "no news");
+            while (GameObject.Find("OnlineAnnouncementContents") != null)
+            {
+                Click("OKButton");
+                Run(1f);
+            }
+            // The last bulletin's link opens its page once the news closes.
+            Assert.True(RunUntil(delegate() { return Main.Instance.PageManager.GetTopPage().Name == "ActivityPage"; }), "the news opened no page");
+        }
+
         static FormUrlEncodedContent Form(string json)
         {
             return new FormUrlEncodedContent(new Dictionary<string, string> { { "params", json }, { "qid", "1" } });
@@ -85,7 +103,7 @@ namespace Game.Tests
         [Fact]
         public void AChaptersStagesComeFromTheLevelTableWithThePlayersRecords()
         {
-            EnterLobby("Alice", "SkipTraining");
+            EnterLobbyPastIntro();
             Play(10011, true);
 
             Click("BattlePage");
@@ -107,7 +125,7 @@ namespace Game.Tests
         public void EnterBattleSendsTheStageGroupAndHelperAndStartsTheFightingScene()
         {
             MakeHelper("Helper");
-            EnterLobby("Alice", "SkipTraining");
+            EnterLobbyPastIntro();
             int stamina = GameApp.Instance.SelfData.StaminaTotal;
             CrossSceneDataModel.Instance.objectTable.Remove("BattleInstance");
             CrossSceneDataModel.Instance.intTable.Remove("BattleState");
@@ -134,7 +152,7 @@ namespace Game.Tests
         public void AGroupWithNoLeaderIsRefusedOnACampStageWithTheCampMessage()
         {
             MakeHelper("Helper");
-            EnterLobby("Alice", "SkipTraining");
+            EnterLobbyPastIntro();
             Click("BattlePage");
             Run(1f);
             Click(Frame + "BattlePagePanelContents/Ani_Top/Camps/Camp1");
@@ -160,7 +178,7 @@ namespace Game.Tests
         public void AQuickBattlesMoneyExpAndStaminaAreAppliedToThePlayer()
         {
             MakeHelper("Helper");
-            EnterLobby("Alice", "SkipTraining");
+            EnterLobbyPastIntro();
             Play(10011, true);
             Play(10012, true);
             Play(10013, true);
@@ -189,7 +207,7 @@ namespace Game.Tests
         [Fact]
         public void AStageTheStaminaDoesNotCoverOffersTheRecoveryForGold()
         {
-            EnterLobby("Alice", "SkipTraining");
+            EnterLobbyPastIntro();
             PlayerData player = GameApp.Instance.SelfData;
             Level stage = player.GetAvaliableLevels(0, 0)[0].LevelList[0];
             // Lost battles spend the stamina as the server counts it, and give no exp.

@@ -148,7 +148,13 @@ namespace Game.Tests
 
             Tap("MailListPage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail of the request");
-            Assert.Equal("Bob", Label("MailPageItem0", "Name"));
+            // The day's gift, mailed by the system, may come before or after the request.
+            bool fromBob = false;
+            for (int i = 0; GameObject.Find("MailPageItem" + i) != null; i++)
+            {
+                fromBob |= Label("MailPageItem" + i, "Name") == "Bob";
+            }
+            Assert.True(fromBob, "no mail from Bob");
         }
         [Fact]
         public void AnArenaFightAgainstAnotherPlayerSpendsVitalityAndItsWinAddsHonor()
