@@ -39,18 +39,7 @@ namespace Game.Tests
         void EnterLobbyPastIntro()
         {
             EnterLobby("Alice", "SkipTraining");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("DailyRewardBox(Clone)") != null; }), "no daily reward page");
-            Click("button");
-            Run(1f);
-            Click("button");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("OnlineAnnouncementContents") != null; }), "no news");
-            while (GameObject.Find("OnlineAnnouncementContents") != null)
-            {
-                Click("OKButton");
-                Run(1f);
-            }
-            // The last bulletin's link opens its page once the news closes.
-            Assert.True(RunUntil(delegate() { return Main.Instance.PageManager.GetTopPage().Name == "ActivityPage"; }), "the news opened no page");
+            PassIntroPages();
         }
 
         static FormUrlEncodedContent Form(string json)

@@ -48,12 +48,15 @@ namespace Game.Tests
         public void FirstGeneralDrawIsTheNewbieDrawAndItsCardGoesIntoTheBag()
         {
             EnterLobby("Drawer", "SkipTraining");
+            PassIntroPages();
             int cards = Self.CardAlbum.Count;
             int gold = Self.GoldCoin;
             BuyGachaMsg bought = null;
 
             Click("GachaPage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("GeneralGacha") != null; }), "no gacha menu");
+            // The page takes taps once it has come in.
+            Run(1f);
             Click("GeneralGacha");
             Assert.True(RunUntil(delegate() { return GameObject.Find("Gacha1") != null; }), "no draw page");
             Click("Gacha1");
@@ -81,10 +84,13 @@ namespace Game.Tests
         public void TenDrawsWithTooFewCoinsAreRefusedAndLeadToTheCoinStore()
         {
             EnterLobby("Poor", "SkipTraining");
+            PassIntroPages();
             int cards = Self.CardAlbum.Count;
 
             Click("GachaPage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("GeneralGacha") != null; }), "no gacha menu");
+            // The page takes taps once it has come in.
+            Run(1f);
             Click("GeneralGacha");
             Assert.True(RunUntil(delegate() { return GameObject.Find("Gacha10") != null; }), "no draw page");
             Click("Gacha10");
@@ -102,6 +108,7 @@ namespace Game.Tests
             // A new process: the boot sets the store up from this Config, not another test's.
             AppStoreManager.Instance.Initialized = false;
             EnterLobby("Buyer", "SkipTraining");
+            PassIntroPages();
             int gold = Self.GoldCoin;
 
             OpenStoreItem(0);
@@ -119,6 +126,7 @@ namespace Game.Tests
         public void SilverIsBoughtWithGoldAndRefusedForWantOfGold()
         {
             EnterLobby("Silver", "SkipTraining");
+            PassIntroPages();
             int gold = Self.GoldCoin;
             int silver = Self.SilverCoin;
             const string Items = "UIRoot/rootPanel/TopFramePanel(Clone)/StorePagePanel/StoreMoneySelectPagePanel/StoreMoneySelectPagePanelContents/SimpleScrollPanel(Clone)/Page0/StoreMoneySelectPageItem";
@@ -147,6 +155,7 @@ namespace Game.Tests
         public void TheCardBoxIsExtendedAtItsPriceUntilTheGoldRunsOut()
         {
             EnterLobby("Boxer", "SkipTraining");
+            PassIntroPages();
             int price = CommonData.Instance.ExtendingCardCapacityPrice();
             int step = CommonData.Instance.GetCardExtendingCapacity();
             int gold = Self.GoldCoin;
@@ -208,6 +217,7 @@ namespace Game.Tests
         public void TheCupOfCoffeeIsTakenOnceADay()
         {
             EnterLobby("Coffee", "SkipTraining");
+            PassIntroPages();
             // A day passes: the game's clock is on the next day, as a resume syncs it, and the next
             // lobby page refreshes the day's events.
             ServerTime.Initialize(ServerTime.Now.AddDays(1));

@@ -123,9 +123,10 @@ namespace Game.Tests
         protected void TapStart(params string[] flags)
         {
             UseConfig("GameUrl", Server.Url, "PortalUrl", Server.Url, "AssetsURL", Server.Url + "assets/", "Flags", "GuestLogin " + string.Join(" ", flags));
-            // A new process: not initialized, and none of an earlier start's Config flags.
+            // A new process: not initialized, and none of an earlier start's Config flags or player data.
             typeof(GameApp).GetField("_Initialized", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameApp.Instance, false);
             GameApp.Instance.Flags.Clear();
+            GameApp.Instance.ResetData();
             Application.LoadLevel("UpdatePage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("StartPageStartIn(Clone)") != null; }), "no start page");
             Click("StartPageStartIn(Clone)");
@@ -158,7 +159,7 @@ namespace Game.Tests
 
         /// <summary>
         /// The day's first lobby pages passed as a user taps them: the gift page's button takes the gift and
-        /// goes on, then each bulletin's OK until the news closes.
+        /// goes on, then each bulletin's OK until the news closes and the last one's page opens.
         /// </summary>
         protected static void PassIntroPages()
         {
@@ -174,6 +175,8 @@ namespace Game.Tests
                 Click("OKButton");
                 Run(1f);
             }
+            // The last bulletin's link opens its page once the news closes.
+            Assert.True(RunUntil(delegate() { return Main.Instance.PageManager.GetTopPage().Name == "ActivityPage"; }), "the news opened no page");
         }
 
         /// <summary>A tap on the active object at path, as the Player's click once the object shows (a reply may bring it).</summary>

@@ -37,11 +37,7 @@ namespace Game.Tests
             StartProgram("SkipTraining");
             Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "MainPage" && GameObject.Find("Name") != null; }), "no lobby");
             Run(1f);
-            // The day's news comes first; its OK shows the next bulletin, the last one's opens its page.
-            while (GameObject.Find("OnlineAnnouncementContents") != null)
-            {
-                Tap("OKButton");
-            }
+            PassIntroPages();
         }
 
         /// <summary>The mail list's item whose label child reads text (mails of one second come in any order), or null.</summary>
