@@ -170,6 +170,7 @@ namespace GameServer
     {
         public const int OK = 0;
         public const int Unknown = 1;
+        public const int Expired = 2;
         public const int Redeemed = 4;
     }
 

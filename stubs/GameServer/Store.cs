@@ -7,7 +7,8 @@
 // Google Play, TStore, CHT, TWM, UC, Baidu, the payment gateway) are answered unpaid: no receipt is
 // verified and no gold is granted. Activities are the rows of the Activity table, prepaid events
 // those of the PrepaidEvent table; there are no store events: their list is empty. The cup of
-// coffee is one a day. Bulletins and the online event are in Bulletins.cs.
+// coffee is one a day. The promo codes are the rows of PromoCodes.txt beside the server and the codes it
+// issued. Bulletins and the online event are in Bulletins.cs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,6 +36,7 @@ namespace GameServer
         private const int c_GachaPrice = 30;
         private const int c_FriendshipGachaPrice = 200;
         private static readonly string[] s_PromoActivities = { "facebooklike", "appraiseScore" };
+        private readonly Table m_PromoCodes = Table.Load(AppContext.BaseDirectory, "PromoCodes");
 
         private void _RegisterStore()
         {
@@ -732,12 +734,22 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A code the server issued (promo/getPromoteCode) mails the redeeming player a reward once.
+        /// A code of PromoCodes.txt (code, reward kind, id, amount, end time) mails its reward once a
+        /// player until its end on the server's clock; a code the server issued (promo/getPromoteCode)
+        /// mails the redeeming player a reward once.
         /// </summary>
         private JsonNode _RedeemPromoCode(Request request, Account account)
         {
             string code = request.Str("promotecode", string.Empty);
-            bool issued = false;
+            string[] listed = null;
+            foreach (string[] row in m_PromoCodes.Rows)
+            {
+                if (row[0] == code)
+                {
+                    listed = row;
+                }
+            }
+            bool issued = listed != null;
             foreach (Account other in m_Accounts.Values)
             {
                 if (other.Player != null && other.Player.PromoCodes.Contains(code))
@@ -750,6 +762,10 @@ namespace GameServer
             {
                 result = PromoCodeRedeemResult.Unknown;
             }
+            else if (listed != null && Wire.Now() >= _BulletinTime(listed, 4))
+            {
+                result = PromoCodeRedeemResult.Expired;
+            }
             else if (account.Player.RedeemedCodes.Contains(code))
             {
                 result = PromoCodeRedeemResult.Redeemed;
@@ -757,7 +773,7 @@ namespace GameServer
             else
             {
                 account.Player.RedeemedCodes.Add(code);
-                _AddSystemMail(account.Player, "Promotion", AttachmentKind.GoldCoin, 0, c_PromoRewardGold);
+                _AddSystemMail(account.Player, "Promotion", Table.Cell(listed, 1, AttachmentKind.GoldCoin), Table.Cell(listed, 2, 0), Table.Cell(listed, 3, c_PromoRewardGold));
             }
             JsonObject reply = Wire.Ok();
             reply["result"] = result;

@@ -84,6 +84,34 @@ namespace Game.Tests
             Assert.Equal(1, promotions);
         }
 
+        /// <summary>The server's result of promo/redeemReward for the code, sent through MessageHandler.</summary>
+        static int Redeem(string code)
+        {
+            int result = -1;
+            GameApp.Instance.MsgHandler.Listener.OnRedeemReward = delegate(WebMsg msg) { result = (msg as PromoCodeRedeemMsg).m_iResult; };
+            GameApp.Instance.MsgHandler.GetPromoCodeReward(code);
+            Assert.True(RunUntil(delegate() { return result >= 0; }), "no answer to the code");
+            return result;
+        }
+
+        [Fact]
+        public void AListedPromoCodeIsMailedOnceAndRefusedTheSecondTime()
+        {
+            EnterLobby("Alice", "SkipTraining");
+            Assert.Equal((int)PromoCodeRedeemKind.OK, Redeem("WELCOME"));
+            Assert.Equal((int)PromoCodeRedeemKind.Redeemed, Redeem("WELCOME"));
+
+            PassIntroPages();
+            Tap("MailListPage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail");
+            int promotions = 0;
+            foreach (Mail mail in GameApp.Instance.SelfData.Inbox.Values)
+            {
+                if (mail.Title == "Promotion") promotions++;
+            }
+            Assert.Equal(1, promotions);
+        }
+
         [Fact]
         public void AMailsGoldIsTakenOnceIntoThePlayersGold()
         {
