@@ -101,7 +101,8 @@ namespace Game.Tests
             Assert.Equal((int)PromoCodeRedeemKind.OK, Redeem("WELCOME"));
             Assert.Equal((int)PromoCodeRedeemKind.Redeemed, Redeem("WELCOME"));
 
-            PassIntroPages();
+            // The mail list asks the server again only 30 s after the log-in's inbox.
+            Run(30f);
             Tap("MailListPage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail");
             int promotions = 0;
