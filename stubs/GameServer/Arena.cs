@@ -5,7 +5,9 @@
 // players this server holds with their arena deck (or made up from the card table when there are
 // none), battles that
 // spend vitality (GameSetting PVPData.vitalityCost) and give score and honor, and the ranking of
-// the day's event. The event has no rank rewards.
+// the day's event. The event's rewards, for a rank of the ranking and for a title (a PVPData.rankRange
+// threshold of the score), are the rows of ArenaRewards.txt beside the server; a title's reward is
+// mailed when a fight's score crosses its threshold.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,6 +25,8 @@ namespace GameServer
         /// </summary>
         private const int c_ArenaGroup = 5;
 
+        private readonly Table m_ArenaRewards = Table.Load(AppContext.BaseDirectory, "ArenaRewards");
+
         private void _RegisterArena()
         {
             _Route("pvp/getTodayPVPEvent", Need.Player, _GetPvpEvents);
@@ -36,7 +40,12 @@ namespace GameServer
 
         private static string _TodayEventID()
         {
-            return "pvp" + Wire.UtcNow().ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+            return _PvpEventID(Wire.Today());
+        }
+
+        private static string _PvpEventID(DateTimeOffset day)
+        {
+            return "pvp" + day.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
         }
 
         private int _PvpSetting(string field, int def)
@@ -45,28 +54,116 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Today's event, from 00:00 to 24:00 UTC; one rank group per GameSetting PVPData.rankRange
-        /// entry, each without reward (-1).
+        /// Yesterday's event, which ended with its ranking, and today's.
         /// </summary>
         private JsonNode _GetPvpEvents(Request request, Account account)
         {
+            JsonArray events = new JsonArray();
+            events.Add(_PvpEventJson(Wire.Today().AddDays(-1)));
+            events.Add(_PvpEventJson(Wire.Today()));
+            return events;
+        }
+
+        /// <summary>
+        /// The event of a day, from 00:00 to 24:00 UTC: one rank group per GameSetting
+        /// PVPData.rankRange entry (its title's reward group, or -1 for none), the reward groups of
+        /// the top rank bands (player/getSettings' PVPTopRange) and the rewards of each group.
+        /// </summary>
+        private JsonObject _PvpEventJson(DateTimeOffset day)
+        {
+            Dictionary<int, List<string[]>> groups = _ArenaRewardGroups();
             JsonObject ev = new JsonObject();
-            ev["eventID"] = _TodayEventID();
-            ev["start_time"] = Wire.Iso(Wire.Today());
-            ev["end_time"] = Wire.Iso(Wire.Today().AddDays(1));
+            ev["eventID"] = _PvpEventID(day);
+            ev["start_time"] = Wire.Iso(day);
+            ev["end_time"] = Wire.Iso(day.AddDays(1));
             JsonArray rankGroups = new JsonArray();
-            JsonObject pvp = m_Data.Setting("PVPData") as JsonObject;
-            JsonArray ranges = pvp != null ? pvp["rankRange"] as JsonArray : null;
+            JsonArray ranges = _RankRanges();
             for (int i = 0; ranges != null && i < ranges.Count; i++)
             {
-                rankGroups.Add(-1);
+                rankGroups.Add(_TitleRewardGroup(groups, i));
+            }
+            JsonArray topGroups = new JsonArray();
+            JsonObject rewardDatas = new JsonObject();
+            foreach (KeyValuePair<int, List<string[]>> group in groups)
+            {
+                if (group.Value[0][0] == "Rank")
+                {
+                    topGroups.Add(group.Key);
+                }
+                JsonArray rewards = new JsonArray();
+                foreach (string[] row in group.Value)
+                {
+                    JsonObject reward = new JsonObject();
+                    reward["GroupID"] = group.Key;
+                    reward["AttachmentType"] = Table.Cell(row, 3, 0);
+                    reward["AttachmentID"] = Table.Cell(row, 4, 0);
+                    reward["AttachmentAmount"] = Table.Cell(row, 5, 0);
+                    rewards.Add(reward);
+                }
+                rewardDatas[group.Key.ToString(CultureInfo.InvariantCulture)] = rewards;
             }
             ev["rankRewardGroups"] = rankGroups;
-            ev["topRewardGroups"] = new JsonArray();
-            ev["rewardDatas"] = new JsonObject();
-            JsonArray events = new JsonArray();
-            events.Add(ev);
-            return events;
+            ev["topRewardGroups"] = topGroups;
+            ev["rewardDatas"] = rewardDatas;
+            return ev;
+        }
+
+        private JsonArray _RankRanges()
+        {
+            JsonObject pvp = m_Data.Setting("PVPData") as JsonObject;
+            return pvp != null ? pvp["rankRange"] as JsonArray : null;
+        }
+
+        /// <summary>
+        /// The reward groups of ArenaRewards.txt: a group for each run of rows of one Kind ("Rank"
+        /// for the ranks From to To, "Title" for the title of rankRange index From), numbered from 1
+        /// in the table's order.
+        /// </summary>
+        private Dictionary<int, List<string[]>> _ArenaRewardGroups()
+        {
+            Dictionary<int, List<string[]>> groups = new Dictionary<int, List<string[]>>();
+            string[] last = null;
+            foreach (string[] row in m_ArenaRewards.Rows)
+            {
+                if (last == null || row[0] != last[0] || row[1] != last[1])
+                {
+                    groups.Add(groups.Count + 1, new List<string[]>());
+                }
+                groups[groups.Count].Add(row);
+                last = row;
+            }
+            return groups;
+        }
+
+        private static int _TitleRewardGroup(Dictionary<int, List<string[]>> groups, int title)
+        {
+            foreach (KeyValuePair<int, List<string[]>> group in groups)
+            {
+                if (group.Value[0][0] == "Title" && Table.Cell(group.Value[0], 1, -1) == title)
+                {
+                    return group.Key;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// The first rank of each top rank band, then the one after the last band's.
+        /// </summary>
+        private JsonArray _PvpTopRange()
+        {
+            JsonArray topRange = new JsonArray();
+            int end = 1;
+            foreach (List<string[]> group in _ArenaRewardGroups().Values)
+            {
+                if (group[0][0] == "Rank")
+                {
+                    topRange.Add(Table.Cell(group[0], 1, 0));
+                    end = Table.Cell(group[0], 2, 0) + 1;
+                }
+            }
+            topRange.Add(end);
+            return topRange;
         }
 
         private static PvpRecord _PvpRecord(Player player, string eventID)
@@ -141,25 +238,43 @@ namespace GameServer
             return json;
         }
 
-        private static JsonObject _RewardRecordJson(string eventID)
+        /// <summary>
+        /// The titles whose rewards the player got in the event (rankRange indexes).
+        /// </summary>
+        private static JsonObject _RewardRecordJson(PvpRecord record)
         {
             JsonObject json = new JsonObject();
-            json["eventID"] = eventID;
+            json["eventID"] = record.EventID;
             json["type"] = 0;
-            json["rewardIndexs"] = new JsonArray();
+            JsonArray indexes = new JsonArray();
+            foreach (int index in record.RewardIndexes)
+            {
+                indexes.Add(index);
+            }
+            json["rewardIndexs"] = indexes;
             return json;
         }
 
+        /// <summary>
+        /// The player's records, today's event's among them (a zero record before the day's first
+        /// fight, without a rank).
+        /// </summary>
         private JsonNode _GetPvpRecords(Request request, Account account)
         {
             JsonArray scores = new JsonArray();
-            foreach (string eventID in account.Player.PvpRecords.Keys)
+            JsonArray rewards = new JsonArray();
+            foreach (PvpRecord record in account.Player.PvpRecords.Values)
             {
-                scores.Add(_PlayerGladiatorJson(account, eventID));
+                scores.Add(_PlayerGladiatorJson(account, record.EventID));
+                rewards.Add(_RewardRecordJson(record));
+            }
+            if (!account.Player.PvpRecords.ContainsKey(_TodayEventID()))
+            {
+                scores.Add(_PlayerGladiatorJson(account, _TodayEventID()));
             }
             JsonObject reply = Wire.Ok();
             reply["ScoreRecord"] = scores;
-            reply["RewardRecord"] = new JsonArray();
+            reply["RewardRecord"] = rewards;
             return reply;
         }
 
@@ -292,7 +407,8 @@ namespace GameServer
 
         /// <summary>
         /// A win gives PVPData "winScore" score and "winHonor" honor, a loss "loseHonor" honor
-        /// (honor up to GameSetting "MaxHonorValue"); a cheat report gives nothing.
+        /// (honor up to GameSetting "MaxHonorValue"); a cheat report gives nothing. A score that
+        /// reaches a title's threshold mails the title's rewards.
         /// </summary>
         private JsonNode _LeavePvpLevel(Request request, Account account)
         {
@@ -321,6 +437,23 @@ namespace GameServer
             {
                 record.Victory++;
             }
+            int mailCount = 0;
+            JsonArray ranges = _RankRanges();
+            Dictionary<int, List<string[]>> groups = _ArenaRewardGroups();
+            for (int i = 0; ranges != null && i < ranges.Count; i++)
+            {
+                int threshold = Wire.ToInt(ranges[i], 0);
+                int group = _TitleRewardGroup(groups, i);
+                if (group > 0 && record.Score - score < threshold && record.Score >= threshold)
+                {
+                    record.RewardIndexes.Add(i);
+                    foreach (string[] row in groups[group])
+                    {
+                        _AddSystemMail(player, "Arena title", Table.Cell(row, 3, 0), Table.Cell(row, 4, 0), Table.Cell(row, 5, 0));
+                        mailCount++;
+                    }
+                }
+            }
 
             JsonObject reply = Wire.Ok();
             reply["result"] = !cheat;
@@ -331,14 +464,14 @@ namespace GameServer
             reply["eventID"] = instance.EventID;
             reply["rank"] = _Rank(account, instance.EventID);
             reply["eventState"] = instance.EventID == _TodayEventID();
-            reply["record"] = _RewardRecordJson(instance.EventID);
-            reply["mailCount"] = 0;
+            reply["record"] = _RewardRecordJson(record);
+            reply["mailCount"] = mailCount;
             reply["detail"] = _PlayerJson(account);
             return reply;
         }
 
         /// <summary>
-        /// The events have no rank rewards.
+        /// No reward is claimed by hand: a title's is mailed as the score reaches it.
         /// </summary>
         private JsonNode _GetRankReward(Request request, Account account)
         {

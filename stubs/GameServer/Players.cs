@@ -441,7 +441,7 @@ namespace GameServer
         /// <summary>
         /// The keys player/getSettings asks for: the feature flags of the actions this server
         /// serves (the quick battle, and card/surpassCard: the card menu's surpass item), no night
-        /// window, the arena's top range and the feeding fees.
+        /// window, the arena's top rank bands and the feeding fees.
         /// </summary>
         private JsonNode _GetSettings(Request request, Account account)
         {
@@ -449,9 +449,7 @@ namespace GameServer
             reply["Flags"] = new JsonArray("QuickBattle", "CardSurpass");
             reply["NightNotification"] = new JsonArray(22, 7);
             reply["FBFeedContent"] = string.Empty;
-            JsonArray topRange = new JsonArray();
-            topRange.Add(1);
-            reply["PVPTopRange"] = topRange;
+            reply["PVPTopRange"] = _PvpTopRange();
             JsonObject gold = new JsonObject();
             gold["GoldFee"] = _GoldFeedFee();
             JsonObject feed = new JsonObject();

@@ -189,5 +189,6 @@ namespace GameServer
         public int Score;
         public int BattleCount;
         public int Victory;
+        public readonly List<int> RewardIndexes = new List<int>();
     }
 }
