@@ -146,6 +146,27 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail of the request");
             Assert.NotNull(MailItem("Name", "Bob"));
         }
+        /// <summary>From the lobby, the arena's opponent (another player) fought: up to scene FightingPage.</summary>
+        static void EnterArenaFight()
+        {
+            Tap("ArenaPage");
+            Tap("ArenaPageButton_3");
+            Assert.True(RunUntil(delegate() { return GameObject.Find("EnterButton") != null; }), "no opponent");
+            Click("EnterButton");
+            Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "FightingPage"; }), "no fight");
+        }
+
+        /// <summary>The arena fight entered, won, up to its result page.</summary>
+        static void WinArenaFight()
+        {
+            ABFMainController main = GameObject.FindWithTag("main_control").GetComponent<ABFMainController>();
+            Assert.True(RunUntil(delegate() { return main.GetComponent<ABFLoadingState>().BIsLoadingFinish; }), "loading did not finish");
+            Click("LoadingPage");
+            Assert.True(RunUntil(delegate() { return main.GameState == 2; }), "the fight did not start");
+            main.QuitFighting(true);
+            Assert.True(RunUntil(delegate() { return GameObject.Find("ArenaBattleResultPageContents(Clone)") != null; }), "no arena result");
+        }
+
         [Fact]
         public void AnArenaFightAgainstAnotherPlayerSpendsVitalityAndItsWinAddsHonor()
         {
@@ -153,25 +174,27 @@ namespace Game.Tests
             NewGuest("Alice");
             int vitality = GameApp.Instance.SelfData.Vitality;
             int honor = GameApp.Instance.SelfData.HonorValue;
-            Tap("ArenaPage");
-            Tap("ArenaPageButton_3");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("EnterButton") != null; }), "no opponent");
+            EnterArenaFight();
             Assert.Equal("Bob", GameApp.Instance.SelfData.EnemyGladiator.Name);
-            Click("EnterButton");
-            Assert.True(RunUntil(delegate() { return Application.loadedLevelName == "FightingPage"; }), "no fight");
             Assert.Equal(vitality - CommonData.Instance.GameSettings.GetVitalityCost(), GameApp.Instance.SelfData.Vitality);
 
-            ABFMainController main = GameObject.FindWithTag("main_control").GetComponent<ABFMainController>();
-            Assert.True(RunUntil(delegate() { return main.GetComponent<ABFLoadingState>().BIsLoadingFinish; }), "loading did not finish");
-            Click("LoadingPage");
-            Assert.True(RunUntil(delegate() { return main.GameState == 2; }), "the fight did not start");
-            main.QuitFighting(true);
-
-            Assert.True(RunUntil(delegate() { return GameObject.Find("ArenaBattleResultPageContents(Clone)") != null; }), "no arena result");
+            WinArenaFight();
             Run(0.5f);
             Assert.True(GameApp.Instance.SelfData.HonorValue > honor);
             Assert.Equal(string.Format(MainUIGeneral.FormatString(5001542), GameApp.Instance.SelfData.HonorValue - honor), FindLabel("Honor"));
             Assert.Null(GameApp.Instance.SelfData.LevelInstance);
+        }
+
+        [Fact]
+        public void TheDaysFirstArenaWinIsCountedOnTheRecord()
+        {
+            EnterLobby("Bob", "SkipTraining");
+            NewGuest("Alice");
+            EnterArenaFight();
+            WinArenaFight();
+            GladiatorInfo record = GameApp.Instance.SelfData.GetPVPScoreRecord(GameApp.Instance.ActivityData.GetAvailablePVPEvent().m_EventID);
+            Assert.Equal(1, record.BattleCount);
+            Assert.Equal(1, record.Victory);
         }
     }
 }
