@@ -1,6 +1,6 @@
 // Stand-in of the UC (9game) GameSDK wrapper (UCGameSdk): there is no device and no UC SDK, so the SDK is never
-// initialised, nobody signs in, no payment is made and no callback ever comes to UCMediator.OnUCGameSdkCallback;
-// getSid finds no session.
+// initialised, nobody signs in and no payment is made: the only callback to UCMediator.OnUCGameSdkCallback is a
+// payment's, reporting it cancelled, unpaid; getSid finds no session.
 
 /// <summary>
 /// The UC GameSDK's calls, as UCMediator makes them: the SDK is not available here.
@@ -35,10 +35,16 @@ public static class UCGameSdk
     }
 
     /// <summary>
-    /// Starts a payment; nothing is paid here and no "Pay" callback comes.
+    /// Starts a payment; nothing is paid here: the "Pay" callback comes at once with the cancel code (-500), to the
+    /// object that holds UCMediator (CDaemon's "#Daemon").
     /// </summary>
     public static void pay(bool allowContinuousPay, float amount, int serverId, string roleId, string roleName, string grade, string customInfo, string notifyUrl)
     {
+        UnityEngine.GameObject receiver = UnityEngine.GameObject.Find("#Daemon");
+        if (receiver != null)
+        {
+            receiver.SendMessage("OnUCGameSdkCallback", "{\"callbackType\":\"Pay\",\"code\":-500,\"data\":{}}");
+        }
     }
 
     public static void uPointCharge()
