@@ -80,8 +80,6 @@ public class StorePage : UIPageManager.UIPage
 
 		storeEvent	= Game.GameApp.Instance.ActivityData.GetAvailableStoreEvent();
 		checkStoreEventTime = 30.0f;
-
-		SetItemData();
 	}
 
 	void Update()
@@ -152,6 +150,8 @@ public class StorePage : UIPageManager.UIPage
 
 	public override void	Show(UIPageManager.UIPage p)
 	{
+		// Built on each show: the coffee that DayPassPage found open since the page was made is listed.
+		SetItemData();
 		SetupUIWidgets(p.PagePanel.gameObject);
 		EnterPage(page);
 	}
