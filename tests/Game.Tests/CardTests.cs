@@ -90,6 +90,37 @@ namespace Game.Tests
             Run(1.5f);
         }
 
+        /// <summary>The cards the selector's first page shows, in their order.</summary>
+        static List<Card> ShownCards()
+        {
+            SortedDictionary<int, Card> shown = new SortedDictionary<int, Card>();
+            foreach (CardButton button in UnityEngine.Object.FindObjectsOfType<CardButton>())
+                if (button.gameObject.activeInHierarchy && button.ButtonCard != null && button.transform.parent.name == "Page0")
+                    shown[int.Parse(button.name.Substring("CardButton".Length))] = button.ButtonCard;
+            return new List<Card>(shown.Values);
+        }
+
+        [Fact]
+        public void EachSortButtonOrdersTheBagByTheSortTypeOfItsPlace()
+        {
+            EnterLobbyWithCards(1001, 1004, 3001, 3003);
+            Open("ListButton2");
+            // SortBtn1 is SortType.HP, the first; 6 to 8 (camp, generals, equipment) order by kind.
+            int[] buttons = { 1, 2, 3, 4, 5, 9 };
+            Func<Card, int>[] values = { c => c.HealthPoint, c => c.SKillPoint, c => c.AttackValue, c => c.IntPoint, c => c.Info.Cost, c => c.Info.Rank };
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                Click("Button_Sort");
+                Run(1f);
+                Click("SortBtn" + buttons[i]);
+                Run(1.5f);
+                List<Card> shown = ShownCards();
+                Assert.Equal(GameApp.Instance.SelfData.CardAlbum.Count, shown.Count);
+                for (int j = 1; j < shown.Count; j++)
+                    Assert.True(values[i](shown[j - 1]) >= values[i](shown[j]), "SortBtn" + buttons[i] + ": " + shown[j - 1].Info.Name + " before " + shown[j].Info.Name);
+            }
+        }
+
         [Fact]
         public void FeedTakesTwoCardsIntoOneAndRaisesItsLevelAndExp()
         {

@@ -213,13 +213,12 @@ namespace Game.Tests
             Assert.Equal(gifts, GameObject.FindObjectsOfType<CardButton>().Length);
         }
 
-        [Fact]
-        public void TheCupOfCoffeeIsTakenOnceADay()
+        /// <summary>
+        /// A day passes: the game's clock is on the next day, as a resume syncs it, and the next
+        /// lobby page refreshes the day's events, the coffee among them.
+        /// </summary>
+        static void PassADay()
         {
-            EnterLobby("Coffee", "SkipTraining");
-            PassIntroPages();
-            // A day passes: the game's clock is on the next day, as a resume syncs it, and the next
-            // lobby page refreshes the day's events.
             ServerTime.Initialize(ServerTime.Now.AddDays(1));
             Click("GachaPage");
             Assert.True(RunUntil(MessageShown), "no new day");
@@ -230,6 +229,14 @@ namespace Game.Tests
             Click("MessageBoxOK");
             Run(1f);
             PassIntroPages();
+        }
+
+        [Fact]
+        public void TheCupOfCoffeeIsTakenOnceADay()
+        {
+            EnterLobby("Coffee", "SkipTraining");
+            PassIntroPages();
+            PassADay();
 
             Assert.Equal(CommonData.Instance.TranslatedString(5000607), FindLabelAfterStore(StoreItems + "1/Label"));
             Click(StoreItems + "1/Button");
@@ -245,6 +252,19 @@ namespace Game.Tests
             GameApp.Instance.MsgHandler.Event_ACupOfCoffee(delegate(WebMsg msg) { asked = (Event_ACupOfCoffee)msg; });
             Assert.True(RunUntil(delegate() { return asked != null; }));
             Assert.False(asked.EventEnable);
+        }
+
+        [Fact]
+        public void TheCupOfCoffeeIsListedByAStoreOpenedBeforeTheDayPassed()
+        {
+            EnterLobby("Early", "SkipTraining");
+            PassIntroPages();
+            Click("StorePage");
+            Assert.True(RunUntil(delegate() { return GameObject.Find(StoreItems + "0/Button") != null; }), "no store");
+            Run(0.5f);
+            PassADay();
+
+            Assert.Equal(CommonData.Instance.TranslatedString(5000607), FindLabelAfterStore(StoreItems + "1/Label"));
         }
     }
 }
