@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Game;
 using UnityEngine;
 using Xunit;
@@ -146,7 +147,9 @@ namespace Game.Tests
             Run(1f);
             Assert.True(RunUntil(delegate()
             {
-                if (GameObject.Find("ScreenButton") != null) Click("ScreenButton");
+                // A dropped card the player never had before opens its picture, tapped away.
+                if (GameObject.Find("Screen") != null) Click("Screen");
+                else if (GameObject.Find("ScreenButton") != null) Click("ScreenButton");
                 return GameObject.Find("ConfirmButton") != null;
             }), "no confirm");
             LevelInfo level = CommonData.Instance.LevelTable.Data[10011];
@@ -167,6 +170,25 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("MessageBoxOK"));
             Click("MessageBoxOK");
             Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultManager(Clone)") == null; }), "the result pages stay");
+        }
+
+        [Fact]
+        public void TheBossesDroppedCardIsInTheBagAfterTheWin()
+        {
+            EnterLobbyWithHelper();
+            List<string> before = new List<string>(GameApp.Instance.SelfData.CardAlbum.Keys);
+            EnterStage(10013, m_Helper);
+            ABFMainController main = StartFight();
+            // The boss round's drop (Round DropID, CardDrop) is carried by its boss, the round's target.
+            Instance.DropInfo drop = main.BattleInstance.MobDropList.Find(delegate(Instance.DropInfo d) { return d.m_RoundID == 1001302; });
+            Assert.NotNull(drop);
+
+            Assert.True(FightToTheLobby(main), "no win");
+            Assert.True(RunUntil(delegate() { return GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
+            bool inBag = false;
+            foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
+                inBag |= !before.Contains(card.ID) && card.Info.ID == drop.m_CardID;
+            Assert.True(inBag, "the boss's card is not in the bag");
         }
 
         [Fact]
