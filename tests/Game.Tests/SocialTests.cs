@@ -74,6 +74,12 @@ namespace Game.Tests
             Assert.Equal(CommonData.Instance.TranslatedString(5001210), FindLabel("Information"));
             Tap("MessageBoxOK");
 
+            Assert.Equal(1, PromotionMails());
+        }
+
+        /// <summary>The inbox opened from the lobby: how many of its mails are the server's promotions.</summary>
+        static int PromotionMails()
+        {
             Tap("MailListPage");
             Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail");
             int promotions = 0;
@@ -81,7 +87,7 @@ namespace Game.Tests
             {
                 if (mail.Title == "Promotion") promotions++;
             }
-            Assert.Equal(1, promotions);
+            return promotions;
         }
 
         /// <summary>The server's result of promo/redeemReward for the code, sent through MessageHandler.</summary>
@@ -103,14 +109,7 @@ namespace Game.Tests
 
             // The mail list asks the server again only 30 s after the log-in's inbox.
             Run(30f);
-            Tap("MailListPage");
-            Assert.True(RunUntil(delegate() { return GameObject.Find("MailPageItem0") != null; }), "no mail");
-            int promotions = 0;
-            foreach (Mail mail in GameApp.Instance.SelfData.Inbox.Values)
-            {
-                if (mail.Title == "Promotion") promotions++;
-            }
-            Assert.Equal(1, promotions);
+            Assert.Equal(1, PromotionMails());
         }
 
         [Fact]
