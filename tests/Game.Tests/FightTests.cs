@@ -172,6 +172,14 @@ namespace Game.Tests
             Assert.True(RunUntil(delegate() { return GameObject.Find("BattleResultManager(Clone)") == null; }), "the result pages stay");
         }
 
+        /// <summary>Whether the bag holds a card of the card info id that is not among the ids before.</summary>
+        static bool HasNewCard(List<string> before, int cardInfoID)
+        {
+            foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
+                if (!before.Contains(card.ID) && card.Info.ID == cardInfoID) return true;
+            return false;
+        }
+
         [Fact]
         public void TheBossesDroppedCardIsInTheBagAfterTheWin()
         {
@@ -185,10 +193,42 @@ namespace Game.Tests
 
             Assert.True(FightToTheLobby(main), "no win");
             Assert.True(RunUntil(delegate() { return GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
-            bool inBag = false;
-            foreach (Card card in GameApp.Instance.SelfData.CardAlbum.Values)
-                inBag |= !before.Contains(card.ID) && card.Info.ID == drop.m_CardID;
-            Assert.True(inBag, "the boss's card is not in the bag");
+            Assert.True(HasNewCard(before, drop.m_CardID), "the boss's card is not in the bag");
+        }
+
+        [Fact]
+        public void TheFirstRoundsChestIsOpenedAndItsCardIsInTheBag()
+        {
+            EnterLobbyWithHelper();
+            List<string> before = new List<string>(GameApp.Instance.SelfData.CardAlbum.Keys);
+            EnterStage(10013, m_Helper);
+            ABFMainController main = StartFight();
+            // The first round's chest (Round ChestDropID, CardDrop) is left when the round is won.
+            Instance.DropInfo drop = main.BattleInstance.ChestDropList.Find(delegate(Instance.DropInfo d) { return d.m_RoundID == 1001301; });
+            Assert.NotNull(drop);
+            GameObject chest = null;
+            for (int frame = 0; chest == null && frame < 30 * 120; frame++)
+            {
+                FightStep(main);
+                Engine.Step(1f / 30f);
+                chest = GameObject.Find("SIT_destroy_box02(Clone)");
+            }
+            Assert.NotNull(chest);
+
+            // The attack let go, the fighter walks up to the chest, then attacks it till it breaks and goes.
+            UICamera.Notify(GameObject.Find("Btn1_NormalAttack"), "OnPress", false);
+            Engine.Touch(1, Vector2.zero, TouchPhase.Ended);
+            for (int frame = 0; chest != null && frame < 30 * 30; frame++)
+            {
+                Vector3 to = chest.transform.position - main.MainPC.transform.position;
+                Drag("Joystick", 0, to.magnitude < 1.2f ? Vector2.zero : new Vector2(to.x, to.z).normalized * 50f);
+                if (to.magnitude < 1.2f && frame % 30 == 0) Press("Btn1_NormalAttack", 1);
+                Engine.Step(1f / 30f);
+            }
+            Assert.True(chest == null, "the chest was not opened");
+            Assert.True(FightToTheLobby(main), "no win");
+            Assert.True(RunUntil(delegate() { return GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
+            Assert.True(HasNewCard(before, drop.m_CardID), "the chest's card is not in the bag");
         }
 
         [Fact]
