@@ -181,23 +181,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheBossesDroppedCardIsInTheBagAfterTheWin()
-        {
-            EnterLobbyWithHelper();
-            List<string> before = new List<string>(GameApp.Instance.SelfData.CardAlbum.Keys);
-            EnterStage(10013, m_Helper);
-            ABFMainController main = StartFight();
-            // The boss round's drop (Round DropID, CardDrop) is carried by its boss, the round's target.
-            Instance.DropInfo drop = main.BattleInstance.MobDropList.Find(delegate(Instance.DropInfo d) { return d.m_RoundID == 1001302; });
-            Assert.NotNull(drop);
-
-            Assert.True(FightToTheLobby(main), "no win");
-            Assert.True(RunUntil(delegate() { return GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
-            Assert.True(HasNewCard(before, drop.m_CardID), "the boss's card is not in the bag");
-        }
-
-        [Fact]
-        public void TheFirstRoundsChestIsOpenedAndItsCardIsInTheBag()
+        public void TheBossesCardAndTheFirstRoundsChestsCardAreInTheBagAfterTheWin()
         {
             EnterLobbyWithHelper();
             List<string> before = new List<string>(GameApp.Instance.SelfData.CardAlbum.Keys);
@@ -206,6 +190,9 @@ namespace Game.Tests
             // The first round's chest (Round ChestDropID, CardDrop) is left when the round is won.
             Instance.DropInfo drop = main.BattleInstance.ChestDropList.Find(delegate(Instance.DropInfo d) { return d.m_RoundID == 1001301; });
             Assert.NotNull(drop);
+            // The boss round's drop (Round DropID, CardDrop) is carried by its boss, the round's target.
+            Instance.DropInfo bossDrop = main.BattleInstance.MobDropList.Find(delegate(Instance.DropInfo d) { return d.m_RoundID == 1001302; });
+            Assert.NotNull(bossDrop);
             GameObject chest = null;
             for (int frame = 0; chest == null && frame < 30 * 120; frame++)
             {
@@ -229,6 +216,7 @@ namespace Game.Tests
             Assert.True(FightToTheLobby(main), "no win");
             Assert.True(RunUntil(delegate() { return GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
             Assert.True(HasNewCard(before, drop.m_CardID), "the chest's card is not in the bag");
+            Assert.True(HasNewCard(before, bossDrop.m_CardID), "the boss's card is not in the bag");
         }
 
         [Fact]
