@@ -78,6 +78,14 @@ namespace Game.Tests
             Engine.Touch(finger, UICamera.currentCamera.WorldToScreenPoint(go.transform.position), TouchPhase.Began);
         }
 
+        /// <summary>The held finger lifted from the object at path, as the Player's release.</summary>
+        static void Release(string path, int finger)
+        {
+            GameObject go = GameObject.Find(path);
+            Engine.Touch(finger, UICamera.currentCamera.WorldToScreenPoint(go.transform.position), TouchPhase.Ended);
+            UICamera.Notify(go, "OnPress", false);
+        }
+
         /// <summary>The held finger moved by delta pixels from the object at path, as the Player's drag.</summary>
         static void Drag(string path, int finger, Vector2 delta)
         {
@@ -202,17 +210,28 @@ namespace Game.Tests
             }
             Assert.NotNull(chest);
 
-            // The attack let go, the fighter walks up to the chest, then attacks it till it breaks and goes.
-            UICamera.Notify(GameObject.Find("Btn1_NormalAttack"), "OnPress", false);
-            Engine.Touch(1, Vector2.zero, TouchPhase.Ended);
+            // The attack let go, the fighter walks up to the chest; within a unit of it the joystick is let
+            // go, so he stops facing it, and the attack is held till the chest breaks and goes. Knocked
+            // away, he walks back. A finger pressed on the joystick drags from the next frame, once the
+            // joystick has taken it.
+            Release("Btn1_NormalAttack", 1);
+            bool attacking = false;
             for (int frame = 0; chest != null && frame < 30 * 30; frame++)
             {
                 Vector3 to = chest.transform.position - main.MainPC.transform.position;
-                Drag("Joystick", 0, to.magnitude < 1.2f ? Vector2.zero : new Vector2(to.x, to.z).normalized * 50f);
-                if (to.magnitude < 1.2f && frame % 30 == 0) Press("Btn1_NormalAttack", 1);
+                bool near = to.magnitude < 1.2f;
+                if (near != attacking)
+                {
+                    Release(near ? "Joystick" : "Btn1_NormalAttack", near ? 0 : 1);
+                    Press(near ? "Btn1_NormalAttack" : "Joystick", near ? 1 : 0);
+                    attacking = near;
+                }
+                else if (!near) Drag("Joystick", 0, new Vector2(to.x, to.z).normalized * 50f);
                 Engine.Step(1f / 30f);
             }
             Assert.True(chest == null, "the chest was not opened");
+            // FightStep holds the joystick and the attack again, as from its first frame, for the rest of the fight.
+            m_Frame = 0;
             Assert.True(FightToTheLobby(main), "no win");
             Assert.True(RunUntil(delegate() { return GameApp.Instance.SelfData.LevelInstance == null; }), "the level was not left");
             Assert.True(HasNewCard(before, drop.m_CardID), "the chest's card is not in the bag");
