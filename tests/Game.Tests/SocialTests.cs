@@ -207,22 +207,14 @@ namespace Game.Tests
             Assert.Equal(vitality - CommonData.Instance.GameSettings.GetVitalityCost(), GameApp.Instance.SelfData.Vitality);
 
             WinArenaFight();
+            // The day's event is on the record from the log-in, so its first fight is counted.
+            GladiatorInfo record = GameApp.Instance.SelfData.GetPVPScoreRecord(GameApp.Instance.ActivityData.GetAvailablePVPEvent().m_EventID);
+            Assert.Equal(1, record.BattleCount);
+            Assert.Equal(1, record.Victory);
             Run(0.5f);
             Assert.True(GameApp.Instance.SelfData.HonorValue > honor);
             Assert.Equal(string.Format(MainUIGeneral.FormatString(5001542), GameApp.Instance.SelfData.HonorValue - honor), FindLabel("Honor"));
             Assert.Null(GameApp.Instance.SelfData.LevelInstance);
-        }
-
-        [Fact]
-        public void TheDaysFirstArenaWinIsCountedOnTheRecord()
-        {
-            EnterLobby("Bob", "SkipTraining");
-            NewGuest("Alice");
-            EnterArenaFight();
-            WinArenaFight();
-            GladiatorInfo record = GameApp.Instance.SelfData.GetPVPScoreRecord(GameApp.Instance.ActivityData.GetAvailablePVPEvent().m_EventID);
-            Assert.Equal(1, record.BattleCount);
-            Assert.Equal(1, record.Victory);
         }
     }
 }
