@@ -58,10 +58,8 @@ public class PurchaseActivityInfo : MonoBehaviour {
         string buyCount = MainUIGeneral.FormatString(5024003);
         /* 解锁时间 */
         int unlocktime = activity.Info.m_Parameters[3];
-        // Example: unlocktime 7200 gives 120 minutes and 5 for time_hour, since minutes are
-        // divided by 24, not 60.
         int time_minute = unlocktime / 60;
-        int time_hour = time_minute / 24;
+        int time_hour = time_minute / 60;
         if (time_hour > 0) {
             buyCount += String.Format(MainUIGeneral.FormatString(5024006), time_hour);
         }

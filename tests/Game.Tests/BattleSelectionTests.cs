@@ -223,5 +223,23 @@ namespace Game.Tests
             Assert.Equal(stamina + recovered, player.StaminaTotal);
             Assert.Null(GameObject.Find(Helpers + "0"));
         }
+
+        [Fact]
+        public void AnEventStagesEntryShowsItsPriceAndOpenTimeAndIsBoughtForItsPrice()
+        {
+            EnterLobbyPastIntro();
+            PlayerData player = GameApp.Instance.SelfData;
+            int money = player.SilverCoin;
+            // ActivityPage's second item is Activity 4: bought for 500 money, open for 3600 s once bought.
+            Click(Frame + "BattlePagePanelContents/SimpleScrollPanel(Clone)/Page0/ActivityPageItem1/Button");
+            Assert.True(RunUntil(delegate() { return GameObject.Find(Frame + "PurchaseInfo(Clone)/Content/Info") != null; }), "no purchase box");
+            string info = Label(Frame + "PurchaseInfo(Clone)/Content/Info").text;
+            Assert.Contains(string.Format(MainUIGeneral.FormatString(5024022), 500), info);
+            Assert.Contains(MainUIGeneral.FormatString(5024003) + string.Format(MainUIGeneral.FormatString(5024006), 1), info);
+
+            Click(Frame + "PurchaseInfo(Clone)/Content/OKButton");
+            Assert.True(RunUntil(delegate() { return player.SilverCoin < money; }), "the entry was not bought");
+            Assert.Equal(money - 500, player.SilverCoin);
+        }
     }
 }
