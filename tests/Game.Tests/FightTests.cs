@@ -78,7 +78,7 @@ namespace Game.Tests
             Engine.Touch(finger, UICamera.currentCamera.WorldToScreenPoint(go.transform.position), TouchPhase.Began);
         }
 
-        /// <summary>The held finger lifted from the object at path, as the Player's release.</summary>
+        /// <summary>The held finger lifted from the object at path, as the Player's release but without its tap.</summary>
         static void Release(string path, int finger)
         {
             GameObject go = GameObject.Find(path);
