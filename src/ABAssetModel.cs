@@ -106,6 +106,12 @@ public class ABAssetModel
                     }
                 }, true);
             }
+            else {
+                listener.onLoadProgress(i, 1f);
+                if (counter.AddCount()) {
+                    listener.onLoadComplete(counter.total);
+                }
+            }
         }
     }
 
@@ -217,6 +223,10 @@ public class ABAssetModel
                     {
                         UnityEngine.Object obj = (aName == ldr.BundleName) ? ldr.AssetBundle.mainAsset : ldr.AssetBundle.Load(aName);
                         _CachedAssetMap[aName] = obj;
+                        foreach (Meta loadData in m_WorkingData[ldr.BundleName])
+                        {
+                            _CachedAssetMap[loadData.assetName] = (loadData.assetName == ldr.BundleName) ? ldr.AssetBundle.mainAsset : ldr.AssetBundle.Load(loadData.assetName);
+                        }
                         ldr.AssetBundle.Unload(false);
                     }
                     listener.onLoadProgress(loadIndex, 1f);
@@ -245,6 +255,7 @@ public class ABAssetModel
                 loadData.counter = counter;
                 loadData.index = index;
                 loadData.listener = listener;
+                loadData.assetName = assetName;
                 m_WorkingData[bundleName].Add(loadData);
             }
         }
@@ -512,5 +523,6 @@ public class ABAssetModel
         public Listener listener;
         public int index;
         public Counter counter;
+        public string assetName;
     }
 } //ABAssetModel
