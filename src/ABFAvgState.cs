@@ -178,6 +178,7 @@ public class ABFAvgState : MonoBehaviour, IHUDControllerActor
         m_pAVGInfo = CommonData.Instance.AVGTable.Data[iAVGID];
 
         _iScript = 0;
+        _pAVGHero = null;
 
         if (_pHudGamePad == null)
         {
@@ -328,6 +329,10 @@ public class ABFAvgState : MonoBehaviour, IHUDControllerActor
 
     void Update()
     {
+        // Input is ignored until the preload has completed and the scene is set up.
+        if (_pAVGHero == null)
+            return;
+
         if (Input.GetButtonDown(GameInput.Attack) || Input.GetButtonDown(GameInput.MainSkill) || Input.GetButtonDown(GameInput.GroupSkill))
         {
             NextScript();
