@@ -862,7 +862,7 @@ public class ABFFightingState : MonoBehaviour, IHUDControllerActor
 
 		// Outside PvP the player gets a continue dialog. In PvP the fight ends automatically after
 		// the countdown.
-		if (m_pMainController.BattleInstance != null && !m_pMainController.BattleInstance.m_PVP) {
+		if (m_pMainController.BattleInstance == null || !m_pMainController.BattleInstance.m_PVP) {
 			GameObject cont = GameObject.Instantiate(Resources.Load("UILocal/HUD/HUD_ContinueGame")) as GameObject;
 			cont.name = "HUD_ContinueGame";
 		}
