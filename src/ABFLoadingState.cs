@@ -538,6 +538,7 @@ public partial class ABFLoadingState : MonoBehaviour
             if (pCardInfo.Appearance == null)
             {
                 pCardInfo = Game.GameApp.Instance.SelfData.CardAlbum[_pMainController.BattleData.Characters[i].ID].Info;
+                _pMainController.BattleData.Characters[i].Info = pCardInfo;
             }
 
 
@@ -557,7 +558,7 @@ public partial class ABFLoadingState : MonoBehaviour
                 maker.InitFriendPC(_pMainController.BattleData, i, _pMainController.PathFinder, _pMainController.Boundary, _pMainController._fFriendDamageRate);
             }
 
-            modelNames.Add(_pMainController.BattleData.Characters[i].Info.Appearance.ModelName);
+            modelNames.Add(pCardInfo.Appearance.ModelName);
             makers.Add(maker);
 
             objModel.transform.position = playerPos;
@@ -742,13 +743,13 @@ public partial class ABFLoadingState : MonoBehaviour
             new_card.SkillLevelList[1] = 0;
             new_card.Valuable = valuable;
             new_card.NewGot = newGot;
-        }
 
-        List<string> group = new List<string>();
-        group.Add(new_card.ID);
-        Game.GameApp.Instance.SelfData.CardGroupList.Add(group);
-        
-        Game.GameApp.Instance.SelfData.AddCard(new_card);
+            List<string> group = new List<string>();
+            group.Add(new_card.ID);
+            Game.GameApp.Instance.SelfData.CardGroupList.Add(group);
+            
+            Game.GameApp.Instance.SelfData.AddCard(new_card);
+        }
 
         return new_card;
     }
