@@ -976,7 +976,7 @@ public class ABFMainController : MonoBehaviour
         }
         for (int i = 0; i != this._pBattleInstance.ChestDropList.Count; i++)
         {
-            if ((this._pBattleInstance.ChestDropList[i] != null && this._pBattleInstance.ChestDropList[i].m_RoundID == this._iRound) || Loaded)
+            if (this._pBattleInstance.ChestDropList[i] != null && (this._pBattleInstance.ChestDropList[i].m_RoundID == this._iRound || Loaded))
             {
                 if (CommonData.Instance.CardInfoTable.Data.ContainsKey(this._pBattleInstance.ChestDropList[i].m_CardID))
                 {
@@ -2500,6 +2500,7 @@ public class ABFMainController : MonoBehaviour
             this._SavedTime = Convert.ToInt32(mapSaveData["FG_Mission_Time"]);
         }
 
+        this._LoadBossData(ref mapSaveData);
         this._LoadChestData(ref mapSaveData);
         this._LoadDropData("FG_DBox_", ref mapSaveData);
         this._LoadDropData("FG_Random_Drop_", ref mapSaveData);
