@@ -464,6 +464,9 @@ public class ABFTutorialState : MonoBehaviour, IHUDControllerActor
 
 	private void Update()
 	{
+		// The script is not shown until preloading completes and sets the hero.
+		if( null == _pAVGHero )
+			return;
 		if( Input.GetButtonDown( GameInput.Attack ) ||
 			Input.GetButtonDown( GameInput.MainSkill ) ||
 			Input.GetButtonDown( GameInput.GroupSkill ) )
