@@ -451,7 +451,8 @@ public class AndroidStoreManger : IAppStore
 	 */
 	public void Initialize(System.Action act)
 	{
-		if(_TestPayment(Game.PaymentKind.Google))
+		bool bGoogle = _TestPayment(Game.PaymentKind.Google);
+		if(bGoogle)
 		{
 			//initialize GooglePlay
 			CDaemon<GooglePlayIAB>.Instance.onEventSetupFinished = act;
@@ -474,6 +475,10 @@ public class AndroidStoreManger : IAppStore
 		}
 		if(ProductMapping != null && 0 == ProductMapping.Count)
 		{
+		}
+		if(!bGoogle && null != act)
+		{
+			act();
 		}
 	}
 
