@@ -86,6 +86,7 @@ public class ArenaRewardPage : UIPageManager.UIPage, ArenaInfoPage.Arg
         if (left)
         {
             GameAudioManager.PlaySound(MainUIGeneral.SoundCancel);
+            EnableButton(false);
             PlayLeave("PopPage");
         }
     }
