@@ -87,7 +87,12 @@ public class AssetBundleManager : MonoBehaviour
     }
     IEnumerator _DownLoadAssetBundle(string bundleName,string URL)
     {
-        WWWDictionary.Add(bundleName, new WWWUnit(WWW.LoadFromCacheOrDownload(URL + bundleName + ".unity3d", 1)));
+        int version;
+        if (!VersionTable.TryGetValue(bundleName, out version))
+        {
+            version = 1;
+        }
+        WWWDictionary.Add(bundleName, new WWWUnit(WWW.LoadFromCacheOrDownload(URL + bundleName + ".unity3d", version)));
         yield return WWWDictionary[bundleName].www;
         if (WWWDictionary[bundleName].www.error != null)
         {
