@@ -401,7 +401,7 @@ public class BscDataParser
 	bool _ParseFrameDataFloatValue( string strVar, string strValue, BscFrameData data )
 	{
 		int index = int.Parse( strVar.Substring( 2 ) );
-		float value = float.Parse( strValue );
+		float value = float.Parse( strValue, System.Globalization.CultureInfo.InvariantCulture );
         if( index <= 0 || index > 6 )
 		{
 			return false; 
@@ -479,7 +479,7 @@ public class BscDataParser
 			try
 			{
 				// A bad frame value is only logged. result stays true and Frame keeps 0.
-				float frame = float.Parse( strValue );
+				float frame = float.Parse( strValue, System.Globalization.CultureInfo.InvariantCulture );
 				data.Frame = frame;
 				result = true;
 			}
@@ -624,8 +624,8 @@ public class BscDataParser
         }
         bool isTheSame = true;        
         mTempFullData = new BscFullData();
-        // Takes the text up to one character before '=', then trims it.
-        mTempFullData.mActionName = text.Substring(stIndex, assigneIndex - stIndex - 1).Trim();
+        // Takes the text before '=', then trims it.
+        mTempFullData.mActionName = text.Substring(stIndex, assigneIndex - stIndex).Trim();
         int tagStIndex = 0;
         int tagEdIndex = 0;
         // 找到整个有效数据的起始#终止位置
@@ -649,9 +649,11 @@ public class BscDataParser
             for (int index = frameDataStIndex; index < tagEdIndex; ++index)
             {
                 if (text[index] != '\n' && text[index] != '}' &&
-                    text[index] != '\r' && text[index] != ' ')
+                    text[index] != '\r' && text[index] != ' ' &&
+                    text[index] != '\t' && text[index] != ',')
                 {
                     hasMore = true;
+                    frameDataStIndex = index;
                     break;
                 }
             }
