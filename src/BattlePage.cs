@@ -491,9 +491,9 @@ public class BattlePage : UIPageManager.UIPage
 
 	private void EnterPage(int to)
 	{
-		// The bound test uses the current page, not the target, so a target past the last page is
-		// not reset here.
-		if (to < 0 || page >= battleItemPanel.Page)
+		// A target before the first page or past the last page (six items per page) is reset to 0.
+		int count = GetComponent<UIDataProvider>().getData(Mode, m_iCamp).Length;
+		if (to < 0 || to > count / 6 + ((count % 6 == 0) ? (-1) : 0))
 		{
 			to = 0;
 		}
