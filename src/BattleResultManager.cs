@@ -233,7 +233,7 @@ public class BattleResultManager : MonoBehaviour
         }
         else
         {
-            this.OnPageLeave();
+            this.BattleResultEnd(null);
         }
     }
 
