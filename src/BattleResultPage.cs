@@ -1921,7 +1921,7 @@ public class BattleResultPage : UIPageControl
 
         if (_msgBox != null)
         {
-            UnityEngine.Object.Destroy(_msgBox);
+            UnityEngine.Object.Destroy(_msgBox.gameObject);
             _msgBox = null;
         }
     }
@@ -2037,7 +2037,7 @@ public class BattleResultPage : UIPageControl
 
         if (_msgBox != null)
         {
-            UnityEngine.Object.Destroy(_msgBox);
+            UnityEngine.Object.Destroy(_msgBox.gameObject);
             _msgBox = null;
         }
     }
