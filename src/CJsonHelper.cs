@@ -105,6 +105,8 @@ using MiniJSON;
 								i = ni;
 
 								sb.Append( (char)Convert.ToInt32( them.ToString(), 16 ) );
+							} else {
+								sb.Append( ch );
 							}
 						} else {
 							sb.Append( ch );
