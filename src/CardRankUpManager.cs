@@ -463,8 +463,8 @@ public class CardRankUpManager
     }
 
     /// <summary>
-    /// ModifyRankupCardStateInGroup and FinishRankUp run whatever the error code is. Only the
-    /// tutorial step and the gold tracking require success.
+    /// ModifyRankupCardStateInGroup and FinishRankUp run only on success. On an error the
+    /// promotion page's buttons are enabled again.
     /// </summary>
     private void OnRankUpMsgRecive(WebMsg msg)
     {
@@ -475,6 +475,16 @@ public class CardRankUpManager
         CardRankupMsg receiveMsg = (Game.CardRankupMsg)msg;
         if (((ErrorCode)receiveMsg.ErrorCode == ErrorCode.Success) && (receiveMsg.m_UseGoldCoin))
             ValuePotion.Instance.TrackEvent("card_rankup", receiveMsg.m_GoldFee);
+
+        if ((ErrorCode)msg.ErrorCode != ErrorCode.Success)
+        {
+            if(_currentRankUpPage != null && _currentRankUpPage.GetComponent<CardRankUpPage>() != null)
+            {
+                _currentRankUpPage.GetComponent<CardRankUpPage>().EnableAllButton( true );
+            }
+            isMsgSend = false;
+            return;
+        }
 
         this.ModifyRankupCardStateInGroup( GameApp.Instance.SelfData.CardAlbum[ _cardOnRankUp.ID ] );
         Main.Instance.RefreshUserInfo();
