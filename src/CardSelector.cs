@@ -529,6 +529,9 @@ public class CardSelector : UIPageControl
 		
 		if( currentProperties.GetEnableListFN != null ){
 			_enableList = currentProperties.GetEnableListFN(_cardsOnSelect, _enableList);
+			if( _enableList == null ){
+				_enableList = new Dictionary<string, CardEnable>();
+			}
 		}
 		
 		if(_isMultiSelect && multiProp.OnCardSelect != null){
@@ -599,7 +602,7 @@ public class CardSelector : UIPageControl
 		Dictionary<string, CardEnable> enableList = new Dictionary<string, CardEnable>();
 		if( currentProperties.GetEnableListFN != null ){
 			enableList = currentProperties.GetEnableListFN(_cardsOnSelect, _enableList);
-			if( enableList.ContainsKey(cb.ButtonCard.ID)){
+			if( enableList != null && enableList.ContainsKey(cb.ButtonCard.ID)){
 				if( enableList[cb.ButtonCard.ID] == CardEnable.Disable ){
 					return;
 				}
@@ -639,6 +642,9 @@ public class CardSelector : UIPageControl
 		// the new selection.
 		if( currentProperties.GetEnableListFN != null ){
 			_enableList = currentProperties.GetEnableListFN(_cardsOnSelect, _enableList);
+			if( _enableList == null ){
+				_enableList = new Dictionary<string, CardEnable>();
+			}
 		}
 		
 		// Refresh is started by name through Invoke after 0.1 seconds. Renaming
