@@ -515,8 +515,8 @@ public partial class CharAnimation : AnimationHandler, ICharAnimation
 
 	/// <summary>
 	/// This moves the root object to where the animation has taken the APControl anchor, then puts
-	/// the anchor back on the root. If the new spot is outside _rBoundary, the two swap instead, so
-	/// the root does not move.
+	/// the anchor back on the root. If the new spot is outside _rBoundary, only the anchor is put
+	/// back on the root, so the root does not move.
 	/// </summary>
 	void ProcessArtMove()
 	{
@@ -536,7 +536,7 @@ public partial class CharAnimation : AnimationHandler, ICharAnimation
 		}
 		else
 		{
-			UnityEngine.Vector3 temPos = apControl.position;
+			UnityEngine.Vector3 temPos = this.gameObject.transform.position;
 			apControl.position = this.gameObject.transform.position;
 			this.gameObject.transform.position = temPos;
 		}
@@ -877,8 +877,9 @@ public partial class CharAnimation : AnimationHandler, ICharAnimation
 		{
 			if(transformTGP.childCount > 0)
 			{
-				foreach(Transform child in transformTGP)
+				for(int i = transformTGP.childCount - 1; i >= 0; i--)
 				{
+					Transform child = transformTGP.GetChild(i);
 					if(child.name != "T_GP")
 					{
 						child.transform.parent = null;
@@ -1468,9 +1469,8 @@ public partial class CharAnimation : AnimationHandler, ICharAnimation
 		_sAction = anim_muso;
 		_bAtkSkill = true;
 		_bMusoSkill = true;
-		// The event clip runs at the base attack speed only, while the super clip uses the full
-		// speed with buffs.
-		PlayAnimationEvent((int)AnimationState.ETAG.MUSO, _fAtkSpeed);
+		// The event clip runs at the same full speed with buffs as the super clip.
+		PlayAnimationEvent((int)AnimationState.ETAG.MUSO, _fAtkSpeed * _fAtkSpeedBuff * _fmusoAwakeSpeedBuff);
 		_ShowTimeMusoSkillStart();
 	}
 
