@@ -456,7 +456,8 @@ public class CharController : MonoBehaviour, ICharController
         if (_bFace)
         {
             // Set rotation to the move direction
-            transform.rotation = Quaternion.LookRotation(_vMoveDirection);
+            if (_vMoveDirection != Vector3.zero)
+                transform.rotation = Quaternion.LookRotation(_vMoveDirection);
         }
         else if( _bCharge )
         {           
@@ -772,10 +773,9 @@ public class CharController : MonoBehaviour, ICharController
 			// objects wins.
 			_AttackSingleFlyItem("enemy", flyitem, true, ref hit_target, ref hit_target_vec, data.IP1, 0, 0, fRadius, fSectorRadius, data.FP5);
 			_AttackSingleFlyItem("sobj", flyitem, false, ref hit_target, ref hit_target_vec, data.IP1, 0, 0, fRadius, fSectorRadius, data.FP5);
-			if( hit_target )
+			if( hit_target && _ExecuteFlyItemHit(hit_target, evt, data) )
 			{
 				hit_target_count = 1;
-				_ExecuteFlyItemHit(hit_target, evt, data);
 			}
 		}
 
