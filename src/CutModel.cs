@@ -112,8 +112,8 @@ public class CutModel:MonoBehaviour{
 				}
 				CombineMeshes(CutBone[j].name);
 			}
-			// Binding goes by index j, so a skipped bone with no vertices makes later indices
-			// point at the wrong TargetSkinMeshes entry, or past its end.
+			// Binding goes by index j; a skipped bone with no vertices holds a null
+			// TargetSkinMeshes entry so later indices stay aligned.
 			BindNewBones(j);
 		}
 		Setting();
@@ -123,6 +123,7 @@ public class CutModel:MonoBehaviour{
 	/// </summary>
 	private void Setting()
 	{
+		TargetSkinMeshes.RemoveAll(m => m == null);
 		for (int j = 0; j < TargetSkinMeshes.Count; j++)
 		{
 			TargetSkinMeshes[j].castShadows = false;
@@ -338,6 +339,7 @@ public class CutModel:MonoBehaviour{
 		// CutBone.
 		if (PartSkinMeshes.Count == 0){
 			sDelCutBones.Add(meshName);
+			TargetSkinMeshes.Add(null);
 			return;
 		}
 		
