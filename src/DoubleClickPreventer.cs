@@ -7,6 +7,14 @@ using System.Collections;
 /// accepted.
 /// </summary>
 public class DoubleClickPreventer : MonoBehaviour {
+	private bool delayPending = false;
+
+	void OnEnable () {
+		if ( delayPending ) {
+			StartCoroutine( BtnDelayEnable( gameObject ) );
+		}
+	}
+
 	void Start () {
 	
 	}
@@ -18,6 +26,7 @@ public class DoubleClickPreventer : MonoBehaviour {
 	}
 
 	private IEnumerator BtnDelayEnable ( GameObject btn ) {
+		delayPending = true;
 		// activeSelf is read before the null check, so a destroyed button throws here.
 		if ( btn.activeSelf && btn != null) {
 			if ( btn.GetComponent<BoxCollider>() != null ) {
@@ -35,6 +44,7 @@ public class DoubleClickPreventer : MonoBehaviour {
 		}
 
 		yield return new WaitForSeconds ( 0.3f );
+		delayPending = false;
 
 		// While training is enabled the components stay disabled after the wait.
 		if ( CourseManager.Instance == null || CourseManager.Instance.TrainingEnable == false ) {
