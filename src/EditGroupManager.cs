@@ -203,7 +203,7 @@ public class EditGroupManager : MonoBehaviour {
             {
 				// Cards already selected stay enabled so they can be deselected even when a limit
 				// is reached.
-				if (cardSelect.Contains(card))
+				if (cardsSelect != null && cardsSelect.Contains(card))
 				{
 					return false;
 				}
@@ -255,18 +255,18 @@ public class EditGroupManager : MonoBehaviour {
 
         if (cardsSelect != null)
         {
-            // Sums over the field cardSelect, not the cardsSelect argument, so the remaining
-            // leadership reflects the selection the page opened with.
-            for (int i = 0; i < cardSelect.Count; i++)
+            // Sums over the cardsSelect argument, so the remaining leadership reflects the
+            // current selection.
+            for (int i = 0; i < cardsSelect.Count; i++)
             {
-                currentLeading -= cardSelect[i].Info.Cost;
+                currentLeading -= cardsSelect[i].Info.Cost;
             }
         }
 
         List<Card> disableCards = CardList.FindAll(
             delegate(Card card)
             {
-				if (cardSelect.Contains(card))
+				if (cardsSelect != null && cardsSelect.Contains(card))
 				{
 					return false;
 				}
