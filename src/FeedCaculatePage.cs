@@ -286,7 +286,7 @@ public class FeedCaculatePage : MonoBehaviour {
         for (int i=0; i<properties.Count; i++)
             properties[i].text = string.Format(MainUIGeneral.FormatString(propertyStrIDs[i]), propertyVals[i]);
         // Bar i shows skill 1 - i, so bar 0 shows skill index 1. Bar 1 and all bars for equipment
-        // cards are hidden, along with the skill exp block.
+        // cards are hidden, and equipment cards also hide the skill exp block.
         for (int i = 0; i < skillBar.Count; i++)
         {
             if (card.Info.Type != CardType.Equipment && (1 - i) != 0)//card.Info.Type != CardType.Equipment顯示卡片技能
@@ -317,7 +317,8 @@ public class FeedCaculatePage : MonoBehaviour {
             {
                 
                 NGUITools.SetActive(skillBar[i].gameObject, false);
-                NGUITools.SetActive(skExpObj, false);
+                if (card.Info.Type == CardType.Equipment)
+                    NGUITools.SetActive(skExpObj, false);
             }
         }
     }
