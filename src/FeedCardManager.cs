@@ -567,7 +567,7 @@ public class FeedCardManager : MonoBehaviour
 	{
         // The selector's remove entry is a card carrying removeCardID; choosing it empties the
         // current slot instead of showing card info.
-        if (card.ID == CardButton.removeCardID)
+        if (card != null && card.ID == CardButton.removeCardID)
         {
             FeedCard[FeedCardIndex] = null;
             LeaveCurrentSSCardPage(ShowCurrentFeedCardPage);
@@ -702,7 +702,12 @@ public class FeedCardManager : MonoBehaviour
 		{
 			CourseManager.Instance.NextStepForSendMessage();
 		}
-		// The page leaves and the animation starts whether or not the request succeeded.
+		else
+		{
+			isMsgSend = false;
+			return;
+		}
+		// The page leaves and the animation starts only when the request succeeded.
 		_FeedCardPage.GetComponent<UIPageControl>().LeaveFunction(FeedFinishWork);
 		_FeedCardPage = null;
 		FeedCardMsg feedMsg = (FeedCardMsg)msg;
