@@ -831,6 +831,7 @@ public class FeedCardPage : UIPageControl
         }
         // If there is no card to upgrade, the fee is zero, so any balance passes.
         int spendMoneyValueInt = IncressCard != null ? Card.CalculateFeedFee(IncressCard, NotNullFeedCard) : 0;
+        spendMoneyValueInt = System.Convert.ToInt32(spendMoneyValueInt * GameApp.Instance.ActivityData.FeedFeeBonus);
 
         return PlayerMoney >= spendMoneyValueInt;
     }
@@ -1021,6 +1022,8 @@ public class FeedCardPage : UIPageControl
 
     void OnFastMaterial(GameObject go)
     {
+        if (IncressCard == null)
+            return;
         List<Card> cardAlbumList = MainUIGeneral.GetCardAlbumList();
         List<List<string>> cardGroupList = GameApp.Instance.SelfData.AllCardGroupList;
         // Candidates must not belong to any card group and must not be valuable. Their usage must
