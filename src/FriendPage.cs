@@ -234,8 +234,8 @@ public class FriendPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPag
   }
   
   public void OnBtnClicked(GameObject src) {
-    // The invite branch disables the buttons but never enables them again, so the hub stays locked
-    // after opening the URL.
+    // The invite branch enables the buttons again after opening the URL, since the hub stays on
+    // screen.
     EnableButton(false);
   
     if (src == SearchButton) {
@@ -253,6 +253,7 @@ public class FriendPage : UIPageManager.UIPage, FriendSelectPage.FriendSelectPag
       // string.
       string url = CommonData.Instance.TranslatedString(5000906) + "?" + CWebCommon.BuildQueryString(parms);
       Application.OpenURL(url);
+      EnableButton(true);
     }
   }
   
