@@ -155,6 +155,7 @@ public class GachaProcessPage : UIPageManager.UIPage
 		else
 		{
 			Debug.LogError("Error: " + cardMsg.ErrorCode);
+			EnableAllButton(true);
 		}
 	}
 
