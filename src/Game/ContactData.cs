@@ -165,13 +165,12 @@ namespace Game
         }
 
         /// <summary>
-        /// Shares m_LastHireTime with LastHireTime and not m_LastValueGotTime, so setting either
-        /// property changes both.
+        /// Backed by m_LastValueGotTime, which IsValueGotToday reads.
         /// </summary>
         public long ValueGotTime
         {
-            get { return m_LastHireTime; }
-            set { m_LastHireTime = value; }
+            get { return m_LastValueGotTime; }
+            set { m_LastValueGotTime = value; }
         }
 
         public bool IsValueGotToday
