@@ -45,8 +45,9 @@ namespace Game
         {
             int index = -1;
 
-            // iDay is parsed but never stored, so Day stays 0 unless set elsewhere.
+            // iDay is parsed and stored as the gift's Day.
             int iDay = _ToInt32(row, ++index, 0);
+            m_Day = iDay;
             AttachmentKind iSort = (AttachmentKind)_ToInt32(row, ++index, 0);
             int iSortID = _ToInt32(row, ++index, 0);
             int iSortAmount = _ToInt32(row, ++index, 0);
