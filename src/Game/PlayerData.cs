@@ -1505,9 +1505,8 @@ namespace Game
         {
             get
             {
-                // This adds only the countdown to the next point, not StaminaFullRegenSeconds, so
-                // the result is when the next point arrives, not when stamina is full.
-                return ServerTime.TimeStamp + this.StaminaRegenSeconds;
+                // This adds StaminaFullRegenSeconds, so the result is when stamina is full.
+                return ServerTime.TimeStamp + this.StaminaFullRegenSeconds;
             }
         }
         /**
@@ -1753,8 +1752,8 @@ namespace Game
             if (m_PVPEventRecords.ContainsKey(eventID))
             {
                 // Reading the score record also refreshes the shown card to the first arena deck
-                // slot, which may be null. An empty arena deck makes PVPCardGroupData[0] throw.
-                m_PVPEventRecords[eventID].Card = PVPCardGroupData[0];
+                // slot, which may be null. An empty arena deck sets it to null.
+                m_PVPEventRecords[eventID].Card = PVPCardGroupData.FirstOrDefault();
                 return m_PVPEventRecords[eventID];
             }
             // For an unknown event this returns a fresh object that is not stored, so changes to
