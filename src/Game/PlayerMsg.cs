@@ -302,9 +302,9 @@ namespace Game
                     }
                 }
 
-                // Unlike "cards", this node is created without the ARRAY type. Iterating it
-                // expects the serializer to fill in a list.
-                var jsonArrayReiki = new JSONObject();
+                // Like "cards", this node is created with the ARRAY type, so it has a list to
+                // iterate even when "reikies" is missing.
+                var jsonArrayReiki = new JSONObject(JSONObject.Type.ARRAY);
                 serializer.Serialize("reikies", ref jsonArrayReiki);
 
                 m_CardReikis = new System.Collections.Generic.List<Reiki>();
