@@ -36,6 +36,7 @@ public class GameAudioManager : MonoBehaviour
 	private static bool 		m_MLoaded		= false;
 	private static float		m_MusicPitch	= 1.0f;
 	private static bool 		m_MusicLoop		= false;
+	private static bool 		m_MusicPending	= false;
 	
 	/// <summary>
 	/// Names are only recorded here, once each; nothing in this class reads the lists back.
@@ -295,6 +296,7 @@ public class GameAudioManager : MonoBehaviour
 				m_MusicClipNames.Add(music_name); 
 
             PlayingMusicName = music_name;
+            m_MusicPending = true;
             m_MusicPitch = pitch;
             m_MusicLoop = loop;
 			m_AssetModel.GetAsset(fileName, MusicAssetCallBack);
@@ -307,6 +309,7 @@ public class GameAudioManager : MonoBehaviour
         // Unity clip names carry no folder, so they are compared against the stripped name stored
         // in PlayMusic.
         if (clip == null || clip.name != PlayingMusicName) return;
+        m_MusicPending = false;
 
         AudioSource source = MusicAudio;
         source.pitch = m_MusicPitch;
@@ -349,6 +352,7 @@ public class GameAudioManager : MonoBehaviour
 			
             // Unlike PlayMusic, the name is stored unstripped here.
             PlayingMusicName = clipName;
+            m_MusicPending = true;
             m_MusicLoop = loop;
             m_MusicPitch = pitch;
             m_FadeDuration = duration;
@@ -359,7 +363,9 @@ public class GameAudioManager : MonoBehaviour
     private static void FadeInCallBack(Object asset)
     {
         AudioClip clip = asset as AudioClip;
-        if (clip == null) return;
+        string[] parts = PlayingMusicName.Split('\\', '/');
+        if (clip == null || clip.name != parts[parts.Length - 1]) return;
+        m_MusicPending = false;
 
         AudioSource source = MusicAudio;
         source.Stop();
@@ -481,7 +487,7 @@ public class GameAudioManager : MonoBehaviour
         
         // Clears the name once non-looping music ends by itself, so callers can tell nothing is
         // playing.
-        if (MusicAudio != null && !MusicAudio.loop && !MusicAudio.isPlaying)
+        if (MusicAudio != null && !m_MusicPending && !MusicAudio.loop && !MusicAudio.isPlaying)
             PlayingMusicName = string.Empty;
     }
 
