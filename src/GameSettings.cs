@@ -59,10 +59,11 @@ public class GameSettings : GUtTable {
                     // example "Key","{...}", becomes Key and {...}.
                     buf[i] = buf[i].Trim(new char[] {',', '"'});
                 }
-                // A duplicate is logged, but the Add below still throws on it, so parsing stops at
-                // the first repeated key.
+                // A duplicate is logged and skipped, so the first value for a key is kept and
+                // parsing continues.
                 if (m_Data.ContainsKey(buf[0])) {
                     GLib.GUtDebug.Print(string.Format("Duplicate Game Setting ID:{0}", buf[0]), GLib.DebugLevel.Error);
+                    continue;
                 }
 
                 JSONObject value = new JSONObject(buf[1]);
