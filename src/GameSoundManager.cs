@@ -121,9 +121,13 @@ public class GameSoundManager : MonoBehaviour
             }
         }
 
+        if (_pMainController == null)
+        {
+            return;
+        }
+
         string path = "Sound/bgm/" + name;
-        // This throws if no main controller was found; only Play and PlaySE check for a missing
-        // controller.
+        // Skipped above if no main controller was found, as Play and PlaySE also do.
         AudioClip clip = _pMainController.AssetModelObj.GetAsset(path) as AudioClip;
         if (clip == null)
         {
@@ -179,6 +183,11 @@ public class GameSoundManager : MonoBehaviour
             {
                 _pMainController = main_ctrller_objecct.GetComponent<ABFMainController>();
             }
+        }
+
+        if (_pMainController == null)
+        {
+            return null;
         }
 
         string path = "Sound/SE/" + name;
