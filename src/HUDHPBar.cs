@@ -197,6 +197,11 @@ public class HUDHPBar : MonoBehaviour
 
     void OnDestroy()
     {
+        if (m_pShield)
+        {
+            GameObject.Destroy(m_pShield);
+        }
+
         if (_hpBarObject)
         {
             GameObject.Destroy(_hpBarObject);
