@@ -115,6 +115,7 @@ public class HUDMPBar : MonoBehaviour
         }
 
         // Fill resets to empty whenever the chip count changes.
+        m_iShowForegroundChips = -1;
         _ShowForegroundChip(0);
         _ShowBackgroundChip(_iSetNum);
     }
