@@ -16,6 +16,7 @@ public class HUDPadRapidFire : MonoBehaviour
 	
 	bool longPressTrigger;
 	float longPressTime;
+	bool firedWhileHeld;
     HUDGamepadButton hudGamepadButton;
     UIImageButton pParentImgButton;
     UILabel		pCDLabel;
@@ -55,6 +56,7 @@ public class HUDPadRapidFire : MonoBehaviour
         if (rapidFire == true && longPressTrigger == true && longPressTime <= Time.time)
         {
             longPressTime = Time.time + rapidFireGap;
+            firedWhileHeld = true;
             Send();
         }
 
@@ -95,6 +97,7 @@ public class HUDPadRapidFire : MonoBehaviour
             {
                 longPressTime = Time.time;
                 longPressTrigger = true;
+                firedWhileHeld = false;
             }
             else
             {
@@ -105,7 +108,9 @@ public class HUDPadRapidFire : MonoBehaviour
 
     void OnClick()
     {
-        if (enabled)
+        // A held rapid-fire button has already fired from Update; a tap released before any
+        // Update ran fires here once.
+        if (enabled && !(rapidFire && firedWhileHeld))
         {
             Send();
         }
