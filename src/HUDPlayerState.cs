@@ -225,8 +225,8 @@ public class HUDPlayerState : MonoBehaviour
 		CGameObjectUtil.FindComponentWithName(_goMember2.transform, "HUD_Member_Frame", typeof(UISprite), ref _Member2._spFrame, bTran);
 		
 		HUDMPBar temp = null;
-		// The SP bar is optional; without it the delegates stay null and MainPlayerSP throws when
-		// it invokes them.
+		// The SP bar is optional; without it the delegates stay null and MainPlayerSP skips
+		// invoking them.
 		CGameObjectUtil.FindComponentWithName(_goMainPlayer.transform, "HUD_Main_SP_Bar", typeof(HUDMPBar), ref temp, bTran);
 		if(null != temp)
 		{
@@ -243,12 +243,14 @@ public class HUDPlayerState : MonoBehaviour
 	{
 		// The chip count is pushed before the max is clamped, so it uses the caller's unit
 		// unchanged.
-		_FunChangeMPchip( iUnit );
+		if (null != _FunChangeMPchip)
+			_FunChangeMPchip( iUnit );
 		
 		if (0 >= iMax) // This prevent Divided By Zero.
 			iMax = 1;
 		
-		_FunChangeMPPercentage( (float)iValue/(float)iMax );
+		if (null != _FunChangeMPPercentage)
+			_FunChangeMPPercentage( (float)iValue/(float)iMax );
 	}
 	
 	UITexture GetMemberHead(int index)
