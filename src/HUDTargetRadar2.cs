@@ -83,7 +83,7 @@ public class HUDTargetRadar2 : MonoBehaviour
 		
 		// A component of at least 0.5 pins the arrow to that edge; the other axis is spread over
 		// the screen. Example: centre (480,320), direction (0.8,0.6) gives x 480 then, since y
-		// also passes, y 320 and x becomes 480×960.
+		// also passes, y 320 and x stays 480, so the arrow sits in the corner.
 		bool _YisMax = (Mathf.Abs(_vCrossPos.y) >= 0.5f);
 		bool _XisMax = (Mathf.Abs(_vCrossPos.x) >= 0.5f);
 		if (_XisMax)
@@ -95,7 +95,8 @@ public class HUDTargetRadar2 : MonoBehaviour
 		if (_YisMax)
 		{
 			_vCrossPos.y = _vCenterPos.y * ((_vCrossPos.y > 0) ? 1 : -1);
-			_vCrossPos.x *= _vCenterPos.x * 2;
+			if (!_XisMax)
+				_vCrossPos.x *= _vCenterPos.x * 2;
 		}
 
 		if(_radarTexture)
