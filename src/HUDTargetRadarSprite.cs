@@ -79,10 +79,9 @@ public class HUDTargetRadarSprite:MonoBehaviour
 			// 螢幕中心點座標為原點, 往左往下為負座標
 			_ScreenCenter = UIAutoResize.ScreenCenter + new Vector2(scPos.x,scPos.y);
 			// 雷達最大Delta Pos
-			_SafeSreen.x = _ScreenCenter.x - _texSize.x + scPos.x;
-			// Parent offset is added here after already being folded into _ScreenCenter, so it
-			// counts twice in both limits.
-			_SafeSreen.y = -_ScreenCenter.y + _texSize.y + scPos.y;
+			_SafeSreen.x = _ScreenCenter.x - _texSize.x;
+			// Parent offset is already folded into _ScreenCenter, so it counts once in both limits.
+			_SafeSreen.y = -_ScreenCenter.y + _texSize.y;
 		}
 
 		
