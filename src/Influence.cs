@@ -198,10 +198,12 @@ public class Influence : MonoBehaviour
         float hp_percent = (float)_pCharacterAttribute.HP / (float)_pCharacterAttribute.MaxHP;
         float add_percent = (float)(_pCharacterAttribute.HP - add_hp) / (float)_pCharacterAttribute.MaxHP;
         // At 70% HP or more, guts units are dropped from every player's Influence, not only this
-        // one. Remove() is not called on them.
-        if (hp_percent >= 0.7f)
+        // one. Remove() is not called on them. Nothing is dropped if no controller object was found.
+        GameObject control_obj = GameObject.FindGameObjectWithTag("main_control");
+        ABFMainController control = control_obj ? control_obj.GetComponent<ABFMainController>() : null;
+        if (hp_percent >= 0.7f && control != null)
         {
-            GameObject.FindGameObjectWithTag("main_control").GetComponent<ABFMainController>().ProcessPlayer((GameObject player) =>
+            control.ProcessPlayer((GameObject player) =>
             {
                 List<InfluenceSkillUnit> skill_units = player.GetComponent<Influence>()._pInfSkills;
                 for(int i = 0; i < skill_units.Count; i++)
@@ -268,8 +270,10 @@ public class Influence : MonoBehaviour
                 return;
             }
         }
-        // The Guts condition fires on every player, not only the dead one. control is null here if
-        // no controller object was found.
+        // The Guts condition fires on every player, not only the dead one. Nothing fires if no
+        // controller object was found.
+        if (control == null)
+            return;
         control.ProcessPlayer((GameObject player) =>
         {
             player.GetComponent<Influence>()._ApplyInfluence(CoditionType.Guts);
