@@ -62,9 +62,8 @@ public sealed class Logger
     {
         if (!IsSuppressed(Kind.Error))
         {
-            // Every level, including errors, warnings and exceptions, is written through
-            // Debug.Log, so all of them appear as plain log entries.
-            Debug.Log(message);
+            // Errors are written through Debug.LogError, so they keep their error severity.
+            Debug.LogError(message);
         }
     }
 
@@ -72,7 +71,7 @@ public sealed class Logger
     {
         if (!IsSuppressed(Kind.Error))
         {
-            Debug.Log(message, context);
+            Debug.LogError(message, context);
         }
     }
 
@@ -80,7 +79,7 @@ public sealed class Logger
     {
         if (!IsSuppressed(Kind.Exception))
         {
-            Debug.Log(exception);
+            Debug.LogException(exception);
         }
     }
 
@@ -88,7 +87,7 @@ public sealed class Logger
     {
         if (!IsSuppressed(Kind.Exception))
         {
-            Debug.Log(exception, context);
+            Debug.LogException(exception, context);
         }
     }
 
@@ -96,7 +95,7 @@ public sealed class Logger
     {
         if (!IsSuppressed(Kind.Warning))
         {
-            Debug.Log(message);
+            Debug.LogWarning(message);
         }
     }
 
@@ -104,7 +103,7 @@ public sealed class Logger
     {
         if (!IsSuppressed(Kind.Warning))
         {
-            Debug.Log(message, context);
+            Debug.LogWarning(message, context);
         }
     }
 }
