@@ -46,6 +46,7 @@ public class MailPageItem : MonoBehaviour {
             // The icon is set before the null check, so setting a null mail here reaches SetupIcon
             // with no mail.
             mail = value;
+            isSetup = false;
             SetupIcon();
             if (mail != null)
             {
@@ -77,7 +78,7 @@ public class MailPageItem : MonoBehaviour {
 
     private void SetupIcon()
     {
-        // The icon is built once per item; assigning another mail later keeps the first icon.
+        // The icon is built once per assigned mail; assigning another mail builds it again.
         if (isSetup)
         {
             return;
