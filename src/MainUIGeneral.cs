@@ -563,9 +563,13 @@ public class MainUIGeneral
 				if( card.ReikiList[reikiIndex] == null )
 					continue;
 
-				// Unlike CaculateGroupCardUpgrade, this adds each non-null reiki entry without
-				// checking its skill type.
-				calculateStructList.Add( new CalculateStruct(card, card.ReikiList[reikiIndex].m_skillLvInfo) );
+				// As in CaculateGroupCardUpgrade, only reiki entries with skill info of type Reiki
+				// are added.
+				SkillLvInfo reikiSkillInfo = card.ReikiList[reikiIndex].m_skillLvInfo;
+				if( reikiSkillInfo == null || reikiSkillInfo.m_Type != SkillLvInfo.SkillType.Reiki )
+					continue;
+
+				calculateStructList.Add( new CalculateStruct(card, reikiSkillInfo) );
 			}
 		}
 		
