@@ -695,7 +695,7 @@ public class MessageHandler
 
     private void _OnRemoveNewCardState(WebService.CWebServiceResult rslt)
     {
-        CardRankupMsg msg = _ProcessReceiveMsg(rslt) as CardRankupMsg;
+        RemoveNewCardState msg = _ProcessReceiveMsg(rslt) as RemoveNewCardState;
 
         if (msg.ErrorCode == ErrorCode.OK)
         {
@@ -1096,8 +1096,11 @@ public class MessageHandler
                 }
                 // The mail is marked as collected and its read time updated for any OK reply,
                 // including results other than GotSuccess.
-                mail.AttachmentGot = true;
-                mail.m_ReadTime = msg2.m_ReadTime;
+                if (found)
+                {
+                    mail.AttachmentGot = true;
+                    mail.m_ReadTime = msg2.m_ReadTime;
+                }
                 callback(msg2);
             }
             else
