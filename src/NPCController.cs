@@ -343,7 +343,8 @@ public class NPCController : MonoBehaviour, ICharController
 
         if (_bFace)
         {
-            transform.rotation = Quaternion.LookRotation(_vMoveDirection);
+            if (_vMoveDirection != Vector3.zero)
+                transform.rotation = Quaternion.LookRotation(_vMoveDirection);
         }
         else if(_bCharge)
         {
@@ -400,7 +401,8 @@ public class NPCController : MonoBehaviour, ICharController
 
         if (_bFace)
         {
-            transform.rotation = Quaternion.LookRotation(_vMoveDirection);
+            if (_vMoveDirection != Vector3.zero)
+                transform.rotation = Quaternion.LookRotation(_vMoveDirection);
         }
     }
 
@@ -736,10 +738,9 @@ public class NPCController : MonoBehaviour, ICharController
                                      0.0f, 0.0f, orbitVerticleOffset, orbitHorizonOffset, frame_data.FP5);
             }
 
-            if (hit_target)
+            if (hit_target && _ExecuteFlyItemHit(hit_target, evt, frame_data))
             {
                 attack_target_num = 1;
-                _ExecuteFlyItemHit(hit_target, evt, frame_data);
             }
         }
 
@@ -1038,9 +1039,9 @@ public class NPCController : MonoBehaviour, ICharController
 
             //目标的位置和攻击位置的偏移值
             Vector3 positionOffset = positionTarget - position;
-            // The gate uses the raw fp5, not effect_range (fp5 scaled by body size), so the fan's
-            // reach does not grow with _fBodySize.
-            if (positionOffset.magnitude < fp5)
+            // The gate uses effect_range (fp5 scaled by body size), so the fan's reach grows with
+            // _fBodySize.
+            if (positionOffset.magnitude < effect_range)
             {
                 Vector3 directionOffset = positionOffset.normalized;
 
