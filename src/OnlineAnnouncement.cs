@@ -106,6 +106,7 @@ public class OnlineAnnouncement : UIPageManager.UIPage
         // plays nothing and only the delayed callback fires.
         if (bulletin.Count <= 0)
         {
+            lastBull = null;
             LeaveCall();
             return;
         }
@@ -715,10 +716,15 @@ public class OnlineEventUI : MonoBehaviour
                                            () =>
                                            {
                                                // The button is removed once the reply carries no
-                                               // next online event; otherwise it stays on screen.
+                                               // next online event; otherwise it counts down again.
                                                if (msg.m_OnlineEvent == null)
                                                {
                                                    Destroy(gameObject);
+                                               }
+                                               else
+                                               {
+                                                   _label.text = CommonData.Instance.TranslatedString(5025103);
+                                                   StartCoroutine(Countdown());
                                                }
                                            });
                     }
