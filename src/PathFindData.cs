@@ -110,6 +110,20 @@ public class PathFindData
         return m_iSizeY - 1 - (int)((posZ - m_RECT.yMin) / m_NodePreSizeZ);
     }
 
+    // For range ends: below xMin maps to one past the last row, so a sorted range stays on the right side.
+    private int GetRowByPositionXForRange(float posX)
+    {
+        if (posX < m_RECT.xMin) return m_iSizeX;
+        return GetRowByPositionX(posX);
+    }
+
+    // For range ends: below yMin maps to one past the last column.
+    private int GetColByPositionZForRange(float posZ)
+    {
+        if (posZ < m_RECT.yMin) return m_iSizeY;
+        return GetColByPositionZ(posZ);
+    }
+
     /// <summary>
     /// A point off the grid counts as free, not blocked.
     /// </summary>
@@ -274,14 +288,14 @@ public class PathFindData
         for (int i = 0; i < scanner.m_arObstacleList.Count; i++)
         {
             //For row
-            int stRow = GetRowByPositionX(scanner.m_arObstacleList[i].xMin);
+            int stRow = GetRowByPositionXForRange(scanner.m_arObstacleList[i].xMin);
             //For col
-            int stCol = GetColByPositionZ(scanner.m_arObstacleList[i].yMin);
+            int stCol = GetColByPositionZForRange(scanner.m_arObstacleList[i].yMin);
             
             // The box's far Z edge is taken as yMin minus height, so the box is read as extending
             // toward smaller Z from yMin.
-            int edRow = GetRowByPositionX(scanner.m_arObstacleList[i].xMax);
-            int edCol = GetColByPositionZ(scanner.m_arObstacleList[i].yMin + scanner.m_arObstacleList[i].height * (-1));
+            int edRow = GetRowByPositionXForRange(scanner.m_arObstacleList[i].xMax);
+            int edCol = GetColByPositionZForRange(scanner.m_arObstacleList[i].yMin + scanner.m_arObstacleList[i].height * (-1));
 
             EnableObstacle(stRow, stCol, edRow, edCol, true);
         }
@@ -292,11 +306,11 @@ public class PathFindData
             float cr = scanner.m_arSphereObstacleList[i].y;
             // Larger X or Z maps to a smaller row or column, so centre + radius gives the start
             // and centre - radius gives the end.
-            int stRow = GetRowByPositionX(scanner.m_arSphereObstacleList[i].x + cr);
-            int stCol = GetColByPositionZ(scanner.m_arSphereObstacleList[i].z + cr);
+            int stRow = GetRowByPositionXForRange(scanner.m_arSphereObstacleList[i].x + cr);
+            int stCol = GetColByPositionZForRange(scanner.m_arSphereObstacleList[i].z + cr);
 
-            int edRow = GetRowByPositionX(scanner.m_arSphereObstacleList[i].x - cr);
-            int edCol = GetColByPositionZ(scanner.m_arSphereObstacleList[i].z - cr);
+            int edRow = GetRowByPositionXForRange(scanner.m_arSphereObstacleList[i].x - cr);
+            int edCol = GetColByPositionZForRange(scanner.m_arSphereObstacleList[i].z - cr);
 
             Vector3 center = new Vector3(scanner.m_arSphereObstacleList[i].x, 0, scanner.m_arSphereObstacleList[i].z);
             float radia = scanner.m_arSphereObstacleList[i].y;
