@@ -25,8 +25,7 @@ public class PrepaidGiftButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Text passed here replaces the default gold label, but only if loading finished before Start
-    /// ran.
+    /// Text passed here replaces the default gold label.
     /// </summary>
     public static PrepaidGiftButton Show(GameObject parent, Vector3 localPosition,string text="")
     {
@@ -41,9 +40,9 @@ public class PrepaidGiftButton : MonoBehaviour
     private void Start()
     {
         SetupItems();
-        // _label is created in OnLoadComplete, so if loading is still pending here this line hits
-        // a null label.
-        if (!string.IsNullOrEmpty(text))
+        // _label is created in OnLoadComplete, so if loading is still pending here the text is
+        // applied there instead.
+        if (!string.IsNullOrEmpty(text) && _label != null)
         {
             _label.text = text;
         }
@@ -76,7 +75,7 @@ public class PrepaidGiftButton : MonoBehaviour
         _label.pivot = UIWidget.Pivot.Center;
         _label.transform.localScale = new Vector3(22, 22, 1);
         _label.transform.localPosition = new Vector3(0, -35, -3);
-        _label.text = MainUIGeneral.FormatString(5001263); // ＧＯＬＤ數目
+        _label.text = string.IsNullOrEmpty(text) ? MainUIGeneral.FormatString(5001263) : text; // ＧＯＬＤ數目
 
         _collider = NGUITools.AddWidgetCollider(gameObject);
         _collider.size = new Vector3(198, 55, 1);
