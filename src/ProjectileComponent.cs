@@ -188,20 +188,20 @@ public class ProjectileComponent : MonoBehaviour {
             {
                 _AttackSingle("player", true, ref hitTarget, ref hitTargetPos, _pFrameData.IP1, 0f, 0f, fp1, fp2, _pFrameData.FP5);
             }
-            if (hitTarget)
+            if (hitTarget && _ExecuteHit(hitTarget, _pEvt, _pFrameData))
             {
                 iHit = 1;
-                _ExecuteHit(hitTarget, _pEvt, _pFrameData);
             }
         }
 
 		if(iHit > 0)
 		{
-            _pOwner.SendMessage("OnHitTarget", _pFrameData, SendMessageOptions.DontRequireReceiver);
+            if (_pOwner != null)
+                _pOwner.SendMessage("OnHitTarget", _pFrameData, SendMessageOptions.DontRequireReceiver);
 
             if (_bPC)
             {
-                if (_pFrameData.IP2 == 1 || _pFrameData.IP2 == 2)
+                if ((_pFrameData.IP2 == 1 || _pFrameData.IP2 == 2) && _pOwner != null)
                 {
                     // hit combo +1
                     _pOwner.SendMessage("OnCombo", iHit, SendMessageOptions.DontRequireReceiver);
@@ -225,7 +225,7 @@ public class ProjectileComponent : MonoBehaviour {
 
 		// Damage can be reported even when no hit counted, since a hit is dropped only when
 		// _ExecuteHit returns false.
-		if(_iTotalDamage > 0)
+		if(_iTotalDamage > 0 && _pOwner != null)
 		{
 			// add c_side AttackAdditionDmg
 			_pOwner.SendMessage("OnAtkDamage", _iTotalDamage, SendMessageOptions.DontRequireReceiver);
@@ -363,8 +363,13 @@ public class ProjectileComponent : MonoBehaviour {
 
 		// IP5 is a percentage: 150 gives a 1.5 rate.
 		float atkrate = frame_data.IP5 * 0.01f;
-		float shieldRate = FightingFomula.GetShieldRate(_pOwner.GetComponent<CharacterAttribute>(), defensor, _bSkill);
-		int iDamage = FightingFomula.ComputerDamage(_pOwner.GetComponent<CharacterAttribute>(),
+		// The live owner's attribute carries the awake rate, MaxHP and SP; the copy stands in once
+		// the owner is gone.
+		CharacterAttribute source = (_pOwner != null) ? _pOwner.GetComponent<CharacterAttribute>() : null;
+		if (source == null)
+			source = attacker;
+		float shieldRate = FightingFomula.GetShieldRate(source, defensor, _bSkill);
+		int iDamage = FightingFomula.ComputerDamage(source,
 										  defensor, 
 										  atkrate, 
 										  _bSkill,
@@ -417,7 +422,7 @@ public class ProjectileComponent : MonoBehaviour {
 		target.SendMessage("OnApplyDamage", iDamage, SendMessageOptions.DontRequireReceiver);
 
         // 普攻加成增益(_bSkill == true的話是扣除特性加乘的情境，可能有其他特性但不符合普攻的情境)
-		if(_bSkill == false)
+		if(_bSkill == false && _pOwner != null)
 		{
 			_pOwner.SendMessage("OnAttackAdditionDmg", target, SendMessageOptions.DontRequireReceiver);
 		}
