@@ -36,11 +36,12 @@ public class ProxyObject : MonoBehaviour {
     }
     Queue<message> _m_messageQueue = new Queue<message>();
     AssetBundleRequest m_AssetBundleRequest;
+    private bool m_Loading = false;
 
     private event AsyncMethodDel m_AsyncMethod;
     private void _RunAsyncMethod()
     {
-        if (m_AsyncMethod != null && _m_InstanceObj != null)
+        if (m_AsyncMethod != null)
         {
             m_AsyncMethod(gameObject);
         }
@@ -109,7 +110,12 @@ public class ProxyObject : MonoBehaviour {
     {
         if (m_AssetBundleRequest == null)
         {
-            AssetBundleManager.Instance.GetAssetBundle(AssetBundleName, GetURL()).AsyncMethod(LoadAsync);
+            // A failed download drops its entry, so the next call starts it again.
+            if (!m_Loading || !AssetBundleManager.WWWDictionary.ContainsKey(AssetBundleName))
+            {
+                m_Loading = true;
+                AssetBundleManager.Instance.GetAssetBundle(AssetBundleName, GetURL()).AsyncMethod(LoadAsync);
+            }
 
             return null;
         }
