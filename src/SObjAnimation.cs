@@ -161,10 +161,9 @@ public class SObjAnimation : AnimationHandler {
             obj.transform.forward = Vector3.up;
             obj.transform.localEulerAngles = Vector3.zero;
         }
-        if (m_pMainController != null)
+        if (m_pMainController != null && obj != null)
         {
-            // When the money effect is not available, obj is null and this lookup is not
-            // protected.
+            // The lookup runs only when the money effect is available.
             MoneyGain script = obj.GetComponent<MoneyGain>();
             if (script == null)
             {
