@@ -49,7 +49,7 @@ public class Scroller : MonoBehaviour {
 	/// For example, width 1000, frame 640 and offset -400 give 600 &lt; 640, so the content is out.
 	/// </summary>
 	private bool outOfRight {
-		get { return horizontal && transform.localPosition.x - orgLocalPosition.x + width < frame.width; }
+		get { return horizontal && transform.localPosition.x - orgLocalPosition.x + Mathf.Max(width, frame.width) < frame.width; }
 	}
 
 	private bool outOfTop {
@@ -57,7 +57,7 @@ public class Scroller : MonoBehaviour {
 	}
 
 	private bool outOfBottom {
-		get { return vertical && - (transform.localPosition.y - orgLocalPosition.y) + height < frame.height; }
+		get { return vertical && - (transform.localPosition.y - orgLocalPosition.y) + Mathf.Max(height, frame.height) < frame.height; }
 	}
 
 	private bool isOutside { get { return outOfLeft || outOfRight || outOfTop || outOfBottom; } }
@@ -179,9 +179,9 @@ public class Scroller : MonoBehaviour {
 			Vector3 targetPosition = transform.localPosition;
 			// One edge is corrected at a time. Snapping happens only when no edge is out.
 			if(outOfLeft) targetPosition.x = orgLocalPosition.x;
-			else if(outOfRight) targetPosition.x = orgLocalPosition.x - width + frame.width;
+			else if(outOfRight) targetPosition.x = orgLocalPosition.x - Mathf.Max(width, frame.width) + frame.width;
 			else if(outOfTop) targetPosition.y = orgLocalPosition.y;
-			else if(outOfBottom) targetPosition.y = orgLocalPosition.y + height - frame.height;
+			else if(outOfBottom) targetPosition.y = orgLocalPosition.y + Mathf.Max(height, frame.height) - frame.height;
 			else if(segment > 0f) {
 				// C#'s % keeps the dividend's sign, and snapping is relative to local 0. With
 				// segment 100, x -130 snaps to -100 and x -170 to -200; y 130 snaps to 100 and y
