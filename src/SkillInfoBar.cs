@@ -57,8 +57,7 @@ public class SkillInfoBar : MonoBehaviour
 	}
    
    /// <summary>
-   /// A null card leaves every label in its empty state, but the experience section reads the card
-   /// and throws whenever skillExp or skillLast is set.
+   /// A null card leaves every label and the experience section in its empty state.
    /// </summary>
    public void ShowSkillInfomation(Card card,int skillIndex)
    {
@@ -120,7 +119,9 @@ public class SkillInfoBar : MonoBehaviour
       }
       if (skillExp != null) {
          // Experience always reads slot 1, whatever skillIndex is shown.
-         if (card.Info.Type == CardType.Equipment) {
+         if (card == null) {
+            skillExp.GetComponent<UISlider>().sliderValue = 0f;
+         } else if (card.Info.Type == CardType.Equipment) {
             skillExp.GetComponent<UISlider>().sliderValue = 1.0f;
          } else if (card.GetSkillRequiredExp(1) == 0 || card.GetSkillLevel(1) >= card.GetMaxSkillLevel(1)) {
             //有些不可升级技能
@@ -132,7 +133,7 @@ public class SkillInfoBar : MonoBehaviour
             }
       }
       if (skillLast != null) {
-         if (card.Info.Type == Game.CardType.Equipment) {
+         if (card == null || card.Info.Type == Game.CardType.Equipment) {
             skillLast.text = System.Convert.ToString(0);
          } else if (card.GetSkillLevel(1) >= card.GetMaxSkillLevel(1)) {
             skillLast.text = System.Convert.ToString(0);
