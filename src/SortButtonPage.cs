@@ -282,7 +282,7 @@ public class SortButtonPage : UIPageControl
   // Set All Btn state
   void DisableAllBtn()
    {
-	  foreach (GameObject obj in sortButton)
+	  foreach (GameObject obj in listBtns)
 		{
 		if (null != obj)
 		{
