@@ -328,7 +328,8 @@ public class TopFrame : UIPageManager.UIPage
             MainUIGeneral.AddCourseButton(pageBtns[i], "main", pageNames[i]);
             MainUIGeneral.AddUIButtonSoundPlayer(pageBtns[i], MainUIGeneral.SoundAgree);
         }
-        KeyBindButton escButton = gameObject.AddComponent<KeyBindButton>();
+        KeyBindButton escButton = gameObject.GetComponent<KeyBindButton>();
+        if (escButton == null) escButton = gameObject.AddComponent<KeyBindButton>();
         escButton.Initialize(gameObject, KeyCode.Escape);
         
         var infoLable = UIBottomStater.Show(pageBtns[PageIndex("MailListPage")], new Vector3(31f, 35f, 0), StaterManager.Type.Mail);
@@ -729,6 +730,7 @@ public class TopFrame : UIPageManager.UIPage
         CancelInvoke("ViewGoods");
         StopCoroutine("GoodsTimeCountDown");
         StopCoroutine("VitalityTimeCountDown");
+        StopCoroutine("StaminaPackageTimeCountDown");
         panel = null;
         widgetCollector = null;
         pageBtns = null;
