@@ -54,6 +54,7 @@ public class TrainingMarkManager : MonoBehaviour {
 	
 	public void DisplayTrainingMark(MarkTpye type, GameObject markBtn){		
 		if(type == MarkTpye.NonDisplay){
+			ClearOldMark();
 			if(contents != null){
 				FakeHiding();
 			}
