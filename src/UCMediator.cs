@@ -77,8 +77,8 @@ public class UCMediator : CDaemon<UCMediator>
 
 
     /// <summary>
-    /// Does nothing unless InitType is None. InitType stays None until the init result arrives, so
-    /// a second call before then repeats the whole setup.
+    /// Does nothing unless InitType is None. InitType stays Waiting until the init result arrives,
+    /// so a second call before then does nothing.
     /// </summary>
     public void Initialize()
     {
@@ -86,6 +86,7 @@ public class UCMediator : CDaemon<UCMediator>
         // SDK初始化
         if (InitType == eInitType.eInitType_None)
         {
+            InitType = eInitType.eInitType_Waiting;
             jo = new AndroidJavaObject("com.QualeZa.Mediator.UCMediator");
             if (jo == null)
             {
