@@ -186,6 +186,8 @@ public class UICampSelectPage : UIPageManager.UIPage
 		loadAssetModel.onLoadComplete = OnAssetLoadFinish;
 		
 		//begin loading asset map
+		if (assetmodel != null)
+			assetmodel.ReleaseAssetMap();
 		assetmodel = new ABAssetModel();
 		// Loading is asynchronous. OnAssetLoadFinish fills the textures, and OnDestroy releases
 		// the asset map.
@@ -272,7 +274,7 @@ public class UICampSelectPage : UIPageManager.UIPage
 	
 	void OnDestroy()
 	{
-		// The asset map is released only when the component is destroyed, not on Hide.
+		// The current asset map is released when the component is destroyed, not on Hide.
 		if (assetmodel != null) {
 			assetmodel.ReleaseAssetMap();
 			assetmodel = null;
