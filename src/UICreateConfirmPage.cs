@@ -236,6 +236,7 @@ public class UICreateConfirmPage : UIPageManager.UIPage
         names.Add("Texture/UI/flag03");
         names.Add("UILocal/SFX/WeiLabelSFX");
         names.Add("UILocal/SFX/SuLabelSFX");
+        names.Add("UILocal/SFX/WuLabelSFX");
         // Portrait index 0 uses the first texture; any other value uses the second.
         names.Add("Texture/UI/k02_p44");
         names.Add("Texture/UI/k02_p44_2");
@@ -256,6 +257,8 @@ public class UICreateConfirmPage : UIPageManager.UIPage
                 PlayerCharacter.mainTexture = assetmodel.GetAsset("Texture/UI/k02_p44_2") as Texture;
             }
         };
+        if (assetmodel != null)
+            assetmodel.ReleaseAssetMap();
         assetmodel = new ABAssetModel();
         assetmodel.InceptTask(names, listenter);
     }
@@ -319,8 +322,7 @@ public class UICreateConfirmPage : UIPageManager.UIPage
         else
         {
             pathFlag = "Texture/UI/flag03";
-            // This sound path is not in the load list above, so GetAsset is asked for a path that
-            // was never requested.
+            // This sound path is requested in the load list above along with the other two.
             pathSFX = "UILocal/SFX/WuLabelSFX";
             CampLabelTex.mainTexture = wuLabelTex;
         }
