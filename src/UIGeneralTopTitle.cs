@@ -208,38 +208,38 @@ public class UIGeneralTopTitle : MonoBehaviour
 
     void OnForBtnClick(GameObject go)
     {
-        // A click does nothing unless that tab has a callback. Every tab is then set selected, not
-        // only the clicked one, and the callback gets false.
+        // A click does nothing unless that tab has a callback. Only the clicked tab is then set
+        // selected, and the callback gets false.
         if (go == WeiBtn.gameObject && OnPressWei != null)
         {
             WeiBtn.Selected = true;
-            SuBtn.Selected = true;
-            WuBtn.Selected = true;
-            HanBtn.Selected = true;
+            SuBtn.Selected = false;
+            WuBtn.Selected = false;
+            HanBtn.Selected = false;
             OnPressWei(false);
         }
         else if (go == SuBtn.gameObject && OnPressSu != null)
         {
-            WeiBtn.Selected = true;
+            WeiBtn.Selected = false;
             SuBtn.Selected = true;
-            WuBtn.Selected = true;
-            HanBtn.Selected = true;
+            WuBtn.Selected = false;
+            HanBtn.Selected = false;
             OnPressSu(false);
         }
         else if (go == WuBtn.gameObject && OnPressWu != null)
         {
-            WeiBtn.Selected = true;
-            SuBtn.Selected = true;
+            WeiBtn.Selected = false;
+            SuBtn.Selected = false;
             WuBtn.Selected = true;
-            HanBtn.Selected = true;
+            HanBtn.Selected = false;
             OnPressWu(false);
 
         }
         else if (go == HanBtn.gameObject && OnPressHan != null)
         {
-            WeiBtn.Selected = true;
-            SuBtn.Selected = true;
-            WuBtn.Selected = true;
+            WeiBtn.Selected = false;
+            SuBtn.Selected = false;
+            WuBtn.Selected = false;
             HanBtn.Selected = true;
             OnPressHan(false);
         }
