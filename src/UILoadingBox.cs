@@ -158,9 +158,9 @@ public class UILoadingBox : UIPageControl
     public static UILoadingBox Show(GameObject parent, float delay)
     {
         UILoadingBox uiLoadingBox = NGUITools.AddChild(parent, Resources.Load("UILocal/Prefabs/UILoadingBox") as GameObject).GetComponent<UILoadingBox>();
-        // This overload sets world position, not local, from defaultLocalPos, so where the box
-        // lands depends on the parent's transform.
-        uiLoadingBox.transform.position = defaultLocalPos;
+        // This overload sets local position from defaultLocalPos, so the box is placed relative
+        // to the parent's transform.
+        uiLoadingBox.transform.localPosition = defaultLocalPos;
         uiLoadingBox.LoadingBoxDelayTime = delay;
         return uiLoadingBox;
     }
