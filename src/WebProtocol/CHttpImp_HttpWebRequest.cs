@@ -81,14 +81,18 @@ namespace WebProtocol
 					StartTimer( ( state ) => { request.Abort(); } );
 					if ( isPOST ) {
 						request.BeginGetRequestStream( ( strmResult ) => {
-							using ( var strm = request.EndGetRequestStream( strmResult ) ) {
-								strm.Write( byteArray, 0, byteArray.Length );
+							try {
+								using ( var strm = request.EndGetRequestStream( strmResult ) ) {
+									strm.Write( byteArray, 0, byteArray.Length );
+								}
+								// The response is requested only after the body is written and the
+								// stream closed.
+								request.BeginGetResponse( ( result ) => {
+									DoRespond( request, result );
+								}, null );
+							} catch ( WebException ex ) {
+								DoRespond( ex );
 							}
-							// The response is requested only after the body is written and the
-							// stream closed.
-							request.BeginGetResponse( ( result ) => {
-								DoRespond( request, result );
-							}, null );
 						}, null );
 					} else {
 						request.BeginGetResponse( ( result ) => {
