@@ -46,8 +46,8 @@ namespace WebProtocol
 				}
 			} else { // GET
 				string urlQueryData = CWebCommon.BuildQueryString( data );
-				// A '?' is always added, even when the URL already has a query or data is empty.
-				url = url + "?" + urlQueryData;
+				// A '&' is added when the URL already has a query, else a '?', even when data is empty.
+				url = url + (url.Contains( "?" ) ? "&" : "?") + urlQueryData;
 			}
 
 			// Headers are passed only with a POST form; the GET constructor takes no headers, so
