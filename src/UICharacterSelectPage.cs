@@ -182,6 +182,8 @@ public class UICharacterSelectPage : UIPageManager.UIPage
 		};
 		
 		//begin loading asset map
+		if (assetmodel != null)
+			assetmodel.ReleaseAssetMap();
 		assetmodel = new ABAssetModel();
 		assetmodel.InceptTask(loadAssetList, loadAssetModel);
 	}
