@@ -392,7 +392,7 @@ namespace Game
                             m_CardList.Add(cd);
                     }
 
-                    JSONObject reikies = new JSONObject();
+                    JSONObject reikies = new JSONObject(JSONObject.Type.ARRAY);
                     serializer.Serialize("reikies", ref reikies);
                     // One reader is reused for every reiki by swapping its JasonData before each
                     // parse.
@@ -570,7 +570,7 @@ namespace Game
                         m_CardList.Add(cd);
                 }
 
-                JSONObject reikies = new JSONObject();
+                JSONObject reikies = new JSONObject(JSONObject.Type.ARRAY);
                 serializer.Serialize("reikies", ref reikies);
                 GLib.GUtJsSerializeRead readstream_reiki = new GLib.GUtJsSerializeRead();
                 m_Reikies = new List<Reiki>();
@@ -797,7 +797,7 @@ namespace Game
                 m_GoldFee = 0;
                 serializer.Serialize("goldFee", ref m_GoldFee);
 
-                JSONObject reikies = new JSONObject();
+                JSONObject reikies = new JSONObject(JSONObject.Type.ARRAY);
                 serializer.Serialize("reikies", ref reikies);
                 m_Reikies = new List<Reiki>();
                 GLib.GUtJsSerializeRead readstream_reiki = new GLib.GUtJsSerializeRead();
@@ -1029,7 +1029,7 @@ namespace Game
                         m_CardList.Add(card);
                 }
 
-                JSONObject reikies = new JSONObject();
+                JSONObject reikies = new JSONObject(JSONObject.Type.ARRAY);
                 serializer.Serialize("reikies", ref reikies);
                 m_Reikis = new List<Reiki>();
                 foreach (JSONObject item in reikies.list)
