@@ -70,9 +70,9 @@ public class BindPelvoNoScreen : MonoBehaviour
                     {
                         var data = o.Get<string>( "data", string.Empty );
                         var url = o.Get<string>( "url", defaultURL );
-                        // The server's data string is added as the query, e.g. "url?data"; with no
-                        // url the default page is used.
-                        url = url + "?" + data;
+                        // The server's data string is added as the query, e.g. "url?data", or after a
+                        // '&' when the url already has one; with no url the default page is used.
+                        url = url + ( url.Contains( "?" ) ? "&" : "?" ) + data;
                         var osList = new System.Collections.ArrayList() { RuntimePlatform.Android, RuntimePlatform.IPhonePlayer };
                         if ( osList.Contains( Application.platform ) )
                         {
