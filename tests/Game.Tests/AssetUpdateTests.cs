@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -63,6 +64,16 @@ namespace Game.Tests
             Assert.IsType<Texture2D>(asset);
             Assert.Equal("illust_02", asset.name);
             Assert.DoesNotContain("unity3d", m_Log.ToString());
+
+            // Two assets of one bundle asked for at once are both loaded.
+            ABAssetModel model = new ABAssetModel();
+            ABAssetModel.Listener listener = new ABAssetModel.Listener();
+            bool complete = false;
+            listener.onLoadComplete = delegate(int count) { complete = true; };
+            model.InceptTask(new List<string> { "Texture/Illustration/illust_01", "Texture/Illustration/illust_02" }, listener);
+            Assert.True(RunUntil(delegate() { return complete; }), "the load did not complete");
+            Assert.Equal("illust_01", model.GetAsset("Texture/Illustration/illust_01").name);
+            Assert.Equal("illust_02", model.GetAsset("Texture/Illustration/illust_02").name);
         }
 
         [Fact]
