@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using Game;
@@ -190,6 +191,26 @@ namespace Game.Tests
             LevelGroupInfo mapped = CommonData.Instance.LevelGroupTable.Data[2002];
             Assert.Equal(new int[] { 20021, 20022 }, mapped.m_Levels.ConvertAll(l => l.m_ID).ToArray());
             Assert.Equal(2002101, mapped.m_Levels[0].m_Rounds[0].m_ID);
+
+            // The battle scripts read their decimals with a point, also where the phone's locale writes a comma.
+            BscDataParser bsc = new BscDataParser();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                Assert.True(bsc.Parse(((TextAsset)Resources.Load("Table/Bsc/Common")).text));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            BscFrameData hit = bsc.mFullDataList["P1_ATTACK_01"].mDataList[2].mFrameDataList[0];
+            Assert.Equal(0.2f, hit.Frame);
+            Assert.Equal(0.5f, hit.FP1);
+            Assert.Equal(2.0f, hit.FP5);
         }
     }
 }
