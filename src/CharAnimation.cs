@@ -536,9 +536,7 @@ public partial class CharAnimation : AnimationHandler, ICharAnimation
 		}
 		else
 		{
-			UnityEngine.Vector3 temPos = this.gameObject.transform.position;
 			apControl.position = this.gameObject.transform.position;
-			this.gameObject.transform.position = temPos;
 		}
 	}
 
