@@ -97,7 +97,8 @@ public class LeaveBattlePageCtrl : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// On a load error the finish callback is never called.
+	/// On a load error only a warning is logged; onLoadComplete follows and, finding no texture,
+	/// calls the finish callback at once.
 	/// </summary>
 	private void onLoadError(int index, string error)
 	{
