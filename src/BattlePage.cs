@@ -207,23 +207,23 @@ public class BattlePage : UIPageManager.UIPage
 		ActivityPurchase activityPurchase = GameApp.Instance.ActivityData.GetActivityPurchase(itemData.activity.Info.m_ID);
 		// Parameter 2 is the coin price and parameter 1 the purchase limit; a limit of 0 disables
 		// the limit check.
-		int num = itemData.activity.Info.m_Parameters[2];
-		int num2 = itemData.activity.Info.m_Parameters[1];
-		bool flag = activityPurchase != null && activityPurchase.IsOpen;
-		bool evidence = activityPurchase != null && num2 != 0 && activityPurchase.GetCount(itemData.activity.IsCycleDay) >= num2;
+		int price = itemData.activity.Info.m_Parameters[2];
+		int purchaseLimit = itemData.activity.Info.m_Parameters[1];
+		bool alreadyOpen = activityPurchase != null && activityPurchase.IsOpen;
+		bool limitReached = activityPurchase != null && purchaseLimit != 0 && activityPurchase.GetCount(itemData.activity.IsCycleDay) >= purchaseLimit;
 		// Checks run in order: already open, limit reached, not enough coins; only the first
 		// failing one shows a message.
-		if (flag)
+		if (alreadyOpen)
 		{
 			UIMessageBox.Show(PagePanel, string.Empty, MainUIGeneral.FormatString(5024024), MainUIGeneral.FormatString(5000014));
 			return;
 		}
-		if (evidence)
+		if (limitReached)
 		{
 			UIMessageBox.Show(PagePanel, string.Empty, MainUIGeneral.FormatString(5024025), MainUIGeneral.FormatString(5000014));
 			return;
 		}
-		if (GameApp.Instance.SelfData.SilverCoin < num)
+		if (GameApp.Instance.SelfData.SilverCoin < price)
 		{
 			UIMessageBox.Show(PagePanel, string.Empty, MainUIGeneral.FormatString(5024026), MainUIGeneral.FormatString(5000014));
 			return;
@@ -511,14 +511,13 @@ public class BattlePage : UIPageManager.UIPage
 	{
 		List<BattlePageItem.Data> list = new List<BattlePageItem.Data>();
 		object[] data = GetComponent<UIDataProvider>().getData(Mode, m_iCamp);
-		object[] array = data;
-		foreach (object obj in array)
+		foreach (object obj in data)
 		{
 			list.Add((BattlePageItem.Data)obj);
 		}
 		// Index of the last page with six items per page: 13 items give 2 + 0 = 2, 12 give 2 - 1 =
 		// 1, and an empty list gives -1, which hides the right arrow.
-		int num = list.Count / 6 + ((list.Count % 6 == 0) ? (-1) : 0);
+		int lastPage = list.Count / 6 + ((list.Count % 6 == 0) ? (-1) : 0);
 		if (page == 0)
 		{
 			leftArrow.SetActive(false);
@@ -527,7 +526,7 @@ public class BattlePage : UIPageManager.UIPage
 		{
 			leftArrow.SetActive(true);
 		}
-		if (page >= num)
+		if (page >= lastPage)
 		{
 			rightArrow.SetActive(false);
 		}
