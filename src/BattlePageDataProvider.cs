@@ -9,32 +9,32 @@ public class BattlePageDataProvider : UIDataProvider
 	/// </summary>
 	public override object[] getData(params object[] parameters)
 	{
-		List<BattlePageItem.Data> list = new List<BattlePageItem.Data>();
-		List<LevelGroup> list2 = new List<LevelGroup>();
+		List<BattlePageItem.Data> items = new List<BattlePageItem.Data>();
+		List<LevelGroup> levelGroups = new List<LevelGroup>();
 		// While a valid training battle is running, its levels replace the mode and camp filter
 		// entirely; a missing saved index counts as 0.
 		if (CourseManager.Instance.TrainingEnable && CourseManager.Instance.CheckTrainingBattleIndex(CourseManager.TrainingBattleIndex))
 		{
-			int num = ((!UserSaves.HasKey(CourseManager.TrainingBattleKey)) ? 0 : UserSaves.GetInt(CourseManager.TrainingBattleKey));
-			list2 = GameApp.Instance.SelfData.GetAvaliableTrainingLevels(num);
+			int trainingBattle = ((!UserSaves.HasKey(CourseManager.TrainingBattleKey)) ? 0 : UserSaves.GetInt(CourseManager.TrainingBattleKey));
+			levelGroups = GameApp.Instance.SelfData.GetAvaliableTrainingLevels(trainingBattle);
 		}
 		else if (parameters.Length > 1)
 		{
-			list2 = GameApp.Instance.SelfData.GetAvaliableLevels((int)parameters[0], (int)parameters[1]);
+			levelGroups = GameApp.Instance.SelfData.GetAvaliableLevels((int)parameters[0], (int)parameters[1]);
 		}
 		else
 		{
-			list2 = GameApp.Instance.SelfData.GetAvaliableLevels((int)parameters[0], -1);
+			levelGroups = GameApp.Instance.SelfData.GetAvaliableLevels((int)parameters[0], -1);
 		}
-		for (int i = 0; i < list2.Count; i++)
+		for (int i = 0; i < levelGroups.Count; i++)
 		{
 			BattlePageItem.Data item = new BattlePageItem.Data
 			{
-				levelGroup = list2[i]
+				levelGroup = levelGroups[i]
 			};
-			list.Add(item);
+			items.Add(item);
 		}
-		return list.ToArray();
+		return items.ToArray();
 	}
 
 	public bool CheckAvaliableCampLevel(params object[] parameters)
