@@ -198,7 +198,8 @@ public class Influence : MonoBehaviour
         float hp_percent = (float)_pCharacterAttribute.HP / (float)_pCharacterAttribute.MaxHP;
         float add_percent = (float)(_pCharacterAttribute.HP - add_hp) / (float)_pCharacterAttribute.MaxHP;
         // At 70% HP or more, guts units are dropped from every player's Influence, not only this
-        // one. Remove() is not called on them. Nothing is dropped if no controller object was found.
+        // one. Remove() is not called on them. Nothing is dropped if no controller object was
+        // found.
         GameObject control_obj = GameObject.FindGameObjectWithTag("main_control");
         ABFMainController control = control_obj ? control_obj.GetComponent<ABFMainController>() : null;
         if (hp_percent >= 0.7f && control != null)
