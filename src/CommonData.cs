@@ -316,6 +316,7 @@ public class CommonData {
         _stringTable = new StringTable("Table/UIContent");
         _poseTable = new CPoseTable("Table/pose");
         _sobjPosTable = new CPoseTable("Table/pose_obj");
+        _cardTable = new Game.CardTable("Table/CardData");
         _cardLevelTable = new Game.CardLevelDataTable("Table/CardLevelData");
         _gameSettings = new GameSettings("Table/GameSetting");
         _playerLevelDataTable = new Game.PlayerLevelDataTable("Table/PlayerLevelData");
@@ -350,6 +351,7 @@ public class CommonData {
         _pyroblastTable = new PyroblastTable("Table/Pyroblast");
         _levelMappingTable = new Game.LevelMappingTable("Table/LevelMapping");
         _dataVersionTable = new DataVersionTable("Table/DataVersion");
+        _bscData = new BscDataParser();
     }
     public void LoadDataFromCache() {
         // On a reload every cached table is swapped for a new empty instance first, so records

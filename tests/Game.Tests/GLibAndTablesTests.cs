@@ -137,6 +137,7 @@ namespace Game.Tests
         public void CommonDataLoadsEveryTableOfResourcesWithoutAnErrorAlsoAfterAReturnToLogin()
         {
             int finished = 0;
+            CardInfo firstLoad = null;
             StringWriter log = new StringWriter();
             TextWriter stdout = Console.Out;
             TextWriter stderr = Console.Error;
@@ -148,6 +149,7 @@ namespace Game.Tests
                 CommonData.Instance.OnLoadTableFinish = delegate { finished++; };
                 CommonData.Instance.LoadDataFromResource();
                 CommonData.Instance.LoadDataFromCache();
+                firstLoad = CommonData.Instance.FindCardInfo(1001);
                 // UIAssetUpdate loads the tables again each time the player is sent back to login.
                 CommonData.Instance.LoadDataFromCache();
             }
@@ -161,12 +163,7 @@ namespace Game.Tests
             Assert.Equal(2, finished);
             foreach (string line in log.ToString().Split('\n'))
             {
-                // The battle scripts (BSC) of a reload go into the same parser, which keeps the first
-                // of each action and logs the others as duplicates.
-                if (line.StartsWith("Error: Duplicated key: "))
-                {
-                    continue;
-                }
+                // A reload parses the battle scripts (BSC) into a new parser, so none is a duplicate.
                 Assert.DoesNotContain("Failed", line);
                 Assert.DoesNotContain("Error", line);
                 Assert.DoesNotContain("Warning", line);
@@ -174,6 +171,8 @@ namespace Game.Tests
             }
 
             CardInfo card = CommonData.Instance.FindCardInfo(1001);
+            // The reload's cards come from the new table, not the first load's.
+            Assert.NotSame(firstLoad, card);
             Assert.Equal("Zhao Yun", card.Name);
             Assert.Equal(CardType.General, card.Type);
             Assert.Equal(40, card.MaxLevel);
