@@ -77,11 +77,11 @@ public class IgaworksAndroid : MonoBehaviour, IIgaworks
     {
         if (pause)
         {
-            startSession();
+            endSession();
         }
         else
         {
-            endSession();
+            startSession();
         }
     }
 
@@ -113,14 +113,14 @@ public class IgaworksAndroid : MonoBehaviour, IIgaworks
         string deviceId = string.Empty;
 
         // Android ID
-        AndroidJavaObject clsTelephonyManager = new AndroidJavaObject("android.telephony.TelephonyManager");
+        AndroidJavaObject clsTelephonyManager = mContext.Call<AndroidJavaObject>("getSystemService", "phone");
         if (clsTelephonyManager != null)
         {
             deviceId = clsTelephonyManager.Call<string>("getDeviceId");
         }
         else
         {
-            AndroidJavaObject clsWifiManager = new AndroidJavaObject("android.net.wifi.WifiManager");
+            AndroidJavaObject clsWifiManager = mContext.Call<AndroidJavaObject>("getSystemService", "wifi");
             if (clsWifiManager != null)
             {
                 AndroidJavaObject clsWifiInfo = clsWifiManager.Call<AndroidJavaObject>("getConnectionInfo");
