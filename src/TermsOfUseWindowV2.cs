@@ -156,12 +156,13 @@ public class TermsOfUseWindowV2 : MonoBehaviour
         // Only one web view at a time; a second open drops the first.
         DestoryWebView();
 
-        // onFinished runs before the view is destroyed. A "close" message, the Destroy event and
-        // Escape can each reach this, so onFinished may run more than once.
+        // The view is destroyed before onFinished runs, so the buttons it enables bind to this
+        // window. A "close" message, the Destroy event and Escape can each reach this, so
+        // onFinished may run more than once.
         System.Action closeWebView = () =>
             {
-                onFinished();
                 DestoryWebView();
+                onFinished();
             };
         webView = WebViewObject.OpenWebView(webViewRect, url, (msg) =>
             {
